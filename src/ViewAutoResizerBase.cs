@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+using Utils;
+
+public abstract class ViewAutoResizerBase : MonoBehaviour {
+
+	public float resizeSpeed = .25f;
+	public Vector2 padding = Vector2.zero;
+
+	protected RectTransform transform;
+
+	protected virtual void Awake() {
+		transform = GetComponent<RectTransform>();
+	}
+
+	protected virtual void Start() {
+		SetDesiredSize();
+	}
+
+	protected virtual void Update() {
+		// Every frame moves the size towards the target, padding included; Start snaps straight to
+		// it.
+		var targetSize = CalculateDesiredSize() + padding;
+		Debug.Log(targetSize);
+		var lerpSize = GetLerpedTargetSize(targetSize);
+
+		UpdateSizeTo(lerpSize);
+	}
+
+	public virtual void SetDesiredSize() {
+		var targetSize = CalculateDesiredSize() + padding;
+
+		UpdateSizeTo(targetSize);
+	}
+
+	protected abstract Vector2 CalculateDesiredSize();
+
+	protected virtual void UpdateSizeTo(Vector2 newSizeDelta) {
+		transform.sizeDelta = newSizeDelta;
+	}
+
+	protected virtual Vector2 GetLerpedTargetSize(Vector2 targetSize) {
+		if (resizeSpeed > 0) {
+			// The step grows with Time.unscaledTime, the total time since startup, not the frame
+			// delta, so later resizes take larger steps.
+			return new Vector2(Maths.MoveTowards(transform.sizeDelta.x, targetSize.x, resizeSpeed * Time.unscaledTime), Maths.MoveTowards(transform.sizeDelta.y, targetSize.y, resizeSpeed * Time.unscaledTime));
+
+		}
+		return targetSize;
+	}
+}
