@@ -1,9 +1,9 @@
 using UnityEngine;
-using UI.Text;
 using GameData;
 using Utils;
 using System;
 using Utils.Debug.Views;
+using Enum = System.Enum;
 
 public class ClockDebugView : DebugViewTextBase 
 {

@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
+using Time = UnityEngine.Time;
 
 public class DepartureViewAutoResizer : MonoBehaviour {
 

@@ -10,7 +10,6 @@ using GameData;
 using Utils.Debug.Views;
 using GameResources;
 using GameResources.MapData;
-using GameData.AchievementManagement;
 
 using Opencoding.CommandHandlerSystem;
 
@@ -309,7 +308,7 @@ public class GameDebugCommands : MonoBehaviour
 	{
 		if (Debug.isDebugBuild && gradientName != null)
 		{
-			Game.Static.game.globeController.ShowGradientNamed(gradientName);
+			Game.Static.game.globeController.ShowGradientNamed(gradientName, 1f);
 		}
 	}
 

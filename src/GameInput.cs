@@ -2,12 +2,6 @@ using UnityEngine;
 
 using InControl;
 
-public interface IGameInput
-{
-    Vector2 globeMove { get; }
-    float globeZoom { get; }
-}
-
 /// <summary>
 /// The most recently awakened instance is published through the static instance.
 /// </summary>

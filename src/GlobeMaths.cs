@@ -211,7 +211,7 @@ public static class GlobeMaths
         // After the swap, t1 is the nearer hit.
         if (t1 > t2)
         {
-            Utils.Swap(ref t1, ref t2);
+            (t1, t2) = (t2, t1);
         }
 
         // Both hits lie behind the origin.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using UnityEngine;
 using Utils;
+using Object = UnityEngine.Object;
 
 /// <summary>
 /// Front end for stats and achievements on the active store. Any write that the store refuses or

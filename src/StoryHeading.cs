@@ -1,4 +1,3 @@
-using GameData.TripQuest;
 
 /// <summary>
 /// This holds heading text and the name of the style to apply to it.

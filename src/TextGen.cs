@@ -12,7 +12,6 @@ using GameData;
 using GameResources.Items;
 using GameResources.MapData;
 using System.Collections.Generic;
-using GameResources.Opinions;
 
 public static class TextGen
 {

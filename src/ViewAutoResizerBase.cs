@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 
 using Utils;
+using Time = UnityEngine.Time;
 
 public abstract class ViewAutoResizerBase : MonoBehaviour {
 

@@ -6,7 +6,6 @@ using GameData.Journeys;
 using GameResources;
 using GameResources.Conversation;
 using GameResources.MapData;
-using GameViews.FogglesBubble;
 using GameViews.Globe;
 
 using Time = Utils.Time;

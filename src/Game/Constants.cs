@@ -1,7 +1,5 @@
 using UnityEngine;
-using GameData.Pets;
 using GameData;
-using GameData.Browsing;
 
 namespace Game
 {

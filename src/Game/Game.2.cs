@@ -1,35 +1,23 @@
 using System;
 using GameData;
-using GameData.App;
 using GameData.Clues;
-using GameData.CurrencyExchange;
 using GameData.Journeys;
 using GameData.Multiplayer;
-using GameData.Upload;
 using GameResources;
-using GameResources.Boarding;
 using GameResources.Conversation;
-using GameResources.Geography;
 using GameResources.Items;
-using GameResources.MarketText;
-using GameResources.Social;
 using GameViews;
 using Teltedor;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Utils;
-using NiceIO;
 using GameResources.MapData;
 using JetBrains.Annotations;
 using Opencoding.CommandHandlerSystem;
 using UnityEngine.UI;
 using Game.Multiplayer;
 using Game.Audio;
-using Game.Dev;
-using GameData.Integration;
-using GameData.Partnerships;
 using UnityEngine.EventSystems;
-using GameProgress = GameData.GameProgress;
 
 namespace Game
 {
@@ -39,6 +27,7 @@ namespace Game
     [Flags]
     public enum ReloadFlags
     {
+        None = 0,
         DisableMultiplayerUploads = 1 << 0,
         SkipPrologue = 1 << 1,
         ResetRandomSeed = 1 << 2,

@@ -5,7 +5,6 @@ using GameData;
 using Game.Player;
 using Game;
 using GameData.Multiplayer;
-using GameData.Routes;
 using Teltedor;
 using Utils;
 using Newtonsoft.Json.Linq;
@@ -15,8 +14,6 @@ using System.IO;
 using GameData.Multiplayer.Parse;
 using GameViews;
 using Parse;
-using Game.Testing;
-using GameData.Achievements;
 using GameViews.Globe;
 using Utils.Profiling;
 using DalbeVel.Utils.Tasks;
@@ -24,10 +21,7 @@ using System.Net;
 using System.Threading.Tasks;
 using GameData.Journeys;
 using Game.Multiplayer.Parse;
-using System.Runtime.Remoting.Messaging;
 using System.Text.RegularExpressions;
-using GameViews.Globe.GameViews;
-using Game.UI;
 using Strobotnik.GUA;
 
 

@@ -330,14 +330,14 @@ namespace Game
             get { return GameData.Static.gameData; }
         }
 
-        private Game.IGame game
+        private global::Game.IGame game
         {
-            get { return Game.Static.game; }
+            get { return global::Game.Static.game; }
         }
 
-        private Game.Player.IPlayer player
+        private global::Game.Player.IPlayer player
         {
-            get { return Game.Static.player; }
+            get { return global::Game.Static.player; }
         }
         #endregion
         #region Event handling
@@ -1706,7 +1706,7 @@ namespace Game
 
                 HideLuggage();
 
-                globeController.SelectCity(null);
+                globeController.SelectCity((IMutableCity)null);
                 globeController.selectedGhostGroup = null;
 
                 RefreshMultiplayerLayerVisibility();
@@ -1730,7 +1730,7 @@ namespace Game
 
                 HideLuggage();
 
-                globeController.SelectCity(null);
+                globeController.SelectCity((IMutableCity)null);
                 globeController.selectedGhostGroup = null;
 
                 RefreshMultiplayerLayerVisibility();
@@ -1907,7 +1907,7 @@ namespace Game
             }
             else if (marketAndLuggageView.isShown)
             {
-                if (marketAndLuggageView.mode == GameViews.Market.IMarketAndLuggageView.Mode.PlayerShoppingList)
+                if (marketAndLuggageView.mode == GameViews.Market.MarketAndLuggageViewMode.MarketAndLuggage)
                 {
                     newScreenName = "Market";
                 }
@@ -2083,17 +2083,17 @@ namespace Game
         }
         private static GlobeController globeController
         {
-            get { return Game.Static.game.globeController; }
+            get { return global::Game.Static.game.globeController; }
         }
 
         private static GlobeControls globeControls
         {
-            get { return Game.Static.game.globeControls; }
+            get { return global::Game.Static.game.globeControls; }
         }
 
         private static GlobeCameraControls globeCameraControls
         {
-            get { return Game.Static.game.globeCameraControls; }
+            get { return global::Game.Static.game.globeCameraControls; }
         }
 
         private static GameData.Multiplayer.IMultiplayerData multiplayerData

@@ -1,6 +1,8 @@
 using UnityEngine;
 using Utils;
 using GameViews.Globe;
+using Vector3 = UnityEngine.Vector3;
+using Time = UnityEngine.Time;
 
 namespace Game
 {

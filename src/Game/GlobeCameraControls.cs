@@ -7,7 +7,6 @@ using Game.Player;
 using GameResources.MapData;
 using GameViews;
 using GameViews.Globe;
-using GameResources.Extensions;
 using GameViews.Story;
 
 namespace Game {

@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.Events;
 using GameResources;
 using GameResources.MapData;
-using GameResources.MapData.Diagnostics;
 using GameResources.MapData.RouteFinder;
 using GameData;
 using GameData.Journeys;

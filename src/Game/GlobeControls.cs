@@ -83,7 +83,7 @@ namespace Game
         /// </summary>
         public void FocusOnPlayer()
         {
-            globeController.SelectCity(null);
+            globeController.SelectCity((IMutableCity)null);
             globeController.selectedGhostGroup = null;
             if (player.activeJourney != null)
             {

@@ -1,12 +1,9 @@
 using GameData.Journeys;
 using GameData.Multiplayer;
-using GameData.Upload;
-using GameResources.Clues;
 using GameResources.Items;
 using GameResources.MapData;
 using Teltedor;
 using Utils;
-using NiceIO;
 using GameResources.Conversation;
 using Game;
 

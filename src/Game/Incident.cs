@@ -151,7 +151,7 @@ namespace Game
                 var city = (ICityInfo)data["city"];
                 var time = (Time)data["time"];
                 // The hour is truncated to a whole number before being turned into words.
-                var naturalTimeString = TextGen.Calendar.TimeInWordsForHours((int)time.hoursPart.hours);
+                var naturalTimeString = TextGen.Calendar.TimeInWordsForHours((int)time.hoursPart.hours, 0);
                 float random = Random.RandomFloat();
                 // Picks one of two wordings at random so repeated arrivals read less alike.
                 if (random < 0.5f)
@@ -259,7 +259,7 @@ namespace Game
             return gameEventTextHandlers;
         }
 
-        private static IPlayer player { get { return GameData.Static.player; } }
+        private static IPlayer player { get { return global::Game.Static.player; } }
         /// <summary>
         /// Static field initialised once per domain, so handlers cannot be added at runtime.
         /// </summary>

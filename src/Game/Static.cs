@@ -1,6 +1,5 @@
 using UnityEngine;
 using Teltedor;
-using Aloma;
 using Game.Audio;
 using Game.Player;
 using Opencoding.Console;

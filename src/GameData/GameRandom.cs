@@ -7,14 +7,10 @@ using UnityEngine;
 using GameData;
 using GameData.Journeys;
 using GameResources;
-using GameResources.Alliances;
-using GameResources.People;
 
 using Newtonsoft.Json;
 using Parse;
 using Utils;
-using Utils.UI;
-using GalaxyCS.Leaderboards;
 
 using Random = UnityEngine.Random;
 using Time = Utils.Time;
@@ -604,7 +600,7 @@ namespace GameData.Multiplayer {
 			}
 		}
 
-		public Utils.MoneyValue latestMoney 
+		public MoneyValue latestMoney 
 		{
 			get 
 			{

@@ -1,11 +1,9 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TextGen;
 using System;
 using System.Collections.ObjectModel;
 using Utils;
 using GameResources.MapData;
-using Utils.Span;
 using GameResources;
 using GameResources.Items;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Newtonsoft.Json.Linq;
 
-using ScriptableData;
 using Utils;
 using GameResources.MapData;
 
@@ -221,7 +220,7 @@ namespace GameResources
     #endregion
 
         static IImagePlacements imagePlacements { get { return Static.imagePlacements; } }
-        static GameResources.MapData.IMapData mapData { get { return Static.mapData; } }
+        static global::GameResources.MapData.IMapData mapData { get { return Static.mapData; } }
         static IAudioscapeData audioscapeData { get { return Static.audioscapeData; } }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using Newtonsoft.Json.Linq;
-using Transports;
 using Utils;
 
 namespace GameResources
@@ -62,7 +61,6 @@ namespace GameResources
         /// </summary>
         public void ParseIncludes(IDictionary<string, Audioscape> audioscapes)
         {
-            Utils.Unused(_parsingIncludes);
             if (_includeNames != null)
             {
                 _parsingIncludes = true;

@@ -1,6 +1,5 @@
 using System;
 using UnityEngine;
-using GameMode;
 using Utils;
 using GameResources.MapData;
 using GameResources.Facts;

@@ -3,6 +3,7 @@ using GameViews;
 using TMPro;
 using UnityEngine;
 using Utils;
+using Input = UnityEngine.Input;
 
 
 namespace GameViews {

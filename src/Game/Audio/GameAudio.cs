@@ -1,8 +1,5 @@
 using UnityEngine;
 using Utils;
-using Game.Views.SettingsView;
-using Utils.Audio;
-using GameData.Persistence;
 
 namespace Game.Audio {
 	/// <summary>
@@ -84,7 +81,7 @@ namespace Game.Audio {
 
 
 		#region Efficient Service Location
-		static private IGame game { get { return Game.Static.game; } }
+		static private IGame game { get { return global::Game.Static.game; } }
 		#endregion
 
 

@@ -177,10 +177,10 @@ namespace Game.Audio
             {
                 switch (globeCameraControls.mode)
                 {
-                    case GlobeCameraControls.Mode.AtLocation:
-                    case GlobeCameraControls.Mode.ActiveJourney:
-                    case GlobeCameraControls.Mode.JustAfterTravelling:
-                    case GlobeCameraControls.Mode.FocusOnEntity:
+                    case GlobeCameraControls.Mode.Zoomed:
+                    case GlobeCameraControls.Mode.TravelTrack:
+                    case GlobeCameraControls.Mode.ElasticTracking:
+                    case GlobeCameraControls.Mode.SelectJourney:
                         targetVolume = 1f;
                         break;
                     default:

@@ -1905,11 +1905,11 @@ namespace Game.Player
                     }
 
                     // General clues
-                    if (clue1.clueType == ClueType.General)
+                    if (clue1.clueType == Clue.ClueType.Story)
                     {
                         return -1;
                     }
-                    else if (clue2.clueType == ClueType.General)
+                    else if (clue2.clueType == Clue.ClueType.Story)
                     {
                         return -1;
                     }

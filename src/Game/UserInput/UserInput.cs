@@ -4,6 +4,7 @@ using UnityEngine;
 using Utils;
 
 using Input = UnityEngine.Input;
+using Vector3 = UnityEngine.Vector3;
 
 namespace Game.UserInput {
     /// <summary>

@@ -39,7 +39,7 @@ namespace GameData.Journeys
 			{
 				_interCityRoute.AddRoutePoint(routePoint);
 			}
-			_interCityRoute.CompleteRoute(endCity, hasDockOrStation: false);
+			_interCityRoute.CompleteRoute(endCity, addImplicitJoin: false);
 		}
 
 		/// <summary>

@@ -2,14 +2,12 @@ using UnityEngine;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using Constants;
+using static GameData.Constants;
 using Utils;
 using GameResources;
 using Game;
-using GameInterfaces;
 using GameResources.MapData;
 using GameResources.Items;
-using GameData.Utilities;
 using Time = Utils.Time;
 
 namespace GameData.Journeys
@@ -120,7 +118,7 @@ namespace GameData.Journeys
             // itself. It throws if the journey has no departures.
             Weekday nextSailingDay = sailings.OrderBy(
                 (Weekday weekday) => 
-                    Constants.Constants.DaysBetweenWeekdays(firstDepartWeekday, weekday)
+                    Constants.DaysBetweenWeekdays(firstDepartWeekday, weekday)
             ).ToList().First();
 
             // The result is converted back to an absolute day number relative to today, then the

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using GameResources.MapData;
-using GameResources.MapData.Utils;
 using Newtonsoft.Json;
 using UnityEngine;
 using Utils;
@@ -156,7 +155,7 @@ namespace GameData.Journeys
 			
 			// Without a diversion route the join route runs straight to the target city.
 			var joinRouteEndCity = diversionRoute != null ? diversionRoute.startCity : divertToCity;
-			joinRoute.CompleteRoute(joinRouteEndCity, hasDockOrStation: true);
+			joinRoute.CompleteRoute(joinRouteEndCity, addImplicitJoin: true);
 		}
 		#endregion
 		

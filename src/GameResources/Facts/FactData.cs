@@ -5,7 +5,6 @@ using GameResources.MapData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Utils;
-using Utils.Extension;
 using Utils.Profiling;
 
 namespace GameResources.Facts

@@ -1,17 +1,10 @@
 using System;
 
-using PlayMaker;
 
 using GameData;
-using GameData.EventLogic;
-using Quest;
-using GameData.Items;
 using UnityEngine;
 using Utils;
-using Misc;
 
-using Pickups;
-using GameStateCategories;
 using GameResources;
 
 namespace GameResources.Items

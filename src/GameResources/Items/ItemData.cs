@@ -6,7 +6,6 @@ using GameResources.MapData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Utils;
-using Utils.Extension;
 using Utils.Profiling;
 using Resource = Utils.Resource;
 
@@ -274,8 +273,8 @@ namespace GameResources.Items
 			}
 		}
 		
-		public ReadOnlyDictionary<string, IItem> items { get { return _items.AsReadOnly(); } }
-		public ReadOnlyDictionary<string, IItemSet> itemSets { get { return _itemSets.AsReadOnly(); } }
+		public Utils.ReadOnlyDictionary<string, IItem> items { get { return _items.AsReadOnly(); } }
+		public Utils.ReadOnlyDictionary<string, IItemSet> itemSets { get { return _itemSets.AsReadOnly(); } }
 		
 		/// <summary>
 		/// Items are read before sets on purpose: each ItemSet constructor collects its members

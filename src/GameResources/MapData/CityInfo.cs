@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using GameResources;
-using ExtensionMethods;
 using System.Collections.ObjectModel;
 using System.Linq;
 using Utils;

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using GameResources;
-using ExtensionMethods;
 using System.Collections.ObjectModel;
 using UnityEngine;
 using Newtonsoft.Json;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using ExtensionMethods;
 using GameData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;

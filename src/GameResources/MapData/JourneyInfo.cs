@@ -227,7 +227,7 @@ namespace GameResources.MapData
         {
             get
             {
-                var game = Static.game;
+                var game = Game.Static.game;
                 // With no game running, only journeys needing zero completions exist.
                 return (numCompletionsNeededToUnlock <= (game == null ? 0 : game.numberOfCompletions));
             }

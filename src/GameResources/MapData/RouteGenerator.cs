@@ -9,12 +9,8 @@ using System.Collections.ObjectModel;
 using System.Globalization;
 using System.Text.RegularExpressions;
 
-using PlayMaker;
 using GameResources.MapData;
 using GameData.Clues;
-using GameData.Missions;
-using Misc;
-using Pickups;
 using Static = GameData.Static;
 using Utils.Algorithms;
 

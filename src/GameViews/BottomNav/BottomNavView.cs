@@ -4,6 +4,7 @@ using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Utils;
+using GameObject = UnityEngine.GameObject;
 using GameData;
 using Game.Player;
 

@@ -3,14 +3,13 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
-using ScriptableData;
 using Game;
-using Game.BottomNav;
 using Game.UserInput;
 using Game.Player;
 using GameData;
 using GameResources.MapData;
 using Utils;
+using GameObject = UnityEngine.GameObject;
 
 using Constants = Game.Player.Constants;
 

@@ -4,6 +4,7 @@ using UnityEngine;
 using GameData;
 using Game.Player;
 using Utils;
+using GameObject = UnityEngine.GameObject;
 
 namespace GameViews.Cloud
 {

@@ -384,7 +384,6 @@ namespace GameViews.Cloud {
             if (stateNameHash == kAnimatorShowStateNameHash) {
                 return Mathf.Clamp01(normalizedTime);
             }
-            Utils.Unused(kAnimatorHideStateNameHash);
             // Any state other than Hidden or Show is treated as fading out.
             return Mathf.Clamp01(1 - normalizedTime);
         }

@@ -442,6 +442,7 @@ namespace GameViews.Globe {
 
 						// update (approximate) remaining fade time
 						blendTime = Mathf.Max( 0.0f, blendTime - deltaTime );
+						if ( isDying ) { dyingFadeTime = blendTime; } else { userLayerInfo.desiredOpacityBlendTime = blendTime; }
 					}
 					else {
 						// A zero blend time snaps straight to the target.

@@ -98,6 +98,6 @@ namespace GameViews.Globe
         
         static float currTimeOfDayProportion => clock != null ? clock.currentTimeOfDay.daysFloat : 0;
         
-        static IGlobeView globeView => GameViews.Static.globeView;
+        static IGlobeView globeView => global::GameViews.Static.globeView;
     }
 }

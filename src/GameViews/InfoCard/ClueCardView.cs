@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using Game;
-using GameAudio;
 using GameData;
 using GameData.Multiplayer;
 using TMPro;

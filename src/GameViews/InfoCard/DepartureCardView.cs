@@ -2,7 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game;
 using GameData;
-using GameAudio;
 using GameData.Multiplayer;
 using TMPro;
 using GameData.Clues;

@@ -4,7 +4,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game;
 using GameData;
-using GameAudio;
 using GameData.Multiplayer;
 using TMPro;
 using GameData.Clues;
@@ -32,7 +31,7 @@ namespace GameViews.InfoCard {
 		private TMP_Text _healthText;
 
 		private static IClock clock => GameData.Static.clock;
-		private static IGlobeView globeView => Game.Static.globeView;
+		private static IGlobeView globeView => Static.globeView;
 
 		/// <summary>
 		/// Starts at the full duration, so the first timed refresh comes one second after spawn.

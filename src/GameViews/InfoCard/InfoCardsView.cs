@@ -5,7 +5,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game;
 using GameData;
-using GameAudio;
 using GameData.Clues;
 using GameData.Multiplayer;
 using TMPro;
@@ -14,6 +13,9 @@ namespace GameViews.InfoCard {
 	public interface IInfoCardsView : IShowHideView {
 		string title { get; set; }
 		bool hasInfoCards { get; }
+		IList<InfoCard> infoCards { get; set; }
+		int numInfoCardSubviews { get; }
+		int centreInfoCardIndex { get; set; }
 	}
 	
 	

@@ -1,6 +1,7 @@
 using System;
 using UnityEngine;
 using Utils;
+using Time = UnityEngine.Time;
 
 namespace GameViews.Intro
 {

@@ -34,7 +34,7 @@ namespace GameViews.Item
         {
             get
             {
-                return itemLabelView as InventoryItemDescriptionView;
+                return ht as InventoryItemDescriptionView;
             }
         }
 
@@ -42,12 +42,12 @@ namespace GameViews.Item
         {
             get
             {
-                return itemSaleView as InventoryItemSaleLabelView;
+                return hu as InventoryItemSaleLabelView;
             }
         }
 
-        GameViews.Luggage.SuitcaseView _suitcaseView;
-        public GameViews.Luggage.SuitcaseView suitcaseView
+        global::GameViews.Luggage.SuitcaseView _suitcaseView;
+        public global::GameViews.Luggage.SuitcaseView suitcaseView
         {
             get
             {
@@ -109,7 +109,7 @@ namespace GameViews.Item
         }
 
         Game.Luggage.SuitcasePosition validHoveredSuitcasePosition;
-        GameViews.Luggage.SuitcaseView validHoveredSuitcaseView;
+        global::GameViews.Luggage.SuitcaseView validHoveredSuitcaseView;
         bool validDrop = false;
 
         #region methods
@@ -202,7 +202,7 @@ namespace GameViews.Item
             
             // While scheduling, an item the current market stocks goes back to the market view
             // instead of vanishing.
-            if (marketAndLuggageView.mode == MarketAndLuggageView.Mode.Scheduling && MarketItemExistsForItem(item))
+            if (marketAndLuggageView.mode == MarketAndLuggageViewMode.MarketAndLuggage && MarketItemExistsForItem(item))
             {
                 ConvertToMarketItemView();
             }

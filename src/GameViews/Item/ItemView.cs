@@ -8,6 +8,7 @@ using GameResources.Items;
 using Game.UserInput;
 using GameData;
 using GameViews.Market;
+using Constants = Game.UserInput.Constants;
 
 namespace GameViews.Item {
 	/// <summary>

@@ -282,13 +282,13 @@ namespace GameViews.Luggage
         /// Picking up or dropping an item cancels any pending click and refreshes hovered looks,
         /// which depend on holding.
         /// </summary>
-        void HandleOnHoldItem(GameViews.Item.ItemView itemView)
+        void HandleOnHoldItem(global::GameViews.Item.ItemView itemView)
         {
             clickDownValid = false;
             state = GetState();
         }
 
-        void HandleOnReleaseItem(GameViews.Item.ItemView itemView)
+        void HandleOnReleaseItem(global::GameViews.Item.ItemView itemView)
         {
             clickDownValid = false;
             state = GetState();

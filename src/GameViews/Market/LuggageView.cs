@@ -71,7 +71,7 @@ namespace GameViews.Market {
 				CreateSuitcaseView (suitcase);
 			}
 			// A ghost case is offered only in buy mode in cities that sell cases.
-			if (marketAndLuggageView.mode == MarketAndLuggageMode.Buy && player.marketForCurrentCity.sellsCases) {
+			if (marketAndLuggageView.mode == MarketAndLuggageViewMode.MarketAndLuggage && player.marketForCurrentCity.sellsCases) {
 				CreateGhostSuitcase ();
 			}
 		}

@@ -5,11 +5,12 @@ using System;
 using Opencoding.CommandHandlerSystem;
 using TMPro;
 using GameResources.Items;
-using GameResources.Recipes;
-using GameResources.Ships;
 using GameViews.Item;
 using UnityEngine;
 using Utils;
+using GameObject = UnityEngine.GameObject;
+using Input = UnityEngine.Input;
+using Time = UnityEngine.Time;
 
 #endregion
 

@@ -3,7 +3,6 @@
 using System;
 using System.Collections.Generic;
 using GameData;
-using GameResources.Ships;
 using GameViews.Item;
 using TMPro;
 using UnityEngine;

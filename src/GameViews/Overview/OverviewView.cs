@@ -40,7 +40,7 @@ namespace GameViews.Overview
 		public GameObject continueButton;
 		public GameObject loading;
 
-		static IGameData gameData { get { return GameData.Static.gameData; } }
+		static GameData.IGameData gameData { get { return GameData.Static.gameData; } }
 		static Game.IGame game { get { return Game.Static.game; } }
 		static Game.Player.IPlayer player { get { return Game.Static.player; } }
 		static GameResources.MapData.IMapData mapData { get { return GameResources.Static.mapData; } }
@@ -49,7 +49,7 @@ namespace GameViews.Overview
 		static Game.GlobeController globeController { get { if (game == null) return null; return game.globeController; } }
 		static Game.GlobeCameraControls globeCameraControls { get { if (game == null) return null; return game.globeCameraControls; } }
 		static IGlobeView globeView {get {return Static.globeView;}}
-		static GameViews.FullScreenQuestion.IFullScreenQuestionView fullScreenQuestionView {get {return Static.fullScreenQuestionView;}}
+		static global::GameViews.FullScreenQuestion.IFullScreenQuestionView fullScreenQuestionView {get {return Static.fullScreenQuestionView;}}
 
 		TMP_Text aroundTheWorldInText;
 		TMP_Text inXDaysText;

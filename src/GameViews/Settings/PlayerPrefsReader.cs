@@ -2,6 +2,8 @@ using System.Collections.Generic;
 using UnityEngine;
 using GameViews.Settings;
 using Utils;
+using Time = UnityEngine.Time;
+using Input = UnityEngine.Input;
 
 namespace GameViews.Settings {
     /// <summary>

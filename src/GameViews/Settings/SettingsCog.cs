@@ -6,8 +6,8 @@ namespace GameViews.Settings {
 	public class SettingsCog : ShowHideViewUsingAnimatorBase
 	{
 		static ISettingsView settingsView { get { return Static.settingsView; } }
-		static IGame game { get { return Static.game; } }
-		static GameController gameController { get { return Static.gameController; } }
+		static IGame game { get { return Game.Static.game; } }
+		static GameController gameController { get { return Game.Static.gameController; } }
 
 		/// <summary>
 		/// Toggles the settings view. The click sound plays only when a game exists.

@@ -7,7 +7,7 @@ using GameViews.Story;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
-using Utils.IO;
+using GameObject = UnityEngine.GameObject;
 using Parse;
 using System.Threading.Tasks;
 using GameData.Multiplayer.Parse;
@@ -423,7 +423,7 @@ namespace GameViews.Settings
                     body += (sendSaveFile ? " Save Upload Ref: " + saveDataRef : "") + "\n";
                 }
 
-                IStoryView storyView = GameViews.Static.storyView;
+                IStoryView storyView = global::GameViews.Static.storyView;
                 if (storyView != null && storyView.hasStory)
                 {
                     body += "\n Current Story Content (remove if not relevant):\n\n";

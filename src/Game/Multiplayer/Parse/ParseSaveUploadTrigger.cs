@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using Utils;
 using Game.Player;
-using Game.Player.Journey;
 using GameData.Multiplayer;
 using GameResources.MapData;
 
@@ -151,8 +150,8 @@ namespace Game.Multiplayer.Parse {
         /// </summary>
         private ICollection<string> allEvents { get { return uploadCausingGameEvents.Concat( incidentEvents ); } }
 
-        private static IGame game { get { return Game.Static.game; } }
-		private static IPlayer player { get { return Game.Static.player; } }
+        private static IGame game { get { return global::Game.Static.game; } }
+		private static IPlayer player { get { return global::Game.Static.player; } }
 		private static IMultiplayerData multiplayerData { get { return GameData.Static.multiplayerData; } }
 
     }

@@ -6,7 +6,6 @@ using GameResources.MapData;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
 using Utils;
-using Utils.Extension;
 using Utils.Profiling;
 using Resource = Utils.Resource;
 
@@ -127,7 +126,7 @@ namespace GameResources.Conversation.Impl
 			var manners = data.ToObject<List<String>>();
 			
 			//check the validity of the manner tags
-			if(Utils.AreWarningsEnabled())
+			if(UnityEngine.Debug.isDebugBuild)
 			{
 				foreach(var manner in manners)
 				{
@@ -199,7 +198,7 @@ namespace GameResources.Conversation.Impl
         public ICastMember fogg { get { return CastMember.GetFogg(); } }		//fogg is defined explicitly in this case
 
         public ReadOnlyCollection<string> tags { get { return _tags; } }
-		public ReadOnlyDictionary<string, ICastMember> castMembers { get { return _castMembers.AsReadOnly(); } }
+		public Utils.ReadOnlyDictionary<string, ICastMember> castMembers { get { return _castMembers.AsReadOnly(); } }
 		
 		public ICastMember GetCastMember(string name)
 		{

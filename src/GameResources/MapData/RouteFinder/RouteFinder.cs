@@ -3,10 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 
-using GameData.Travel;
 using GameData;
 using GameData.Clues;
-using GameData.Missions;
 using Static = GameData.Static;
 using Utils;
 

@@ -7,7 +7,10 @@ using UnityEngine;
 using UnityEngine.UI;
 using Game;
 using Utils;
-using TextGen;
+using static TextGen;
+using GameObject = UnityEngine.GameObject;
+using Vector3 = UnityEngine.Vector3;
+using Time = UnityEngine.Time;
 
 namespace GameViews.Globe.Impl {
 	/// <summary>

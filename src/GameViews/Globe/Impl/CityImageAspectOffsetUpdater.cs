@@ -1,5 +1,6 @@
 using UnityEngine;
 using Utils;
+using Vector3 = UnityEngine.Vector3;
 
 namespace GameViews.Globe.Impl {
 	/// <summary>

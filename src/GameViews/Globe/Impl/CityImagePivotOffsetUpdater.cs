@@ -1,5 +1,7 @@
 using UnityEngine;
 using Utils;
+using GameObject = UnityEngine.GameObject;
+using Vector3 = UnityEngine.Vector3;
 
 namespace GameViews.Globe.Impl {
 	/// <summary>

@@ -3,6 +3,8 @@ using GameResources.MapData;
 using UnityEngine;
 using UnityEngine.Serialization;
 using Utils;
+using GameObject = UnityEngine.GameObject;
+using Vector3 = UnityEngine.Vector3;
 
 namespace GameViews.Globe.Impl
 {
@@ -108,7 +110,7 @@ namespace GameViews.Globe.Impl
         {
             // While hidden, the dirty flag stays set, so a change made then is applied on the
             // first frame the landmark is drawn.
-            if (internalDrawLandmark || Test.isRunningTests)
+            if (internalDrawLandmark || Utils.Test.isRunningTests)
             {
                 UpdateLandmarkSprite();
             }
@@ -156,6 +158,6 @@ namespace GameViews.Globe.Impl
             }
         }
 
-        static IMapData mapData => Static.mapData;
+        static IMapData mapData => GameResources.Static.mapData;
     }
 }

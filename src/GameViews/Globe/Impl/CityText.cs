@@ -1,6 +1,7 @@
 using TMPro;
 using UnityEngine;
 using Utils;
+using Vector3 = UnityEngine.Vector3;
 
 namespace GameViews.Globe.Impl {
 	/// <summary>

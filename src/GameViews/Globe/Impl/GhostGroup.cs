@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Linq;
-using Common;
 using GameData.Multiplayer;
 using GameResources;
 using GameResources.MapData;

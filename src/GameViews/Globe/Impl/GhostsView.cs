@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Common;
 using GameData.Multiplayer;
 using GameResources.MapData;
 using System.Linq;

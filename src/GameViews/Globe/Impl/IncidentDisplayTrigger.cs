@@ -4,6 +4,7 @@ using UnityEngine;
 using Utils;
 using Time = Utils.Time;
 using Random = Utils.Random;
+using GameObject = UnityEngine.GameObject;
 
 namespace GameViews.Globe.Impl
 {

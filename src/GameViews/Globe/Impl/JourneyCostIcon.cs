@@ -3,7 +3,6 @@ using GameResources.MapData;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
-using Static = Utils.Static;
 
 namespace GameViews.Globe.Impl
 {

@@ -5,6 +5,8 @@ using GameData.Journeys;
 using GameResources.MapData;
 using Utils;
 using UnityEngine;
+using Object = UnityEngine.Object;
+using Vector3 = UnityEngine.Vector3;
 
 namespace GameViews.Globe.Impl {
 /// <summary>
@@ -210,8 +212,8 @@ public class JourneyManager : MonoBehaviour, IJourneyManager {
 				costIcon.colourScheme =
 					(player == null || player.journeysAvailableToLeaveNow.Contains(
 					                              journeyInfo) ?
-					 JourneyCostIcon.ColourScheme.Gold : // Player can afford
-					 JourneyCostIcon.ColourScheme.Red);  // Player can't afford
+					 JourneyCostIcon.ColourScheme.Available : // Player can afford
+					 JourneyCostIcon.ColourScheme.Unavailable);  // Player can't afford
 
 				costIcon.cost = cost;
 				costIcon.isShown = true;

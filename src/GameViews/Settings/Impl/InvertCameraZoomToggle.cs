@@ -2,6 +2,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using GameViews.Settings;
 using Utils;
+using GameObject = UnityEngine.GameObject;
 
 namespace GameViews.Settings.Impl {
 	/// <summary>

@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+/// <summary>
+/// An IComparer that compares with a Comparison delegate.
+/// </summary>
+public class ComparisonComparer<T> : IComparer<T>
+{
+	readonly Comparison<T> _comparison;
+
+	public ComparisonComparer(Comparison<T> comparison)
+	{
+		_comparison = comparison;
+	}
+
+	public int Compare(T x, T y)
+	{
+		return _comparison(x, y);
+	}
+}

@@ -1,0 +1,10 @@
+namespace GameResources
+{
+    /// <summary>
+    /// The audioscapes by name.
+    /// </summary>
+    public interface IAudioscapeData
+    {
+        IAudioscape GetAudioscape(string name);
+    }
+}

@@ -1,0 +1,7 @@
+namespace GameViews.Credits {
+	/// <summary>
+	/// The credits screen.
+	/// </summary>
+	public interface ICreditsView : IShowHideView {
+	}
+}

@@ -1,0 +1,8 @@
+namespace GameViews.Intro {
+	/// <summary>
+	/// The timed title sequence after the prologue.
+	/// </summary>
+	public interface IIntroView : IShowHideView {
+		float sequenceLength { get; }
+	}
+}

@@ -1,0 +1,7 @@
+namespace GameViews.Tooltip {
+	/// <summary>
+	/// Shows hover tooltips.
+	/// </summary>
+	public interface ITooltipManagerView {
+	}
+}
