@@ -29,6 +29,10 @@ public static class Program
 		Scenes.RegisterAll();
 		bool interactive = !Console.IsInputRedirected;
 		EngineLoop.paceToWallClock = interactive;
+		// Unpaced frames would race the data loads on worker threads: a piped run waits for them
+		// where the game gathers them, so it is repeatable.
+		if (!interactive)
+			GameData.Static.EnableSynchronousDataLoading();
 		if (Scenes.IsRegistered(kFirstScene))
 			SceneManager.LoadScene(kFirstScene);
 		EngineLoop.RunFrame();

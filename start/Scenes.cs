@@ -11,6 +11,9 @@ public static class Scenes
 
 	public static void RegisterAll()
 	{
+		Register("SplashScreen", SplashScreenScene.Build);
+		Register("GameData", GameDataScene.Build);
+		Register("Game", GameScene.Build);
 	}
 
 	public static bool IsRegistered(string sceneName)

@@ -18,6 +18,7 @@ public class TestSetup
 		Directory.CreateDirectory(_dataPath);
 		Application.SetPersistentDataPath(_dataPath);
 		Scenes.RegisterAll();
+		TestScenes.RegisterAll();
 	}
 
 	[OneTimeTearDown]

@@ -253,7 +253,7 @@ namespace GameData {
 
 				Utils.Time initialTime = currentTime;
 				Utils.Time time = initialTime;
-				time += Utils.Time.ForHours(clockHoursPerRealSecond).secondsFloat * Utils.Time.deltaTime;
+				time += Utils.Time.ForHours(clockHoursPerRealSecond).secondsFloat * deltaTime;
 				float percentOfDeltaUsed = 1;
 				// A timed command clamps the clock to its completion time so that a fast frame
 				// does not overshoot the target.
@@ -266,7 +266,7 @@ namespace GameData {
 						time = curStackElement.completeAtTime;
 					}
 
-					if(initialTime.secondsFloat > oldTime.secondsFloat) {
+					if(oldTime.secondsFloat > initialTime.secondsFloat) {
 						percentOfDeltaUsed = Utils.Maths.ConvertBetweenRanges(time.secondsFloat, initialTime.secondsFloat, oldTime.secondsFloat, 0, 1);
 						percentOfDeltaUsed = Mathf.Clamp(percentOfDeltaUsed, 0, 1);
 					}

@@ -1,6 +1,7 @@
 // Stands in for Unity's [UnityTest]: an NUnit test whose IEnumerator method runs as a coroutine on the
 // engine stand-in's frames (EngineLoop.RunFrame) until it is done. An exception or a failed assert in
-// it fails the test; a test still running after 180 s of frames (Unity's default timeout) fails.
+// it fails the test, and so does an error or exception logged while it runs (LogAssert); a test still
+// running after 180 s of frames (Unity's default timeout) fails.
 using System;
 using System.Collections;
 using NUnit.Framework;
@@ -34,6 +35,7 @@ namespace UnityEngine.TestTools
 			public override TestResult Execute(TestExecutionContext context)
 			{
 				var test = (TestMethod)context.CurrentTest;
+				LogScope logScope = LogScope.Begin();
 				var routine = (IEnumerator)test.Method.MethodInfo.Invoke(context.TestObject, test.Arguments);
 				Coroutine co = Coroutines.Start(routine, null, null);
 				int frames = 0;
@@ -46,11 +48,14 @@ namespace UnityEngine.TestTools
 				if (timedOut) (routine as IDisposable)?.Dispose();
 				// Unity's runner goes on running frames after a test: work queued at its end (unloads) is done.
 				EngineLoop.RunFrame();
+				logScope.End();
 
 				if (co.error != null)
 					context.CurrentResult.RecordException(co.error);
 				else if (timedOut)
 					context.CurrentResult.SetResult(ResultState.Failure, "Test exceeded Timeout value of 180000ms");
+				else if (logScope.failure != null)
+					context.CurrentResult.SetResult(ResultState.Failure, logScope.failure);
 				else if (context.CurrentResult.AssertionResults.Count > 0)
 					context.CurrentResult.RecordTestCompletion();
 				else

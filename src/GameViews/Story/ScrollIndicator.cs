@@ -25,6 +25,8 @@ namespace GameViews.Story {
 
 		void Update() {
 			canvasGroup.alpha = Mathf.MoveTowards(canvasGroup.alpha, _visible ? 1f : 0f, Time.unscaledDeltaTime / fadeDuration);
+			// Hidden, it lets clicks through to the text beneath it.
+			canvasGroup.blocksRaycasts = _visible;
 		}
 
 		public void OnPointerClick(PointerEventData eventData) {

@@ -46,6 +46,13 @@ namespace UnityEngine
 
 		public static int frameCount { get { return Time.frameCount; } }
 
+		/// <summary>Stand-in only: a script's place in the Script Execution Order (Project Settings); lower
+		/// orders wake first when a scene loads, default 0.</summary>
+		public static void SetExecutionOrder(Type script, int order)
+		{
+			Messages.s_executionOrder[script] = order;
+		}
+
 		public static void Post(Action action)
 		{
 			s_posted.Enqueue(action);

@@ -293,7 +293,7 @@ namespace UnityEngine
 				Transform parent = _transform._parent;
 				parent._children.Remove(_transform);
 				_transform._parent = null;
-				if (!parent._destroyed) Messages.Send(parent.gameObject, "OnTransformChildrenChanged");
+				if (!parent._destroyed) Messages.SendHierarchyChanged(parent.gameObject, "OnTransformChildrenChanged");
 			}
 		}
 

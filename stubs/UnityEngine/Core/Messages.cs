@@ -4,6 +4,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -126,9 +127,27 @@ namespace UnityEngine
 		// Wakes every active component that a scene load (or other suspended work) left asleep.
 		internal static void WakePending()
 		{
+			// In the scene's order, then (stable) by the Script Execution Order.
+			var pending = new List<Behaviour>();
 			foreach (var go in GameObject.s_all.ToArray())
 				if (!go._destroyed && ReferenceEquals(go.transform._parent, null) && go.activeInHierarchy)
-					ActivationChanged(go, true);
+					foreach (var g in go.Subtree(false))
+						foreach (var c in g._components)
+							if (c is Behaviour b) pending.Add(b);
+			foreach (var b in pending.OrderBy(ExecutionOrder).ToArray())
+			{
+				if (b._destroyed || !b._gameObject.activeInHierarchy) continue;
+				Wake(b);
+				Enable(b);
+			}
+		}
+
+		internal static readonly Dictionary<Type, int> s_executionOrder = new Dictionary<Type, int>();
+
+		static int ExecutionOrder(Behaviour b)
+		{
+			int order;
+			return s_executionOrder.TryGetValue(b.GetType(), out order) ? order : 0;
 		}
 
 		// Sends a message to the active and enabled behaviours of one object.
@@ -137,6 +156,15 @@ namespace UnityEngine
 			if (s_suspended > 0 || go == null || !go.activeInHierarchy) return;
 			foreach (var c in go._components.ToArray())
 				if (c is Behaviour b && b._awoken && b.isActiveAndEnabled) Call(b, name, arg);
+		}
+
+		// Sends a hierarchy message (OnTransformChildrenChanged, OnTransformParentChanged): Unity sends these
+		// to an object's awoken scripts also while the object is inactive or the script disabled.
+		internal static void SendHierarchyChanged(GameObject go, string name)
+		{
+			if (s_suspended > 0 || go == null) return;
+			foreach (var c in go._components.ToArray())
+				if (c is Behaviour b && b._awoken && !b._destroyed) Call(b, name, null);
 		}
 
 		// Sends a message to every active and enabled behaviour (OnApplicationFocus and the like).

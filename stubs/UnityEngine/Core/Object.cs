@@ -38,7 +38,8 @@ namespace UnityEngine
 		public override bool Equals(object other)
 		{
 			var o = other as Object;
-			if (other != null && o == null) return false;
+			// Not a Unity object (checked by reference: a destroyed object still equals itself).
+			if (other != null && ReferenceEquals(o, null)) return false;
 			return Compare(this, o);
 		}
 

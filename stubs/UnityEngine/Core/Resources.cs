@@ -1,7 +1,8 @@
 // Stands in for Unity's Resources and TextAsset: assets are the files under the Resources folder next
 // to the binaries, found by path without extension (any extension, case-insensitive). A TextAsset holds
 // the file's text and bytes; Sprite, Texture2D and AudioClip are blank placeholders for a file that is
-// there; anything else (or no file) loads as null.
+// there; a ScriptableObject asset is a .json file of its serialized fields; anything else (or no file)
+// loads as null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -73,6 +74,14 @@ namespace UnityEngine
 			else if (type == typeof(Texture2D) || type == typeof(Texture)) result = Texture2D.Placeholder(name);
 			else if (type == typeof(AudioClip)) result = AudioClip.Placeholder(name);
 			else if (type.IsAssignableFrom(typeof(TextAsset))) result = new TextAsset(File.ReadAllBytes(file)) { name = name };
+			else if (typeof(ScriptableObject).IsAssignableFrom(type) && !type.IsAbstract && file.EndsWith(".json", StringComparison.OrdinalIgnoreCase))
+			{
+				// A ScriptableObject asset: its serialized fields, written as JSON.
+				ScriptableObject asset = ScriptableObject.CreateInstance(type);
+				asset.name = name;
+				Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), asset);
+				result = asset;
+			}
 			if (result != null) s_cache[key] = result;
 			return result;
 		}

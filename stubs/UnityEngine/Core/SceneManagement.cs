@@ -1,6 +1,7 @@
 // Stands in for Unity's UnityEngine.SceneManagement (Scene, SceneManager, LoadSceneMode). Scenes are
 // made by builders the start (or a test) registers per scene name (stand-in only: RegisterBuilder).
-// LoadScene completes on the next frame, LoadSceneAsync/UnloadSceneAsync on a later frame.
+// LoadScene completes on the next frame, LoadSceneAsync/UnloadSceneAsync on a later frame. A LoadScene
+// called while a scene loads (from its Awake or OnEnable) completes right after it, before any Start.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,7 +81,7 @@ namespace UnityEngine.SceneManagement
 		}
 
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneRegistry.QueueLoad(sceneName, mode); }
+		public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneRegistry.QueueLoad(sceneName, mode, true); }
 
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return SceneRegistry.QueueLoad(sceneName, mode); }
@@ -111,6 +112,7 @@ namespace UnityEngine.SceneManagement
 		static readonly List<string> s_buildOrder = new List<string>();
 		static readonly List<Operation> s_pending = new List<Operation>();
 		static int s_nextHandle;
+		static int s_loading;
 
 		internal static readonly List<SceneData> scenes = new List<SceneData>();
 		internal static SceneData active;
@@ -140,7 +142,7 @@ namespace UnityEngine.SceneManagement
 			dontDestroyOnLoad = new SceneData { name = "DontDestroyOnLoad", handle = ++s_nextHandle, isLoaded = true };
 		}
 
-		internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode)
+		internal static AsyncOperation QueueLoad(string name, LoadSceneMode mode, bool sync = false)
 		{
 			if (name == null || !s_builders.ContainsKey(name))
 			{
@@ -149,7 +151,8 @@ namespace UnityEngine.SceneManagement
 			}
 			var scene = new SceneData { name = name, handle = ++s_nextHandle, buildIndex = s_buildOrder.IndexOf(name) };
 			scenes.Add(scene);
-			var op = new Operation { scene = scene, load = true, mode = mode, dueFrame = Time.frameCount + 1, async = new AsyncOperation() };
+			int dueFrame = sync && s_loading > 0 ? Time.frameCount : Time.frameCount + 1;
+			var op = new Operation { scene = scene, load = true, mode = mode, dueFrame = dueFrame, async = new AsyncOperation() };
 			s_pending.Add(op);
 			return op.async;
 		}
@@ -173,18 +176,24 @@ namespace UnityEngine.SceneManagement
 
 		internal static void RunDueOperations()
 		{
-			foreach (var op in s_pending.ToArray())
+			// Again while a load queued another one that is due now.
+			for (bool ran = true; ran;)
 			{
-				if (op.dueFrame > Time.frameCount) continue;
-				if (op.load && !op.async.allowSceneActivation)
+				ran = false;
+				foreach (var op in s_pending.ToArray())
 				{
-					op.async.progress = 0.9f;
-					continue;
+					if (op.dueFrame > Time.frameCount) continue;
+					if (op.load && !op.async.allowSceneActivation)
+					{
+						op.async.progress = 0.9f;
+						continue;
+					}
+					s_pending.Remove(op);
+					if (op.load) Load(op.scene, op.mode);
+					else Unload(op.scene);
+					op.async.Complete();
+					ran = true;
 				}
-				s_pending.Remove(op);
-				if (op.load) Load(op.scene, op.mode);
-				else Unload(op.scene);
-				op.async.Complete();
 			}
 		}
 
@@ -198,6 +207,7 @@ namespace UnityEngine.SceneManagement
 				Time.levelLoadTime = Time.time;
 			}
 			building = scene;
+			s_loading++;
 			Messages.s_suspended++;
 			try
 			{
@@ -215,6 +225,7 @@ namespace UnityEngine.SceneManagement
 			scene.isLoaded = true;
 			if (mode == LoadSceneMode.Single) active = scene;
 			Messages.WakePending();
+			s_loading--;
 			SceneManager.RaiseLoaded(scene, mode);
 		}
 

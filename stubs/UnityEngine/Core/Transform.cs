@@ -175,9 +175,9 @@ namespace UnityEngine
 			hasChanged = true;
 			OnParentChanged();
 
-			if (!ReferenceEquals(oldParent, null)) Messages.Send(oldParent.gameObject, "OnTransformChildrenChanged");
-			Messages.Send(gameObject, "OnTransformParentChanged");
-			if (HasParent) Messages.Send(_parent.gameObject, "OnTransformChildrenChanged");
+			if (!ReferenceEquals(oldParent, null)) Messages.SendHierarchyChanged(oldParent.gameObject, "OnTransformChildrenChanged");
+			Messages.SendHierarchyChanged(gameObject, "OnTransformParentChanged");
+			if (HasParent) Messages.SendHierarchyChanged(_parent.gameObject, "OnTransformChildrenChanged");
 
 			bool nowActive = gameObject.activeInHierarchy;
 			if (wasActive != nowActive) Messages.ActivationChanged(gameObject, nowActive);

@@ -34,6 +34,10 @@ namespace UnityEngine
 
 	public class SpriteRenderer : Renderer
 	{
+		// A new SpriteRenderer has Unity's built-in sprite material, shared.
+		static Material s_DefaultMaterial;
+		public SpriteRenderer() { sharedMaterial = s_DefaultMaterial ?? (s_DefaultMaterial = new Material(Shader.Find("Sprites/Default"))); }
+
 		public Sprite sprite;
 		public Color color = Color.white;
 	}
