@@ -1,6 +1,6 @@
 // Stands in for Unity's [UnityTest]: an NUnit test whose IEnumerator method runs as a coroutine on the
 // engine stand-in's frames (EngineLoop.RunFrame) until it is done. An exception or a failed assert in
-// it fails the test, and so does an error or exception logged while it runs (LogAssert); a test still
+// it fails the test, and so does an error or exception logged while it runs; a test still
 // running after 180 s of frames (Unity's default timeout) fails.
 using System;
 using System.Collections;

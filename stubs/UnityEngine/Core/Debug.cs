@@ -1,5 +1,5 @@
 // Stands in for Unity's Debug and LogType: log lines go to Console.Out as "[Log] ...", "[Warning] ...",
-// "[Error] ...", "[Exception] ...". Stand-in only: Debug.messageLogged (for LogAssert) and the public
+// "[Error] ...", "[Exception] ...". Stand-in only: Debug.messageLogged (for the test log scope) and the public
 // setter of isDebugBuild (a start setting).
 using System;
 
