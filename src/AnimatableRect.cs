@@ -9,6 +9,9 @@ using UnityEngine;
 [RequireComponent(typeof(RectTransform))]
 public class AnimatableRect : MonoBehaviour
 {
+	/// <summary>
+	/// A layout change to animate, or what to run when the animation ends.
+	/// </summary>
 	public delegate void AnimationCallback();
 
 	Coroutine _animation;

@@ -5,6 +5,9 @@ using System.Collections.Generic;
 /// </summary>
 public static class RegexHelper
 {
+	/// <summary>
+	/// The names of the patterns in commonRegexPatterns.
+	/// </summary>
 	public enum CommonRegexPattern
 	{
 		URL,

@@ -16,6 +16,9 @@ public class Timer
 		public const global::TimerState Stopped = global::TimerState.Stopped;
 	}
 
+	/// <summary>
+	/// The state names written through the class, by their other name.
+	/// </summary>
 	public static class TimerState
 	{
 		public const global::TimerState Finished = global::TimerState.Stopped;

@@ -21,6 +21,9 @@ namespace Utils
 			void OnSaveOrLoad(ref JToken saveData, Operation operation);
 		}
 
+		/// <summary>
+		/// Whether OnSaveOrLoad is writing the section or reading it.
+		/// </summary>
 		public enum Operation
 		{
 			Save,

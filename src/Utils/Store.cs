@@ -9,6 +9,9 @@ namespace Utils
 	/// </summary>
 	public static class Store
 	{
+		/// <summary>
+		/// What the ownership check answered.
+		/// </summary>
 		public enum ValidationResult
 		{
 			Passed,

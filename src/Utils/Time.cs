@@ -186,11 +186,6 @@ namespace Utils
 			return new Time(a._nanoseconds - b._nanoseconds);
 		}
 
-		public static Time operator -(Time a)
-		{
-			return new Time(-a._nanoseconds);
-		}
-
 		public static Time operator *(Time a, double scale)
 		{
 			return new Time((long)Math.Round(a._nanoseconds * scale));
@@ -199,16 +194,6 @@ namespace Utils
 		public static Time operator *(double scale, Time a)
 		{
 			return a * scale;
-		}
-
-		public static Time operator /(Time a, double divisor)
-		{
-			return new Time((long)Math.Round(a._nanoseconds / divisor));
-		}
-
-		public static double operator /(Time a, Time b)
-		{
-			return (double)a._nanoseconds / b._nanoseconds;
 		}
 		#endregion
 

@@ -85,7 +85,18 @@ public static class GameViewsBuilder
 		BuildCameraControlsView(t);
 		BuildTooltipManagerView(t);
 		BuildScreenshotView(t);
+		BuildDebugViews(t);
 		return root;
+	}
+
+	/// <summary>The debug overlays the console shows by name (ShowDebugView Clock).</summary>
+	public static GameObject BuildDebugViews(Transform parent)
+	{
+		GameObject debugViews = global::Build.Object("DebugViews", parent, typeof(Utils.Debug.Views.DebugViewController));
+		GameObject canvas = global::Build.Canvas("DebugViewsCanvas", debugViews.transform);
+		GameObject clock = global::Build.UI("ClockDebugView", canvas.transform, typeof(ClockDebugView));
+		global::Build.UI("Text", clock.transform, typeof(Text));
+		return debugViews;
 	}
 
 	// Shared pieces

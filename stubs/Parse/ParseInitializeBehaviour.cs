@@ -2,7 +2,5 @@
 // The local store needs no keys, so they are only kept.
 namespace Parse {
 	public class ParseInitializeBehaviour : UnityEngine.MonoBehaviour {
-		public string applicationID;
-		public string dotnetKey;
 	}
 }

@@ -1,6 +1,6 @@
 // Stand-in for the distribution store's SDK (sign-in, ownership check, stats and achievements).
 // Nobody is signed in and the ownership check always answers Failed. Stats and achievements are
-// held in memory for the run. Only a test's own call (SetStateForTest) may set anything else.
+// held in memory for the run.
 using System;
 using System.Collections.Generic;
 
@@ -92,13 +92,6 @@ namespace StoreSdk
 			{
 				_achievements.Clear();
 			}
-		}
-
-		/// <summary>For tests only: who is signed in and what the ownership check answers.</summary>
-		public static void SetStateForTest(string signedInUserName, OwnershipAnswer ownershipAnswer)
-		{
-			_signedInUserName = signedInUserName;
-			_ownershipAnswer = ownershipAnswer;
 		}
 	}
 }

@@ -28,8 +28,6 @@ namespace GameData.Journeys {
 	/// A route history that legs can be added to.
 	/// </summary>
 	public interface IRouteHistoryMutable : IRouteHistory {
-		IRouteHistoryItem AddItemWithJourneyWithTimeScale(JourneyWithTimeScale journeyWithTiming);
-		IRouteHistoryItem AddItemWithJourneyWithTimeScale(JourneyWithTimeScale journeyWithTiming, double progressPortion);
 	}
 
 	/// <summary>

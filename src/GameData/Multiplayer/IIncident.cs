@@ -17,7 +17,6 @@ namespace GameData.Multiplayer {
 		UnityEngine.Vector2 coordinates { get; set; }
 		Utils.Time clockTime { get; set; }
 		string transportType { get; set; }
-		string gameEvent { get; set; }
 		MoneyValue money { get; set; }
 		int health { get; set; }
 		int dayAdjustedForDateLine { get; set; }

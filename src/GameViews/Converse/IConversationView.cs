@@ -6,8 +6,6 @@ namespace GameViews.Converse {
 	/// The conversation panel for talking to a character on a journey.
 	/// </summary>
 	public interface IConversationView : IShowHideView {
-		string characterName { get; }
-
 		void StartConversationWithCharacterOnJourney(ICastMember character, IJourneyInfo journey);
 	}
 }

@@ -8,12 +8,8 @@ namespace GameViews.Luggage {
 	/// </summary>
 	public class SuitcaseStateView : MonoBehaviour
 	{
-		private SuitcaseView _suitcaseView;
-		public SuitcaseView suitcaseView { get { return _suitcaseView; } }
-
 		public void Init(SuitcaseView suitcaseView)
 		{
-			_suitcaseView = suitcaseView;
 		}
 
 		public virtual void Show()

@@ -1,14 +1,9 @@
-using System.Diagnostics;
-
 namespace Utils.Profiling
 {
 	/// <summary>
-	/// Measures the real time since it was made.
+	/// A profiling timer, made where the game times its loading and saving.
 	/// </summary>
 	public class Timer
 	{
-		readonly Stopwatch _stopwatch = Stopwatch.StartNew();
-
-		public double elapsedSeconds { get { return _stopwatch.Elapsed.TotalSeconds; } }
 	}
 }

@@ -8,8 +8,7 @@ namespace UnityEngine
 {
 	public enum RuntimePlatform
 	{
-		OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11,
-		LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17
+		WindowsPlayer = 2, WindowsEditor = 7, LinuxPlayer = 13
 	}
 
 	public static class Application
@@ -37,14 +36,10 @@ namespace UnityEngine
 			PlayerPrefs.Reload();
 		}
 
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
 		public static string productName { get; set; } = "Game";
-		public static string version { get; set; } = "1.0";
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 
 		// Stand-in only: set by Quit(); the start stops its loop when it sees it.
 		public static bool quitRequested { get; set; }

@@ -1,5 +1,5 @@
 // Stands in for Unity's coroutine scheduler and yield instructions: null, WaitForSeconds (scaled),
-// WaitForSecondsRealtime, WaitForEndOfFrame, WaitUntil/WaitWhile, nested IEnumerators, Coroutine and
+// WaitForSecondsRealtime, WaitForEndOfFrame, nested IEnumerators, Coroutine and
 // AsyncOperation.
 using System;
 using System.Collections;
@@ -46,20 +46,6 @@ namespace UnityEngine
 		}
 	}
 
-	public sealed class WaitUntil : CustomYieldInstruction
-	{
-		readonly Func<bool> _predicate;
-		public WaitUntil(Func<bool> predicate) { _predicate = predicate; }
-		public override bool keepWaiting { get { return !_predicate(); } }
-	}
-
-	public sealed class WaitWhile : CustomYieldInstruction
-	{
-		readonly Func<bool> _predicate;
-		public WaitWhile(Func<bool> predicate) { _predicate = predicate; }
-		public override bool keepWaiting { get { return _predicate(); } }
-	}
-
 	public sealed class Coroutine : YieldInstruction
 	{
 		internal MonoBehaviour owner;
@@ -83,7 +69,6 @@ namespace UnityEngine
 
 		public bool isDone { get { return _isDone; } }
 		public float progress { get; internal set; }
-		public int priority { get; set; }
 		public event Action<AsyncOperation> completed;
 
 		public bool allowSceneActivation
@@ -186,18 +171,6 @@ namespace UnityEngine
 		internal static void Stop(MonoBehaviour owner, Coroutine co)
 		{
 			if (co != null && ReferenceEquals(co.owner, owner)) Finish(co);
-		}
-
-		internal static void Stop(MonoBehaviour owner, IEnumerator routine)
-		{
-			foreach (var co in s_running.ToArray())
-				if (ReferenceEquals(co.owner, owner) && ReferenceEquals(co.routine, routine)) Finish(co);
-		}
-
-		internal static void Stop(MonoBehaviour owner, string methodName)
-		{
-			foreach (var co in s_running.ToArray())
-				if (ReferenceEquals(co.owner, owner) && co.methodName == methodName) Finish(co);
 		}
 
 		internal static void StopAll(MonoBehaviour owner)

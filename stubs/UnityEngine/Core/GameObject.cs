@@ -39,14 +39,10 @@ namespace UnityEngine
 		}
 
 		public Transform transform { get { return _transform; } }
-		public GameObject gameObject { get { return this; } }
 
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool CompareTag(string t) { return tag == t; }
-
-		public Scene scene { get { return new Scene(_scene); } }
 
 		// ---- active state ----
 
@@ -143,15 +139,7 @@ namespace UnityEngine
 			return null;
 		}
 
-		public bool TryGetComponent<T>(out T component)
-		{
-			component = GetComponent<T>();
-			return component != null;
-		}
-
 		public T[] GetComponents<T>() { return _components.OfType<T>().ToArray(); }
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(_components.OfType<T>()); }
-		public Component[] GetComponents(Type type) { return _components.Where(type.IsInstanceOfType).ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentInChildren<T>(false); }
 		public T GetComponentInChildren<T>(bool includeInactive)
@@ -164,31 +152,10 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponentInChildren(Type type) { return GetComponentInChildren(type, false); }
-		public Component GetComponentInChildren(Type type, bool includeInactive)
-		{
-			foreach (var go in Subtree(includeInactive))
-			{
-				var c = go.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-
 		public T[] GetComponentsInChildren<T>() { return GetComponentsInChildren<T>(false); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive)
 		{
 			return Subtree(includeInactive).SelectMany(go => go._components.OfType<T>()).ToArray();
-		}
-		public void GetComponentsInChildren<T>(List<T> results) { GetComponentsInChildren(false, results); }
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results)
-		{
-			results.Clear();
-			results.AddRange(GetComponentsInChildren<T>(includeInactive));
-		}
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-		{
-			return Subtree(includeInactive).SelectMany(go => go._components.Where(type.IsInstanceOfType)).ToArray();
 		}
 
 		public T GetComponentInParent<T>() { return GetComponentInParent<T>(false); }
@@ -201,26 +168,6 @@ namespace UnityEngine
 				if (c != null) return c;
 			}
 			return default(T);
-		}
-
-		public Component GetComponentInParent(Type type)
-		{
-			for (Transform t = _transform; !ReferenceEquals(t, null); t = t._parent)
-			{
-				if (!t._gameObject.activeInHierarchy) continue;
-				var c = t._gameObject.GetComponent(type);
-				if (c != null) return c;
-			}
-			return null;
-		}
-
-		public T[] GetComponentsInParent<T>() { return GetComponentsInParent<T>(false); }
-		public T[] GetComponentsInParent<T>(bool includeInactive)
-		{
-			var result = new List<T>();
-			for (Transform t = _transform; !ReferenceEquals(t, null); t = t._parent)
-				if (includeInactive || t._gameObject.activeInHierarchy) result.AddRange(t._gameObject._components.OfType<T>());
-			return result.ToArray();
 		}
 
 		// Self then children, depth first; inactive objects (and so their children) skipped unless asked.
@@ -267,18 +214,6 @@ namespace UnityEngine
 				if (t != null && t.gameObject.activeInHierarchy) return t.gameObject;
 			}
 			return null;
-		}
-
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
-
-		public static GameObject FindGameObjectWithTag(string tag)
-		{
-			return s_all.FirstOrDefault(go => !go._destroyed && go.tag == tag && go.activeInHierarchy);
-		}
-
-		public static GameObject[] FindGameObjectsWithTag(string tag)
-		{
-			return s_all.Where(go => !go._destroyed && go.tag == tag && go.activeInHierarchy).ToArray();
 		}
 
 		// ---- destruction ----

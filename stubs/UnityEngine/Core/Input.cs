@@ -89,8 +89,6 @@ namespace UnityEngine
 		public static bool GetKeyDown(KeyCode key) { return s_now.Contains(key) && !s_before.Contains(key); }
 		public static bool GetKeyUp(KeyCode key) { return !s_now.Contains(key) && s_before.Contains(key); }
 
-		public static bool GetKey(string name) { return GetKey(KeyFromName(name)); }
-		public static bool GetKeyDown(string name) { return GetKeyDown(KeyFromName(name)); }
 		public static bool GetKeyUp(string name) { return GetKeyUp(KeyFromName(name)); }
 
 		static KeyCode KeyFromName(string name)
@@ -164,10 +162,6 @@ namespace UnityEngine
 
 		public static Vector3 mousePosition { get { return s_pointer; } }
 		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
-		public static bool anyKey { get { return s_now.Count > 0; } }
-		public static bool anyKeyDown { get { return s_now.Any(k => !s_before.Contains(k)); } }
 		public static string inputString { get; private set; } = "";
-		public static int touchCount { get { return 0; } }
-		public static bool mousePresent { get { return true; } }
 	}
 }

@@ -167,13 +167,6 @@ namespace UnityEngine
 				if (c is Behaviour b && b._awoken && !b._destroyed) Call(b, name, null);
 		}
 
-		// Sends a message to every active and enabled behaviour (OnApplicationFocus and the like).
-		internal static void Broadcast(string name, object arg = null)
-		{
-			foreach (var b in s_live.ToArray())
-				if (b.isActiveAndEnabled) Call(b, name, arg);
-		}
-
 		internal static void RunStarts()
 		{
 			for (int pass = 0; pass < 100; pass++)

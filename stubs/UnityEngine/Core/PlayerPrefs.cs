@@ -33,9 +33,7 @@ namespace UnityEngine
 
 		public static void SetInt(string key, int value) { Values[key] = new JValue(value); }
 		public static void SetFloat(string key, float value) { Values[key] = new JValue(value); }
-		public static void SetString(string key, string value) { Values[key] = new JValue(value); }
 
-		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue)
 		{
 			JToken v;
@@ -49,15 +47,7 @@ namespace UnityEngine
 			return Values.TryGetValue(key, out v) && v.Type == JTokenType.Float ? v.Value<float>() : defaultValue;
 		}
 
-		public static string GetString(string key) { return GetString(key, ""); }
-		public static string GetString(string key, string defaultValue)
-		{
-			JToken v;
-			return Values.TryGetValue(key, out v) && v.Type == JTokenType.String ? v.Value<string>() : defaultValue;
-		}
-
 		public static bool HasKey(string key) { return Values.ContainsKey(key); }
-		public static void DeleteKey(string key) { Values.Remove(key); }
 		public static void DeleteAll() { Values.Clear(); }
 
 		public static void Save()

@@ -15,7 +15,6 @@ namespace UnityEngine
 	{
 		readonly byte[] _bytes;
 
-		public TextAsset() : this("") { }
 		public TextAsset(string text) { _bytes = Encoding.UTF8.GetBytes(text ?? ""); }
 		internal TextAsset(byte[] bytes) { _bytes = bytes; }
 
@@ -39,7 +38,6 @@ namespace UnityEngine
 
 		static string Root { get { return Path.Combine(AppContext.BaseDirectory, "Resources"); } }
 
-		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 
 		public static Object Load(string path, Type systemTypeInstance)

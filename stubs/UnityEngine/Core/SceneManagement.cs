@@ -25,12 +25,8 @@ namespace UnityEngine.SceneManagement
 
 		internal Scene(SceneData data) { _data = data; }
 
-		public string name { get { return _data != null ? _data.name : null; } }
 		public bool isLoaded { get { return _data != null && _data.isLoaded; } }
-		public int buildIndex { get { return _data != null ? _data.buildIndex : -1; } }
 		public int handle { get { return _data != null ? _data.handle : 0; } }
-		public bool IsValid() { return _data != null; }
-		public int rootCount { get { return GetRootGameObjects().Length; } }
 
 		public GameObject[] GetRootGameObjects()
 		{
@@ -38,17 +34,9 @@ namespace UnityEngine.SceneManagement
 			return GameObject.s_all.Where(go => go._scene == data && !go._destroyed && ReferenceEquals(go.transform._parent, null)).ToArray();
 		}
 
-		public void GetRootGameObjects(List<GameObject> rootGameObjects)
-		{
-			rootGameObjects.Clear();
-			rootGameObjects.AddRange(GetRootGameObjects());
-		}
-
 		public bool Equals(Scene other) { return handle == other.handle; }
 		public override bool Equals(object obj) { return obj is Scene s && Equals(s); }
 		public override int GetHashCode() { return handle; }
-		public static bool operator ==(Scene a, Scene b) { return a.handle == b.handle; }
-		public static bool operator !=(Scene a, Scene b) { return a.handle != b.handle; }
 	}
 
 	public static class SceneManager
@@ -63,17 +51,7 @@ namespace UnityEngine.SceneManagement
 		public static void RegisterBuilder(string sceneName, Action build) { SceneRegistry.Register(sceneName, build); }
 
 		public static int sceneCount { get { return SceneRegistry.scenes.Count; } }
-		public static int sceneCountInBuildSettings { get { return SceneRegistry.builderCount; } }
 		public static Scene GetSceneAt(int index) { return new Scene(SceneRegistry.scenes[index]); }
-		public static Scene GetActiveScene() { return new Scene(SceneRegistry.active); }
-
-		public static bool SetActiveScene(Scene scene)
-		{
-			var data = SceneRegistry.scenes.FirstOrDefault(s => s.handle == scene.handle);
-			if (data == null || !data.isLoaded) return false;
-			SceneRegistry.active = data;
-			return true;
-		}
 
 		public static Scene GetSceneByName(string name)
 		{
@@ -83,17 +61,11 @@ namespace UnityEngine.SceneManagement
 		public static void LoadScene(string sceneName) { LoadScene(sceneName, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { SceneRegistry.QueueLoad(sceneName, mode, true); }
 
-		public static AsyncOperation LoadSceneAsync(string sceneName) { return LoadSceneAsync(sceneName, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return SceneRegistry.QueueLoad(sceneName, mode); }
 
 		public static AsyncOperation UnloadSceneAsync(string sceneName)
 		{
 			return SceneRegistry.QueueUnload(SceneRegistry.scenes.FirstOrDefault(s => s.name == sceneName));
-		}
-
-		public static AsyncOperation UnloadSceneAsync(Scene scene)
-		{
-			return SceneRegistry.QueueUnload(SceneRegistry.scenes.FirstOrDefault(s => s.handle == scene.handle));
 		}
 	}
 
@@ -118,8 +90,6 @@ namespace UnityEngine.SceneManagement
 		internal static SceneData active;
 		internal static SceneData building;
 		internal static SceneData dontDestroyOnLoad;
-
-		internal static int builderCount { get { return s_buildOrder.Count; } }
 
 		static SceneRegistry() { Reset(); }
 

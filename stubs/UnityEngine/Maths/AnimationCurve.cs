@@ -24,7 +24,6 @@ namespace UnityEngine
 	{
 		List<Keyframe> m_Keys = new List<Keyframe>();
 
-		public AnimationCurve() { }
 		public AnimationCurve(params Keyframe[] keys) { this.keys = keys; }
 
 		public Keyframe[] keys

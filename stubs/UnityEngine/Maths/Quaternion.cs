@@ -18,14 +18,6 @@ namespace UnityEngine
 
 		public static Quaternion identity => new Quaternion(0f, 0f, 0f, 1f);
 
-		public Quaternion normalized => Normalize(this);
-		public Vector3 eulerAngles
-		{
-			get { return ToEuler(this); }
-			set { this = Euler(value); }
-		}
-
-
 		public static Quaternion Normalize(Quaternion q)
 		{
 			float m = (float)Math.Sqrt(Dot(q, q));
@@ -47,38 +39,6 @@ namespace UnityEngine
 			return new Quaternion(n.x * s, n.y * s, n.z * s, (float)Math.Cos(half));
 		}
 
-
-		/// <summary>Rotation by z degrees about z, then x about x, then y about y (Unity's order).</summary>
-		public static Quaternion Euler(float x, float y, float z) =>
-			AngleAxis(y, Vector3.up) * AngleAxis(x, Vector3.right) * AngleAxis(z, Vector3.forward);
-		public static Quaternion Euler(Vector3 euler) => Euler(euler.x, euler.y, euler.z);
-
-		static Vector3 ToEuler(Quaternion q)
-		{
-			q = Normalize(q);
-			// Elements of the rotation matrix Ry * Rx * Rz.
-			float m12 = 2f * (q.y * q.z - q.w * q.x);
-			float sinX = Mathf.Clamp(-m12, -1f, 1f);
-			float ex = (float)Math.Asin(sinX), ey, ez;
-			if (Math.Abs(sinX) < 0.9999f)
-			{
-				float m02 = 2f * (q.x * q.z + q.w * q.y);
-				float m22 = 1f - 2f * (q.x * q.x + q.y * q.y);
-				float m10 = 2f * (q.x * q.y + q.w * q.z);
-				float m11 = 1f - 2f * (q.x * q.x + q.z * q.z);
-				ey = (float)Math.Atan2(m02, m22);
-				ez = (float)Math.Atan2(m10, m11);
-			}
-			else
-			{
-				// Gimbal lock: put all of the turn about the vertical into z.
-				float m01 = 2f * (q.x * q.y - q.w * q.z);
-				float m00 = 1f - 2f * (q.y * q.y + q.z * q.z);
-				ey = 0f;
-				ez = (float)Math.Atan2(-m01, m00);
-			}
-			return new Vector3(Mathf.Repeat(ex * Mathf.Rad2Deg, 360f), Mathf.Repeat(ey * Mathf.Rad2Deg, 360f), Mathf.Repeat(ez * Mathf.Rad2Deg, 360f));
-		}
 
 		public static Quaternion LookRotation(Vector3 forward) => LookRotation(forward, Vector3.up);
 		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)

@@ -11,8 +11,6 @@ namespace UnityEngine
 		/// <summary>A float in [0, 1], both ends included.</summary>
 		public static float value => (float)(s_Random.Next(0, 16777217) / 16777216.0);
 
-		/// <summary>Float range with both ends included.</summary>
-		public static float Range(float minInclusive, float maxInclusive) => minInclusive + (maxInclusive - minInclusive) * value;
 		/// <summary>Int range with max excluded (min is returned when max &lt;= min).</summary>
 		public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : s_Random.Next(minInclusive, maxExclusive);
 

@@ -1,5 +1,5 @@
 // Stand-in for Unity's Animator and AnimatorStateInfo: parameters plus a small state machine that scene code
-// sets up the way a controller asset would (AddState / AddTransition / AddAnyStateTransition are stand-in only).
+// sets up the way a controller asset would (AddState / AddTransition are stand-in only).
 // The machine advances in the frame loop (Update message) by Time.deltaTime x speed; transitions are instant.
 using System.Collections.Generic;
 using System.Text;
@@ -44,7 +44,6 @@ namespace UnityEngine
 		class Controller
 		{
 			public readonly Dictionary<string, State> states = new Dictionary<string, State>();
-			public readonly List<Transition> anyStateTransitions = new List<Transition>();
 			public State defaultState;
 		}
 
@@ -75,10 +74,6 @@ namespace UnityEngine
 		public void AddTransition(string from, string to, string boolOrTrigger, bool value = true) =>
 			m_Controller.states[from].transitions.Add(MakeTransition(to, boolOrTrigger, value));
 
-		/// <summary>Stand-in only: a transition from any state (not taken into the target state itself).</summary>
-		public void AddAnyStateTransition(string to, string boolOrTrigger, bool value = true) =>
-			m_Controller.anyStateTransitions.Add(MakeTransition(to, boolOrTrigger, value));
-
 		Transition MakeTransition(string to, string parameter, bool value) =>
 			new Transition { to = m_Controller.states[to], parameter = parameter != null ? StringToHash(parameter) : 0, value = value };
 
@@ -86,9 +81,7 @@ namespace UnityEngine
 
 		public void SetBool(string name, bool value) => SetBool(StringToHash(name), value);
 		public void SetBool(int id, bool value) { m_Bools[id] = value; }
-		public bool GetBool(string name) => GetBool(StringToHash(name));
 		public bool GetBool(int id) => m_Bools.TryGetValue(id, out bool v) && v;
-		public void SetTrigger(string name) => SetTrigger(StringToHash(name));
 		public void SetTrigger(int id) { m_Triggers.Add(id); }
 
 		// ---- states ----
@@ -125,18 +118,17 @@ namespace UnityEngine
 		{
 			if (m_Current == null) return;
 			m_TimeInState += Time.deltaTime * speed;
-			Transition taken = Find(m_Controller.anyStateTransitions, true) ?? Find(m_Current.transitions, false);
+			Transition taken = Find(m_Current.transitions);
 			if (taken == null) return;
 			if (taken.parameter != 0) m_Triggers.Remove(taken.parameter);
 			m_Current = taken.to;
 			m_TimeInState = 0f;
 		}
 
-		Transition Find(List<Transition> transitions, bool anyState)
+		Transition Find(List<Transition> transitions)
 		{
 			foreach (Transition t in transitions)
 			{
-				if (anyState && t.to == m_Current) continue;
 				bool met = t.parameter == 0
 					? m_TimeInState >= m_Current.length
 					: (t.value && m_Triggers.Contains(t.parameter)) || GetBool(t.parameter) == t.value;

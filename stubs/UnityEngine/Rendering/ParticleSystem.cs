@@ -7,7 +7,6 @@ namespace UnityEngine
 	{
 		public struct Particle
 		{
-			public Vector3 position { get; set; }
 			public Color32 startColor { get; set; }
 		}
 

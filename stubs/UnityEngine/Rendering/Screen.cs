@@ -40,7 +40,6 @@ namespace UnityEngine
 			s_Height = Math.Max(1, height);
 			fullScreen = fullscreen;
 		}
-		public static void SetResolution(int width, int height, bool fullscreen, int preferredRefreshRate) => SetResolution(width, height, fullscreen);
 	}
 
 	public static class QualitySettings

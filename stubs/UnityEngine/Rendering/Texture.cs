@@ -6,7 +6,7 @@ using System.IO.Compression;
 
 namespace UnityEngine
 {
-	public enum TextureFormat { Alpha8 = 1, ARGB32 = 5, RGB24 = 3, RGBA32 = 4 }
+	public enum TextureFormat { RGB24 = 3, RGBA32 = 4 }
 
 	public class Texture : Object
 	{
@@ -35,12 +35,6 @@ namespace UnityEngine
 		public override int width { get { return base.width; } set { throw new NotSupportedException("Texture2D width is read-only."); } }
 		public override int height { get { return base.height; } set { throw new NotSupportedException("Texture2D height is read-only."); } }
 
-		public Color GetPixel(int x, int y)
-		{
-			x = Mathf.Clamp(x, 0, width - 1);
-			y = Mathf.Clamp(y, 0, height - 1);
-			return m_Pixels[y * width + x];
-		}
 		public void SetPixel(int x, int y, Color color)
 		{
 			if (x >= 0 && y >= 0 && x < width && y < height) m_Pixels[y * width + x] = color;
@@ -48,7 +42,6 @@ namespace UnityEngine
 		public Color[] GetPixels() => (Color[])m_Pixels.Clone();
 		public void SetPixels(Color[] colors) { Array.Copy(colors, m_Pixels, Math.Min(colors.Length, m_Pixels.Length)); }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 
 		/// <summary>Copies the active render target's pixels; nothing is drawn, so the area becomes opaque black.</summary>
 		public void ReadPixels(Rect source, int destX, int destY)
@@ -60,7 +53,6 @@ namespace UnityEngine
 
 		/// <summary>A baseline JPEG of the pixels at the given quality (1-100).</summary>
 		public byte[] EncodeToJPG(int quality) => JpegEncoder.Encode(m_Pixels, width, height, quality);
-		public byte[] EncodeToJPG() => EncodeToJPG(75);
 
 		/// <summary>An 8-bit RGBA PNG of the pixels (rows written top first).</summary>
 		public byte[] EncodeToPNG()
@@ -126,7 +118,6 @@ namespace UnityEngine
 			this.depth = depth;
 		}
 
-		public bool Create() { m_Created = true; return true; }
 		public bool IsCreated() => m_Created;
 		public void Release() { m_Created = false; }
 	}

@@ -13,7 +13,6 @@ namespace UnityEngine
 		public float planeDistance { get; set; } = 100f;
 		public int sortingOrder { get; set; }
 		public bool overrideSorting { get; set; }
-		public bool pixelPerfect { get; set; }
 
 		float _scaleFactor = 1f;
 		public float scaleFactor
@@ -93,8 +92,6 @@ namespace UnityEngine
 
 		public Color GetColor() { return _color; }
 		public void SetColor(Color color) { _color = color; }
-		public float GetAlpha() { return _color.a; }
-		public void SetAlpha(float alpha) { _color.a = alpha; }
 	}
 }
 

@@ -24,11 +24,6 @@ namespace UnityEngine
 		public Vector2 anchorMin { get { return _anchorMin; } set { _anchorMin = value; Changed(); } }
 		public Vector2 anchorMax { get { return _anchorMax; } set { _anchorMax = value; Changed(); } }
 		public Vector2 anchoredPosition { get { return _anchoredPosition; } set { _anchoredPosition = value; hasChanged = true; } }
-		public Vector3 anchoredPosition3D
-		{
-			get { return new Vector3(_anchoredPosition.x, _anchoredPosition.y, _z); }
-			set { _anchoredPosition = new Vector2(value.x, value.y); _z = value.z; hasChanged = true; }
-		}
 		public Vector2 sizeDelta { get { return _sizeDelta; } set { _sizeDelta = value; Changed(); } }
 
 		// Changing the pivot keeps the rect where it is (Unity moves anchoredPosition to match).
@@ -130,8 +125,6 @@ namespace UnityEngine
 			GetLocalCorners(fourCornersArray);
 			for (int i = 0; i < 4; i++) fourCornersArray[i] = TransformPoint(fourCornersArray[i]);
 		}
-
-		public void ForceUpdateRectTransforms() { NotifyIfResized(); }
 
 		// ---- position follows the anchors ----
 

@@ -11,14 +11,7 @@ namespace UnityEngine.EventSystems
 
 		public BaseEventData(EventSystem eventSystem) { _eventSystem = eventSystem; }
 
-		public bool used { get { return _used; } }
-		public void Use() { _used = true; }
 		public void Reset() { _used = false; }
-		public GameObject selectedObject
-		{
-			get { return _eventSystem != null ? _eventSystem.currentSelectedGameObject : null; }
-			set { if (_eventSystem != null) _eventSystem.SetSelectedGameObject(value, this); }
-		}
 	}
 
 	public struct RaycastResult
@@ -30,12 +23,11 @@ namespace UnityEngine.EventSystems
 		public Vector3 worldPosition;
 		public Vector2 screenPosition;
 		public bool isValid { get { return gameObject != null; } }
-		public void Clear() { this = default(RaycastResult); }
 	}
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public enum InputButton { Left = 0 }
 
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 
@@ -47,7 +39,6 @@ namespace UnityEngine.EventSystems
 		public RaycastResult pointerPressRaycast { get; set; }
 		public List<GameObject> hovered = new List<GameObject>();
 		public bool eligibleForClick { get; set; }
-		public int pointerId { get; set; }
 		public Vector2 position { get; set; }
 		public Vector2 delta { get; set; }
 		public Vector2 pressPosition { get; set; }
@@ -57,10 +48,6 @@ namespace UnityEngine.EventSystems
 		public bool useDragThreshold { get; set; } = true;
 		public bool dragging { get; set; }
 		public InputButton button { get; set; }
-		public Camera enterEventCamera { get { return null; } }
-		public Camera pressEventCamera { get { return null; } }
-
-		public bool IsPointerMoving() { return delta.sqrMagnitude > 0f; }
 	}
 
 	public interface IEventSystemHandler { }

@@ -31,7 +31,6 @@ namespace UnityEngine.EventSystems
 		bool _raycastDone;
 
 		public GameObject currentSelectedGameObject { get { return _currentSelected; } }
-		public bool alreadySelecting { get { return _selectionGuard; } }
 
 		protected override void OnEnable()
 		{
@@ -63,7 +62,6 @@ namespace UnityEngine.EventSystems
 
 		// True when the last raycast found a UI object under the pointer.
 		public bool IsPointerOverGameObject() { return _pointerOverUI; }
-		public bool IsPointerOverGameObject(int pointerId) { return _pointerOverUI; }
 
 		// All objects under the pointer, topmost first: UI objects, then 3D objects hit by Camera.main.
 		public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)

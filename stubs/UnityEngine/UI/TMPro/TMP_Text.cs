@@ -31,8 +31,6 @@ namespace TMPro
 			}
 		}
 
-		public void SetText(string sourceText) { text = sourceText; }
-
 		public float fontSize { get { return m_fontSize; } set { if (m_fontSize == value) return; m_fontSize = value; SetLayoutDirty(); } }
 		public virtual TextAlignmentOptions alignment { get { return m_textAlignment; } set { m_textAlignment = value; } }
 

@@ -7,9 +7,7 @@ namespace UnityEngine
 {
 	public enum TextAnchor
 	{
-		UpperLeft = 0, UpperCenter = 1, UpperRight = 2,
-		MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5,
-		LowerLeft = 6, LowerCenter = 7, LowerRight = 8
+		UpperLeft = 0, MiddleLeft = 3, MiddleRight = 5
 	}
 
 }
@@ -41,7 +39,6 @@ namespace UnityEngine.UI
 
 		public virtual void SetAllDirty() { SetLayoutDirty(); }
 		public virtual void SetLayoutDirty() { if (rectTransform != null) LayoutRebuilder.MarkLayoutForRebuild(rectTransform); }
-		public virtual void SetVerticesDirty() { }
 
 		// The tint of the CanvasRenderer; applied at once (nothing is drawn to fade).
 		public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
@@ -49,11 +46,6 @@ namespace UnityEngine.UI
 			Color c = targetColor;
 			if (!useAlpha) c.a = canvasRenderer.GetColor().a;
 			canvasRenderer.SetColor(c);
-		}
-
-		public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-		{
-			canvasRenderer.SetAlpha(alpha);
 		}
 
 		protected override void OnEnable() { base.OnEnable(); SetAllDirty(); }
@@ -89,7 +81,6 @@ namespace UnityEngine.UI
 	{
 		[SerializeField] string m_Text = "";
 		[SerializeField] int m_FontSize = 14;
-		[SerializeField] TextAnchor m_Alignment = TextAnchor.UpperLeft;
 
 		public virtual string text
 		{
@@ -102,9 +93,6 @@ namespace UnityEngine.UI
 				SetLayoutDirty();
 			}
 		}
-
-		public int fontSize { get { return m_FontSize; } set { m_FontSize = value; SetLayoutDirty(); } }
-		public TextAnchor alignment { get { return m_Alignment; } set { m_Alignment = value; } }
 
 		public virtual void CalculateLayoutInputHorizontal() { }
 		public virtual void CalculateLayoutInputVertical() { }

@@ -187,10 +187,6 @@ namespace UnityEngine.UI
 		[SerializeField] protected bool m_ChildControlHeight = true;
 
 		public float spacing { get { return m_Spacing; } set { SetProperty(ref m_Spacing, value); } }
-		public bool childForceExpandWidth { get { return m_ChildForceExpandWidth; } set { SetProperty(ref m_ChildForceExpandWidth, value); } }
-		public bool childForceExpandHeight { get { return m_ChildForceExpandHeight; } set { SetProperty(ref m_ChildForceExpandHeight, value); } }
-		public bool childControlWidth { get { return m_ChildControlWidth; } set { SetProperty(ref m_ChildControlWidth, value); } }
-		public bool childControlHeight { get { return m_ChildControlHeight; } set { SetProperty(ref m_ChildControlHeight, value); } }
 
 		protected void CalcAlongAxis(int axis, bool isVertical)
 		{
@@ -318,7 +314,6 @@ namespace UnityEngine.UI
 		[SerializeField] FitMode m_HorizontalFit;
 		[SerializeField] FitMode m_VerticalFit;
 
-		public FitMode horizontalFit { get { return m_HorizontalFit; } set { m_HorizontalFit = value; SetDirty(); } }
 		public FitMode verticalFit { get { return m_VerticalFit; } set { m_VerticalFit = value; SetDirty(); } }
 
 		public virtual void SetLayoutHorizontal() { Fit(0); }
@@ -414,14 +409,6 @@ namespace UnityEngine.UI
 			}
 			if (root == rect && !HasEnabled<ILayoutController>(root)) return;
 			if (!s_pending.Contains(root)) s_pending.Add(root);
-		}
-
-		public static void ForceRebuildLayoutImmediate(RectTransform layoutRoot)
-		{
-			bool was = s_rebuilding;
-			s_rebuilding = true;
-			try { Rebuild(layoutRoot); }
-			finally { s_rebuilding = was; }
 		}
 
 		// Runs the rebuilds marked so far, parents first.
