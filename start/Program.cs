@@ -68,6 +68,8 @@ public static class Program
 			if (!feed.Run(line))
 				break;
 		}
+		// The player writes the prefs out when the game quits.
+		PlayerPrefs.Save();
 		return 0;
 	}
 }
