@@ -17,7 +17,6 @@ namespace StoreSdk
 	{
 		static bool _initialised;
 		static string _signedInUserName;
-		static OwnershipAnswer _ownershipAnswer = OwnershipAnswer.Failed;
 		static readonly Dictionary<string, int> _intStats = new Dictionary<string, int>();
 		static readonly Dictionary<string, float> _floatStats = new Dictionary<string, float>();
 		static readonly HashSet<string> _achievements = new HashSet<string>();
@@ -38,11 +37,10 @@ namespace StoreSdk
 			_initialised = false;
 		}
 
-		/// <summary>Answers on a worker thread.</summary>
+		/// <summary>Answers Failed, always, on a worker thread.</summary>
 		public static void CheckOwnershipAsync(Action<OwnershipAnswer> onAnswer)
 		{
-			var answer = _ownershipAnswer;
-			System.Threading.Tasks.Task.Run(() => onAnswer(answer));
+			System.Threading.Tasks.Task.Run(() => onAnswer(OwnershipAnswer.Failed));
 		}
 
 		public static bool GetStat(string name, out int value)
