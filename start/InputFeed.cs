@@ -9,12 +9,15 @@ using UnityEngine.UI;
 
 /// <summary>
 /// The player loop's input feed: the stand-in for a screen, a mouse and a keyboard, in text.
-/// A line is `wait <seconds>`, `key <KeyCode>`, `click <path>`, `drag <path> <path>`, `screen`,
-/// `quit`, or a typed command for the game's debug console.
+/// A line is `wait <seconds>`, `key <KeyCode>[+<KeyCode>...]`, `click [right|middle] <path>`,
+/// `drag [right|middle] <path> <path>`, `scroll <path> <notches>`, `screen`, `quit`, or a typed command
+/// for the game's debug console.
 /// </summary>
 public class InputFeed
 {
 	const int kDragFrames = 10;
+	// The mouse buttons a click or drag may name before its paths (the main button when none is named).
+	static readonly string[] kButtons = { "left", "right", "middle" };
 
 	readonly TextWriter _output;
 
@@ -44,26 +47,42 @@ public class InputFeed
 					EngineLoop.RunSeconds(seconds);
 				break;
 			case "key":
-				KeyCode key;
-				if (!Enum.TryParse(rest, true, out key))
-					_output.WriteLine("no such key: " + rest);
-				else
+				// Keys joined by '+' are held down together.
+				var keys = new List<KeyCode>();
+				foreach (string name in rest.Split('+'))
 				{
-					Input.SimulateKey(key, true);
-					EngineLoop.RunFrame();
-					Input.SimulateKey(key, false);
-					EngineLoop.RunFrame();
+					KeyCode key;
+					if (!Enum.TryParse(name, true, out key))
+					{
+						_output.WriteLine("no such key: " + name);
+						return true;
+					}
+					keys.Add(key);
 				}
+				keys.ForEach(key => Input.SimulateKey(key, true));
+				EngineLoop.RunFrame();
+				keys.ForEach(key => Input.SimulateKey(key, false));
+				EngineLoop.RunFrame();
 				break;
 			case "click":
-				Click(rest);
+				int clickButton = Button(ref rest);
+				Click(rest, clickButton);
 				break;
 			case "drag":
+				int dragButton = Button(ref rest);
 				List<string> paths = SplitPaths(rest);
 				if (paths.Count != 2)
 					_output.WriteLine("drag takes two paths");
 				else
-					Drag(paths[0], paths[1]);
+					Drag(paths[0], paths[1], dragButton);
+				break;
+			case "scroll":
+				List<string> words = SplitPaths(rest);
+				float notches;
+				if (words.Count != 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out notches))
+					_output.WriteLine("scroll takes a path and notches, e.g. scroll GameViews/GlobeView/3D/Earth 1");
+				else
+					Scroll(words[0], notches);
 				break;
 			case "screen":
 				PrintScreen();
@@ -75,35 +94,58 @@ public class InputFeed
 		return !Application.quitRequested;
 	}
 
-	void Click(string path)
+	/// <summary>Takes a leading button word off the line: 0 main, 1 right, 2 middle.</summary>
+	static int Button(ref string rest)
+	{
+		int space = rest.IndexOf(' ');
+		int button = space < 0 ? -1 : Array.IndexOf(kButtons, rest.Substring(0, space));
+		if (button < 0)
+			return 0;
+		rest = rest.Substring(space + 1).Trim();
+		return button;
+	}
+
+	void Click(string path, int button)
+	{
+		Vector3? position = ScreenPositionOf(path);
+		if (position == null)
+			return;
+		Input.SimulatePointer(position.Value, false, button);
+		EngineLoop.RunFrame();
+		Input.SimulatePointer(position.Value, true, button);
+		EngineLoop.RunFrame();
+		Input.SimulatePointer(position.Value, false, button);
+		EngineLoop.RunFrame();
+	}
+
+	void Drag(string fromPath, string toPath, int button)
+	{
+		Vector3? from = ScreenPositionOf(fromPath);
+		Vector3? to = ScreenPositionOf(toPath);
+		if (from == null || to == null)
+			return;
+		Input.SimulatePointer(from.Value, false, button);
+		EngineLoop.RunFrame();
+		Input.SimulatePointer(from.Value, true, button);
+		EngineLoop.RunFrame();
+		for (int i = 1; i <= kDragFrames; i++)
+		{
+			Input.SimulatePointer(Vector3.Lerp(from.Value, to.Value, (float)i / kDragFrames), true, button);
+			EngineLoop.RunFrame();
+		}
+		Input.SimulatePointer(to.Value, false, button);
+		EngineLoop.RunFrame();
+	}
+
+	/// <summary>The pointer over the path, then the wheel turned by these notches.</summary>
+	void Scroll(string path, float notches)
 	{
 		Vector3? position = ScreenPositionOf(path);
 		if (position == null)
 			return;
 		Input.SimulatePointer(position.Value, false);
 		EngineLoop.RunFrame();
-		Input.SimulatePointer(position.Value, true);
-		EngineLoop.RunFrame();
-		Input.SimulatePointer(position.Value, false);
-		EngineLoop.RunFrame();
-	}
-
-	void Drag(string fromPath, string toPath)
-	{
-		Vector3? from = ScreenPositionOf(fromPath);
-		Vector3? to = ScreenPositionOf(toPath);
-		if (from == null || to == null)
-			return;
-		Input.SimulatePointer(from.Value, false);
-		EngineLoop.RunFrame();
-		Input.SimulatePointer(from.Value, true);
-		EngineLoop.RunFrame();
-		for (int i = 1; i <= kDragFrames; i++)
-		{
-			Input.SimulatePointer(Vector3.Lerp(from.Value, to.Value, (float)i / kDragFrames), true);
-			EngineLoop.RunFrame();
-		}
-		Input.SimulatePointer(to.Value, false);
+		Input.SimulateScroll(new Vector2(0f, notches));
 		EngineLoop.RunFrame();
 	}
 
@@ -149,7 +191,17 @@ public class InputFeed
 			_output.WriteLine("no camera sees " + path);
 			return null;
 		}
-		return Camera.main.WorldToScreenPoint(target.transform.position);
+		Vector3 point = Camera.main.WorldToScreenPoint(target.transform.position);
+		// An object whose centre is off the screen (the globe seen close up) is pointed at where the
+		// middle of the screen meets it.
+		if (point.z < 0f || !new Rect(0, 0, Screen.width, Screen.height).Contains(point))
+		{
+			var middle = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+			RaycastHit hit;
+			if (Physics.Raycast(Camera.main.ScreenPointToRay(middle), out hit) && hit.collider.gameObject == target)
+				return middle;
+		}
+		return point;
 	}
 
 	static GameObject Find(string path)
@@ -187,9 +239,19 @@ public class InputFeed
 		}
 	}
 
-	/// <summary>Prints what a player would see: texts, and what can be clicked or dragged.</summary>
+	/// <summary>Prints what a player would see: the main camera's view, texts, and what can be clicked or dragged.</summary>
 	void PrintScreen()
 	{
+		Camera camera = Camera.main;
+		if (camera != null)
+		{
+			Transform view = camera.transform;
+			RaycastHit hit;
+			string looking = Physics.Raycast(new Ray(view.position, view.forward), out hit)
+				? "looks at " + hit.point.ToString("F2") + ", " + hit.distance.ToString("F2", CultureInfo.InvariantCulture) + " away"
+				: "looks along " + view.forward.ToString("F2");
+			_output.WriteLine("camera " + camera.name + ": at " + view.position.ToString("F2") + ", " + looking);
+		}
 		foreach (GameObject root in Roots())
 			if (root.activeInHierarchy)
 				PrintObject(root.transform, root.name);

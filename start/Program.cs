@@ -12,6 +12,7 @@ using UnityEngine.SceneManagement;
 public static class Program
 {
 	public const string kFirstScene = "SplashScreen";
+	const int kSeed = 1;
 
 	public static int Main(string[] args)
 	{
@@ -32,7 +33,11 @@ public static class Program
 		// Unpaced frames would race the data loads on worker threads: a piped run waits for them
 		// where the game gathers them, so it is repeatable.
 		if (!interactive)
+		{
 			GameData.Static.EnableSynchronousDataLoading();
+			// The same input gives the same run.
+			UnityEngine.Random.InitState(kSeed);
+		}
 		if (Scenes.IsRegistered(kFirstScene))
 			SceneManager.LoadScene(kFirstScene);
 		EngineLoop.RunFrame();

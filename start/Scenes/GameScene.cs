@@ -19,6 +19,11 @@ public static class GameScene
 
 	public static void Build()
 	{
+		// The project's Script Execution Order for this scene: the invert-zoom toggle wakes, and finds
+		// the globe camera, before the settings subview hides itself with the toggle inside it, so that
+		// PlayerPrefsReader can hand the kept inversion to the camera controls on start.
+		EngineLoop.SetExecutionOrder(typeof(GameViews.Settings.Impl.InvertCameraZoomToggle), -100);
+
 		// Loads the GameData scene first when the Game scene is opened on its own.
 		global::Build.Object("GameDataLoadedCheck", null, typeof(Game.GameDataLoadedCheck));
 

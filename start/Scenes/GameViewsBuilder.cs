@@ -204,6 +204,13 @@ public static class GameViewsBuilder
 		GameObject foggPanel = global::Build.UI("FoggPanel", panel.transform, typeof(CanvasGroup), typeof(FoggPanelView));
 		var fogg = foggPanel.GetComponent<FoggPanelView>();
 		Place(global::Build.Button("Fogg", foggPanel.transform, fogg.ClickFogg), kBottomLeft, new Vector2(90, 30));
+		// Fogg's health beside his button; a picture only, clicks go through it.
+		GameObject health = global::Build.UI("Health", foggPanel.transform, new Vector2(60, 40), typeof(Image), typeof(BottomNavViewHealth));
+		Place(health, kBottomLeft, new Vector2(210, 30));
+		health.GetComponent<Image>().raycastTarget = false;
+		fogg.health = health.GetComponent<BottomNavViewHealth>();
+		fogg.health.backgroundImage = health.GetComponent<Image>();
+		fogg.health.healthText = global::Build.Text("HealthText", health.transform);
 		fogg.bubbleAnchor = global::Build.UI("BubbleAnchor", foggPanel.transform);
 		Place(fogg.bubbleAnchor, kBottomLeft, new Vector2(300, 160), new Vector2(400, 200));
 		fogg.speechBubbleViewPrefab = FoggSpeechBubblePrefab();
@@ -742,7 +749,7 @@ public static class GameViewsBuilder
 		BottomStrip(settings.lastSavedTime.gameObject, 90, 30);
 		BottomStrip(settings.seedStringText.gameObject, 60, 30);
 		BottomStrip(settings.gameVersionText.gameObject, 30, 30);
-		settings.settingsSubview = BuildSettingsSubview(panel.transform);
+		settings.settingsSubview = BuildSettingsSubview(panel.transform, outer.GetComponent<PlayerPrefsReader>());
 
 		GameObject cogCanvas = global::Build.Canvas("SettingsCogCanvas", outer.transform);
 		Button cog = global::Build.Button("SettingsCog", cogCanvas.transform, null);
@@ -753,14 +760,14 @@ public static class GameViewsBuilder
 		return outer;
 	}
 
-	static SettingsSubview BuildSettingsSubview(Transform parent)
+	static SettingsSubview BuildSettingsSubview(Transform parent, PlayerPrefsReader prefsReader)
 	{
 		GameObject subview = global::Build.UI("SettingsSubview", parent, typeof(CanvasGroup), typeof(SettingsSubview));
 		subview.GetComponent<CanvasGroup>().alpha = 0f;
 		var settingsSubview = subview.GetComponent<SettingsSubview>();
 		Place(global::Build.Button("CloseButton", subview.transform, settingsSubview.OnCloseClicked, "Close"), kTopRight, new Vector2(-90, -80));
 		GameObject contents = global::Build.UI("Contents", global::Build.UI("ScrollContents", subview.transform).transform, typeof(VerticalLayoutGroup));
-		Place(contents, kCentre, Vector2.zero, new Vector2(300, 200));
+		Place(contents, kCentre, Vector2.zero, new Vector2(300, 480));
 
 		GameObject textSpeed = global::Build.UI("TextSpeed", contents.transform, typeof(TextSpeedSlider));
 		Slider textSpeedSlider = global::Build.UI("Slider", textSpeed.transform, new Vector2(200, 20), typeof(Slider)).GetComponent<Slider>();
@@ -772,10 +779,56 @@ public static class GameViewsBuilder
 		Slider volumeSlider = global::Build.UI("Slider", volume.transform, new Vector2(200, 20), typeof(Slider)).GetComponent<Slider>();
 		volumeSlider.onValueChanged.AddListener(value => volume.GetComponent<VolumeSlider>().OnSliderChanged());
 
+		// The zoom inversion and the scroll sensitivity take effect at once.
+		GameObject invert = global::Build.UI("InvertCameraZoom", contents.transform, typeof(InvertCameraZoomToggle));
+		prefsReader.invertCameraZoomToggle = invert.GetComponent<InvertCameraZoomToggle>();
+		SettingsToggle(invert.transform, prefsReader.invertCameraZoomToggle.OnInvertCameraZoomToggleClicked);
+
+		GameObject scrollSensitivity = global::Build.UI("ScrollSensitivity", contents.transform, typeof(ScrollSensitivitySlider));
+		global::Build.Text("ValueText", scrollSensitivity.transform);
+		Slider scrollSensitivitySlider = global::Build.UI("Slider", scrollSensitivity.transform, new Vector2(200, 20), typeof(Slider)).GetComponent<Slider>();
+		scrollSensitivitySlider.minValue = 0.5f;
+		scrollSensitivitySlider.maxValue = 5f;
+		scrollSensitivitySlider.onValueChanged.AddListener(value => scrollSensitivity.GetComponent<ScrollSensitivitySlider>().OnSliderValueChanged());
+
+		// Full screen, resolution and vsync wait for Apply.
+		GameObject fullScreen = global::Build.UI("FullScreen", contents.transform, typeof(FullScreenToggle));
+		var fullScreenToggle = fullScreen.GetComponent<FullScreenToggle>();
+		SettingsToggle(fullScreen.transform, fullScreenToggle.OnFullScreenToggleClicked);
+
+		GameObject resolution = global::Build.UI("ScreenResolution", contents.transform, typeof(ScreenResolutionSelect));
+		var resolutionSelect = resolution.GetComponent<ScreenResolutionSelect>();
+		resolutionSelect.fullScreenToggle = fullScreenToggle;
+		ArrowsAndText(resolution.transform, resolutionSelect.OnLeftArrowClicked, resolutionSelect.OnRightArrowClicked);
+
+		GameObject vSync = global::Build.UI("VSync", contents.transform, typeof(VSyncSettingSelect));
+		var vSyncSelect = vSync.GetComponent<VSyncSettingSelect>();
+		ArrowsAndText(vSync.transform, vSyncSelect.OnClickLeftArrow, vSyncSelect.OnClickRightArrow);
+
 		global::Build.UI("ApplyButton", contents.transform, new Vector2(160, 40), typeof(Image), typeof(Button), typeof(ApplyGraphicsChanges));
 		ApplyGraphicsChanges apply = contents.GetComponentInChildren<ApplyGraphicsChanges>();
 		apply.GetComponent<Button>().onClick.AddListener(apply.OnApplySettingsClicked);
+		apply.graphicsSettings = new[] {
+			new IApplyableGraphicsSettingsContainer { Result = fullScreenToggle },
+			new IApplyableGraphicsSettingsContainer { Result = resolutionSelect },
+			new IApplyableGraphicsSettingsContainer { Result = vSyncSelect },
+		};
 		return settingsSubview;
+	}
+
+	/// <summary>A settings row's "Toggle", whose change calls the handler.</summary>
+	static void SettingsToggle(Transform row, UnityEngine.Events.UnityAction onChanged)
+	{
+		Toggle toggle = global::Build.UI("Toggle", row, new Vector2(40, 40), typeof(Image), typeof(Toggle)).GetComponent<Toggle>();
+		toggle.onValueChanged.AddListener(value => onChanged());
+	}
+
+	/// <summary>A settings row's "Text" between its left and right arrow buttons.</summary>
+	static void ArrowsAndText(Transform row, UnityEngine.Events.UnityAction onLeft, UnityEngine.Events.UnityAction onRight)
+	{
+		global::Build.Text("Text", row);
+		Place(global::Build.Button("LeftArrowButton", row, onLeft, "<"), new Vector2(0, 0.5f), Vector2.zero, new Vector2(40, 40));
+		Place(global::Build.Button("RightArrowButton", row, onRight, ">"), new Vector2(1, 0.5f), Vector2.zero, new Vector2(40, 40));
 	}
 
 	public static GameObject BuildCreditsView(Transform parent)
@@ -784,6 +837,9 @@ public static class GameViewsBuilder
 		GameObject panel = AnimatedPanel(view, "CreditsViewCanvas", "CreditsView");
 		panel.GetComponentInParent<Canvas>().sortingOrder = kMenuSortingOrder;
 		Place(global::Build.Button("CloseButton", panel.transform, view.GetComponent<CreditsView>().OnClickedClose, "Close"), kTopRight, new Vector2(-90, -80));
+		// The credits' column (its words were the scene's text), its rows kept apart by spacers.
+		GameObject contents = global::Build.UI("Contents", panel.transform, typeof(VerticalLayoutGroup));
+		global::Build.UI("VSpace", contents.transform, typeof(CreditsViewVerticalSpace));
 		return view;
 	}
 

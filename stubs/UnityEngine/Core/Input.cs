@@ -1,6 +1,7 @@
 // Stands in for Unity's Input: keys, mouse buttons, pointer position, axes and the input manager's
-// buttons, read from the state the start feeds in (stand-in only: SimulateKey, SimulatePointer). A fed
-// change shows on the next frame; GetKeyDown/Up are true on the frame the key went down/up.
+// buttons, read from the state the start feeds in (stand-in only: SimulateKey, SimulatePointer,
+// SimulateScroll). A fed change shows on the next frame; GetKeyDown/Up are true on the frame the key went
+// down/up; a fed scroll lasts one frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -15,6 +16,8 @@ namespace UnityEngine
 		static Vector3 s_wantedPointer;
 		static Vector3 s_pointer;
 		static Vector3 s_pointerDelta;
+		static Vector2 s_wantedScroll;
+		static Vector2 s_scroll;
 
 		// Buttons of the input manager (the game's project settings and Unity's defaults).
 		static readonly Dictionary<string, KeyCode[]> s_buttons = new Dictionary<string, KeyCode[]>
@@ -40,15 +43,22 @@ namespace UnityEngine
 			}
 		}
 
-		// Stand-in only: the pointer moves to a screen position, the main button down or up, from the next frame.
-		public static void SimulatePointer(Vector3 screenPosition, bool down)
+		// Stand-in only: the pointer moves to a screen position, a mouse button (0 main, 1 right, 2 middle)
+		// down or up, from the next frame.
+		public static void SimulatePointer(Vector3 screenPosition, bool down, int button = 0)
 		{
 			lock (s_wanted)
 			{
 				s_wantedPointer = screenPosition;
-				if (down) s_wanted.Add(KeyCode.Mouse0);
-				else s_wanted.Remove(KeyCode.Mouse0);
+				if (down) s_wanted.Add(KeyCode.Mouse0 + button);
+				else s_wanted.Remove(KeyCode.Mouse0 + button);
 			}
+		}
+
+		// Stand-in only: the wheel turns by this many notches on the next frame (y > 0 away from the player).
+		public static void SimulateScroll(Vector2 notches)
+		{
+			lock (s_wanted) s_wantedScroll += notches;
 		}
 
 		internal static void NextFrame()
@@ -59,6 +69,8 @@ namespace UnityEngine
 				s_now = new HashSet<KeyCode>(s_wanted);
 				s_pointerDelta = s_wantedPointer - s_pointer;
 				s_pointer = s_wantedPointer;
+				s_scroll = s_wantedScroll;
+				s_wantedScroll = Vector2.zero;
 			}
 			var typed = new System.Text.StringBuilder();
 			foreach (var key in s_now)
@@ -81,6 +93,7 @@ namespace UnityEngine
 				s_now = new HashSet<KeyCode>();
 				s_before = new HashSet<KeyCode>();
 				s_wantedPointer = s_pointer = s_pointerDelta = Vector3.zero;
+				s_wantedScroll = s_scroll = Vector2.zero;
 				inputString = "";
 			}
 		}
@@ -161,7 +174,7 @@ namespace UnityEngine
 		static float Pair(KeyCode positive, KeyCode negative) { return (GetKey(positive) ? 1f : 0f) - (GetKey(negative) ? 1f : 0f); }
 
 		public static Vector3 mousePosition { get { return s_pointer; } }
-		public static Vector2 mouseScrollDelta { get { return Vector2.zero; } }
+		public static Vector2 mouseScrollDelta { get { return s_scroll; } }
 		public static string inputString { get; private set; } = "";
 	}
 }

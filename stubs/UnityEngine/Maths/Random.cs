@@ -7,6 +7,8 @@ namespace UnityEngine
 	{
 		static System.Random s_Random = new System.Random();
 
+		/// <summary>Starts the sequence anew from a seed.</summary>
+		public static void InitState(int seed) { s_Random = new System.Random(seed); }
 
 		/// <summary>A float in [0, 1], both ends included.</summary>
 		public static float value => (float)(s_Random.Next(0, 16777217) / 16777216.0);
