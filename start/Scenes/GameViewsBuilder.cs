@@ -655,7 +655,9 @@ public static class GameViewsBuilder
 		((RectTransform)prefab.transform).sizeDelta = new Vector2(480, 240);
 		prefab.GetComponent<LayoutElement>().preferredWidth = 480;
 		var suitcase = prefab.GetComponent<SuitcaseView>();
-		suitcase.itemContainer = global::Build.UI("Items", prefab.transform, typeof(SuitcaseViewItemContainer)).GetComponent<SuitcaseViewItemContainer>();
+		// The items' grid keeps its own size (four 120x100 blocks by two) while the row lays the suitcase
+		// out: Show places the packed items' slots from it before the first layout.
+		suitcase.itemContainer = global::Build.UI("Items", prefab.transform, new Vector2(480, 200), typeof(SuitcaseViewItemContainer)).GetComponent<SuitcaseViewItemContainer>();
 		suitcase.purchasedIdleView = StateView("PurchasedIdle", prefab.transform);
 		suitcase.purchasedHoveredView = StateView("PurchasedHovered", prefab.transform);
 		suitcase.emptyIdleView = StateView("EmptyIdle", prefab.transform);
