@@ -1,8 +1,8 @@
 // Stands in for Unity's Resources and TextAsset: assets are the files under the Resources folder next
 // to the binaries, found by path without extension (any extension, case-insensitive). A TextAsset holds
 // the file's text and bytes; Sprite, Texture2D and AudioClip are blank placeholders for a file that is
-// there; a ScriptableObject asset is a .json file of its serialized fields; anything else (or no file)
-// loads as null.
+// there; a ScriptableObject asset is a .json file of its serialized fields, where a reference to another
+// asset (a sprite) is that asset's path; anything else (or no file) loads as null.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -77,7 +77,8 @@ namespace UnityEngine
 				// A ScriptableObject asset: its serialized fields, written as JSON.
 				ScriptableObject asset = ScriptableObject.CreateInstance(type);
 				asset.name = name;
-				Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), asset);
+				Newtonsoft.Json.JsonConvert.PopulateObject(File.ReadAllText(file), asset,
+					new Newtonsoft.Json.JsonSerializerSettings { Converters = { new AssetReference() } });
 				result = asset;
 			}
 			if (result != null) s_cache[key] = result;
@@ -99,6 +100,19 @@ namespace UnityEngine
 		static string FindDirectory(string path)
 		{
 			return Walk(path.Replace('\\', '/').Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries));
+		}
+
+		/// <summary>Reads an asset's field that refers to another asset, written as that asset's path.</summary>
+		sealed class AssetReference : Newtonsoft.Json.JsonConverter
+		{
+			public override bool CanConvert(Type objectType) { return typeof(Object).IsAssignableFrom(objectType); }
+
+			public override object ReadJson(Newtonsoft.Json.JsonReader reader, Type objectType, object existingValue, Newtonsoft.Json.JsonSerializer serializer)
+			{
+				return reader.Value == null ? null : Load((string)reader.Value, objectType);
+			}
+
+			public override void WriteJson(Newtonsoft.Json.JsonWriter writer, object value, Newtonsoft.Json.JsonSerializer serializer) { throw new NotSupportedException(); }
 		}
 
 		// Follows folder names case-insensitively from the Resources folder.
