@@ -124,17 +124,34 @@ public static class GameScene
 		return globe.GetComponent<GlobeView>();
 	}
 
-	// City: "Dot" (CityDot) and "CityImage" (CityLandmarkImage over WithAspectOffset/WithPivotOffset/WithCustomOffset).
+	// City: "Dot" (CityDot) and "CityImage" (CityLandmarkImage over WithAspectOffset/WithPivotOffset/WithCustomOffset,
+	// with their offset updaters).
 	static GameObject BuildCityPrefab()
 	{
 		GameObject city = global::Build.Prefab("City", typeof(City));
 		global::Build.Object("Dot", city.transform, typeof(SpriteRenderer), typeof(CityDot));
-		GameObject image = global::Build.Object("CityImage", city.transform, typeof(Animator), typeof(CityLandmarkImage));
-		GameObject aspect = global::Build.Object("WithAspectOffset", image.transform);
-		GameObject pivot = global::Build.Object("WithPivotOffset", aspect.transform);
+		GameObject image = global::Build.Object("CityImage", city.transform, typeof(Animator), typeof(CityLandmarkImage), typeof(AnimatedLandmarkDraw));
+		global::Build.ShowHideAnimator(image);
+		GameObject aspect = global::Build.Object("WithAspectOffset", image.transform, typeof(CityImageAspectOffsetUpdater));
+		aspect.GetComponent<CityImageAspectOffsetUpdater>().city = city.GetComponent<City>();
+		GameObject pivot = global::Build.Object("WithPivotOffset", aspect.transform, typeof(CityImagePivotOffsetUpdater));
 		global::Build.Object("WithCustomOffset", pivot.transform, typeof(SpriteRenderer));
 		city.GetComponent<City>().cityTextPrefab = BuildCityTextPrefab();
 		return city;
+	}
+
+	/// <summary>
+	/// Stands in for the landmark's animation clips: the image is drawn while the animator's show/hide
+	/// state is anything but Hidden.
+	/// </summary>
+	public class AnimatedLandmarkDraw : MonoBehaviour
+	{
+		static readonly int kHidden = Animator.StringToHash("Hidden");
+
+		void LateUpdate()
+		{
+			GetComponent<CityLandmarkImage>().internalDrawLandmark = GetComponent<Animator>().GetCurrentAnimatorStateInfo(0).shortNameHash != kHidden;
+		}
 	}
 
 	// City label: a world-space canvas with the name and info texts.
