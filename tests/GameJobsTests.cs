@@ -216,6 +216,36 @@ public class GameJobsTests
 	}
 
 	[Test]
+	public void TravelMenusWaitReadsTheNewspaperAndTheJourneyGoesOn()
+	{
+		GameScenes.LoadReadyToLeaveLondon();
+		IJourneyInfo journey = player.journeysAvailableToLeaveNow.First();
+		Game.Static.gameController.ShowDepartureViewControllerForJourney(journey);
+		GameScenes.RunUntil(() => GameViews.Static.departureView.isShown, "the departure view");
+		GameViews.Static.departureView.PressEnterKey();
+
+		// From the second day on, the travel menu offers the newspaper that the journey provides.
+		GameViews.Cloud.Icon wait = null;
+		GameScenes.PlayStoriesUntil(() =>
+		{
+			wait = ((GameViews.Cloud.CloudView)GameViews.Static.cloudView).GetComponentsInChildren<GameViews.Cloud.Icon>()
+				.FirstOrDefault(icon => icon.iconData.name == "wait" && icon.fadeAlpha == 1 && !icon.ignoreClicks);
+			return wait != null;
+		}, "the travel menu's wait icon");
+		GameScenes.Click(wait);
+		Assert.AreEqual(PlayerState.JourneyReadNewspaper, player.state);
+		GameScenes.RunUntil(() => GameScenes.storyView.isFullyVisible, "the newspaper");
+		var headings = GameScenes.storyView.GetComponentsInChildren<StoryHeadingElement>().Select(heading => heading.textComponent.text).ToList();
+		Assert.AreEqual(2, headings.Count);
+		Assert.AreEqual("The Morning Chronicle", headings[0]);
+		// The headline is the generic local news of the city the journey is heading for.
+		StringAssert.StartsWith(journey.destinationCity.displayName.ToUpper() + " ", headings[1]);
+
+		GameScenes.PlayStoriesUntil(() => player.currentCity == journey.destinationCity, "the arrival");
+		CollectionAssert.IsEmpty(GameScenes.exceptions);
+	}
+
+	[Test]
 	public void SavedGameLoadsBackCityMoneyDayAndStory()
 	{
 		GameScenes.Load();
