@@ -565,6 +565,11 @@ public static class GameViewsBuilder
 		var luggageView = luggageObj.GetComponent<LuggageView>();
 		GameObject scrollView = global::Build.UI("ScrollView", luggageObj.transform, typeof(ScrollRect));
 		GameObject suitcases = global::Build.UI("Suitcases", scrollView.transform, typeof(HorizontalLayoutGroup), typeof(PositionTween));
+		// A centred row of suitcases at their own size (LuggageView centres it by whole cases); when it is
+		// wider than the screen, the scroll buttons move it.
+		var row = suitcases.GetComponent<HorizontalLayoutGroup>();
+		row.childAlignment = TextAnchor.MiddleCenter;
+		row.childControlWidth = row.childControlHeight = row.childForceExpandWidth = row.childForceExpandHeight = false;
 		suitcases.GetComponent<PositionTween>().content = (RectTransform)suitcases.transform;
 		scrollView.GetComponent<ScrollRect>().content = (RectTransform)suitcases.transform;
 		luggageView.scrollRect = scrollView.GetComponent<ScrollRect>();
@@ -662,9 +667,7 @@ public static class GameViewsBuilder
 		((RectTransform)prefab.transform).sizeDelta = new Vector2(480, 240);
 		prefab.GetComponent<LayoutElement>().preferredWidth = 480;
 		var suitcase = prefab.GetComponent<SuitcaseView>();
-		// The items' grid keeps its own size (four 120x100 blocks by two) while the row lays the suitcase
-		// out: Show places the packed items' slots from it before the first layout.
-		suitcase.itemContainer = global::Build.UI("Items", prefab.transform, new Vector2(480, 200), typeof(SuitcaseViewItemContainer)).GetComponent<SuitcaseViewItemContainer>();
+		suitcase.itemContainer = global::Build.UI("Items", prefab.transform, typeof(SuitcaseViewItemContainer)).GetComponent<SuitcaseViewItemContainer>();
 		suitcase.purchasedIdleView = StateView("PurchasedIdle", prefab.transform);
 		suitcase.purchasedHoveredView = StateView("PurchasedHovered", prefab.transform);
 		suitcase.emptyIdleView = StateView("EmptyIdle", prefab.transform);

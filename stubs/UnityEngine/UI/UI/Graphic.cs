@@ -7,7 +7,7 @@ namespace UnityEngine
 {
 	public enum TextAnchor
 	{
-		UpperLeft = 0, MiddleLeft = 3, MiddleRight = 5
+		UpperLeft = 0, MiddleLeft = 3, MiddleCenter = 4, MiddleRight = 5
 	}
 
 }
