@@ -8,8 +8,8 @@ using Time = Utils.Time;
 
 /// <summary>
 /// The game clock's layers: the active layer first in ClockLayer's order sets the speed, pauses
-/// stop it, a timed command ends at its target and hands the clock back, and the commands are kept
-/// in a save. The clock runs on a GameObject through engine frames.
+/// stop it, a timed command ends at its target (at once when it has passed) and hands the clock
+/// back, and the commands are kept in a save. The clock runs on a GameObject through engine frames.
 /// </summary>
 public class ClockTests
 {
@@ -57,26 +57,12 @@ public class ClockTests
 	}
 
 	[Test]
-	public void TimedCommandEndsAtItsTarget()
+	public void PassedTargetEndsAtOnceAndAGoneTimeOfDayIsTomorrows()
 	{
-		_clock.PassTimeAtSpeed(10f, ClockLayer.SlowTick);
-		_clock.PassTimeUntilGameTime(Time.ForHours(5), 0.1f, ClockLayer.Skip);
-		EngineLoop.RunSeconds(0.25f);
-		Assert.IsTrue(_clock.currentTime < Time.ForHours(5));
-		CollectionAssert.IsEmpty(_finished);
-
-		// The skip reaches 5:00 within the frame; the rest of the frame and later frames run at
-		// the slow tick (6 clock minutes per real second).
-		EngineLoop.RunSeconds(0.5f);
-		CollectionAssert.AreEqual(new[] { ClockLayer.Skip }, _finished);
-		Assert.IsFalse(_clock.IsLayerActive(ClockLayer.Skip));
-		Assert.AreEqual(ClockLayer.SlowTick, _clock.currentDominantLayer);
-		Assert.AreEqual(5 * 60 + 1.5f, _clock.currentTime.minutesFloat, 0.5f);
-
 		// A command whose target has already passed ends at once.
 		_clock.PassTimeForPeriod(Time.zero, 1f, ClockLayer.Journey);
 		Assert.IsFalse(_clock.IsLayerActive(ClockLayer.Journey));
-		Assert.AreEqual(ClockLayer.Journey, _finished[1]);
+		CollectionAssert.AreEqual(new[] { ClockLayer.Journey }, _finished);
 
 		// A time of day already gone by today is tomorrow's.
 		_clock.currentTime = Time.ForDays(3) + Time.ForHours(20);

@@ -1,8 +1,8 @@
 namespace GameViews.BottomNav {
-	/// <summary>
-	/// The bottom bar that holds the companion panel.
-	/// </summary>
-	public interface IBottomNavView : IShowHideView {
-		IFoggPanelView foggPanelView { get; }
-	}
+    /// <summary>
+    /// The bottom bar that holds the companion panel.
+    /// </summary>
+    public interface IBottomNavView : IShowHideView {
+        IFoggPanelView foggPanelView { get; }
+    }
 }
