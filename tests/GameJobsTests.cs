@@ -102,10 +102,11 @@ public static class GameScenes
 		EngineLoop.RunSeconds(seconds);
 	}
 
-	/// <summary>Presses and releases the pointer on the centre of a UI element, as the player loop's click does.</summary>
+	/// <summary>Presses and releases the pointer on the centre of a UI element, or where the camera sees a 3D object, as the player loop's click does.</summary>
 	public static void Click(Component target)
 	{
-		Vector2 centre = RectTransformUtility.GetScreenRect((RectTransform)target.transform).center;
+		var rect = target.transform as RectTransform;
+		Vector2 centre = rect != null ? RectTransformUtility.GetScreenRect(rect).center : (Vector2)Camera.main.WorldToScreenPoint(target.transform.position);
 		var position = new Vector3(centre.x, centre.y, 0f);
 		foreach (bool down in new[] { false, true, false })
 		{
@@ -213,6 +214,39 @@ public class GameJobsTests
 		foreach (var journey in player.currentAvailableJourneys)
 			Assert.AreEqual(player.DaysUntilNextSailingOf(journey) == 0 && morning, now.Contains(journey), journey.routeName);
 		Assert.IsTrue(now.All(journey => journey.startCity.isLondon));
+	}
+
+	[Test]
+	public void ClickingACityOnTheGlobePlansTheJourneyThereWithItsTicketCost()
+	{
+		GameScenes.LoadReadyToLeaveLondon();
+		ICityInfo paris = GameResources.Static.mapData.cities["Paris"];
+		IJourneyInfo journey = player.currentCity.outboundJourneys.Single(j => j.destinationCity == paris);
+
+		// Zoomed in on London, the player zooms out until Paris is in view, then clicks it.
+		var zoomOut = UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(button => button.name == "Zoom Out Button");
+		var parisOnGlobe = (Component)GameViews.Static.globeView.cityManager.GetCity(paris);
+		GameScenes.RunUntil(() =>
+		{
+			if (Camera.main.pixelRect.Contains(Camera.main.WorldToScreenPoint(parisOnGlobe.transform.position)))
+				return true;
+			GameScenes.Click(zoomOut);
+			GameScenes.RunSeconds(2);
+			return false;
+		}, "Paris in view");
+		GameScenes.Click(parisOnGlobe);
+		GameScenes.RunSeconds(1);
+
+		// The route planned to it is the journey that leaves for it, shown on the departure card,
+		// and the cost tag on the globe shows that journey's ticket cost.
+		Assert.AreEqual(paris, Game.Static.globeController.selectedCity.cityInfo);
+		CollectionAssert.AreEqual(new[] { journey }, player.routeFinder.bestRoute.journeys);
+		Assert.IsTrue(GameViews.Static.infoCardView.isShown);
+		Assert.AreEqual(journey, GameViews.Static.infoCardView.infoCards.OfType<GameViews.InfoCard.DepartureInfoCard>().Single().journey);
+		var costIcon = UnityEngine.Object.FindObjectsOfType<GameViews.Globe.Impl.JourneyCostIcon>().Single(icon => icon.name == "SelectedJourneyCostIcon");
+		Assert.IsTrue(costIcon.isShown);
+		Assert.AreEqual(GameData.Static.journeyData.CostOfTicketForJourney(journey), costIcon.cost);
+		CollectionAssert.IsEmpty(GameScenes.exceptions);
 	}
 
 	[Test]
