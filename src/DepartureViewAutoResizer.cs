@@ -32,7 +32,7 @@ public class DepartureViewAutoResizer : MonoBehaviour {
 
     void Update() {
         float desiredHeight = CalculateDesiredHeight();
-        float newHeight = Maths.MoveTowards(this.ourTransform.sizeDelta.y, desiredHeight, this.moveSpeed * Time.unscaledTime);
+        float newHeight = Maths.MoveTowards(this.ourTransform.sizeDelta.y, desiredHeight, this.moveSpeed * Time.unscaledDeltaTime);
         UpdateHeightTo(newHeight);
     }
 
