@@ -396,7 +396,7 @@ namespace Game {
         /// </summary>
         public void ChangeArrivalTimeBy(Time timeDelta, Time currentTime) {
             var currentDays = arrivalTime.days;
-            var arrivalTimeOfDay = Time.Clamp(arrivalTime + timeDelta, Time.ForHours(1), Time.ForHours(23));
+            var arrivalTimeOfDay = Time.Clamp(arrivalTime.hoursPart + timeDelta, Time.ForHours(1), Time.ForHours(23));
             var timeToSet = Time.ForDays(currentDays) + arrivalTimeOfDay;
             timeToSet = Time.Max(timeToSet, currentTime);
 
