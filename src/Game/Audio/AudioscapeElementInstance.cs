@@ -112,7 +112,7 @@ namespace Game.Audio {
 			if (isPlaying) {
 
 				float activitySlider = ActivitySliderAtTime(currentTimeOfDay);
-				float requestedTargetClipVolume = volume * activitySlider;
+				float requestedTargetClipVolume = volume * audioscapeElement.volume * activitySlider;
 
 				if (requestedTargetClipVolume > 0) {
 
