@@ -1015,7 +1015,9 @@ public class GlobeCameraControls : MonoBehaviour
 
       float distFromSurface = isZoomed ? kZoomedCameraHeight : kTravelModeHeight;
       // Set up the global camera animation, animate duration based on distance
-      SetUpAnimationTo (GlobeMaths.WorldToCoordinates (newTargetObj.transform.position), distFromSurface);
+      if (newTargetObj != null) {
+        SetUpAnimationTo (GlobeMaths.WorldToCoordinates (newTargetObj.transform.position), distFromSurface);
+      }
     }
   }
 
