@@ -180,7 +180,8 @@ namespace Game
 					{
 						_hoverCity.isHovered = false;
 						// remove the route when the city is deselected
-                        player.hoverRouteFinder = null;
+                        if(player != null)
+                            player.hoverRouteFinder = null;
 					}
 					// update a projected route from the current city
 					if(value != null)
