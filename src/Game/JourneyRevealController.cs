@@ -183,14 +183,13 @@ namespace Game
                     else
                     {
                         _routeDemonstrationIsActive = false;
-                        // The completion action runs before the state is cleared, while the
-                        // demonstration flag is already false.
-                        OnCompletedDemonstration();
                         _userHasClicked = false;
                         _journeysToReveal = null;
                         _journeyRevealSetDatas = null;
-                        _onCompletionAction = null;
                         _currJourneyRevealInstance = null;
+                        // The completion action runs after the state is cleared, while the
+                        // demonstration flag is already false.
+                        OnCompletedDemonstration();
                     }
                 }
 
@@ -232,9 +231,11 @@ namespace Game
             cameraController.userInteractionEnabled = true;
             globeController.globeInteractionEnabled = true;
             player.SetClockPaused(false);
-            if (_onCompletionAction != null)
+            System.Action onCompletionAction = _onCompletionAction;
+            _onCompletionAction = null;
+            if (onCompletionAction != null)
             {
-                _onCompletionAction();
+                onCompletionAction();
             }
             DynamicEvent.Raise("GlobeRouteDemonstrationDidComplete");
         }
