@@ -190,7 +190,8 @@ namespace Game
                         float lhsJourneyDistance = lhs.journeysToReveal.Sum(journeyInfo => journeyInfo.surfaceDistance);
                         // Operands are reversed here, so on a tie the set with the longer total
                         // surface distance comes first.
-                        return (int)Mathf.Sign(rhs.journeysToReveal.Sum(journeyInfo => journeyInfo.surfaceDistance) - lhsJourneyDistance);
+                        float journeyDistanceDelta = rhs.journeysToReveal.Sum(journeyInfo => journeyInfo.surfaceDistance) - lhsJourneyDistance;
+                        return journeyDistanceDelta == 0.0f ? 0 : (int)Mathf.Sign(journeyDistanceDelta);
                     })
                     .ToList();
                 
