@@ -208,9 +208,9 @@ namespace Game.UserInput {
                     // The scroll events carry "offset" (the smoothed amount) in place of any
                     // screenOffset left over from earlier in the frame.
                     basicMouseEventArgs.Remove("screenOffset");
-                    // On the first scroll frame this still holds the previous scroll's start
-                    // position; the new start is recorded just after.
-                    basicMouseEventArgs["initialScrollScreenPos"] = _mouseScrollStartScreenPos;
+                    // On the first scroll frame the current position is the start position; it is
+                    // recorded just after.
+                    basicMouseEventArgs["initialScrollScreenPos"] = wasMouseScrolling ? _mouseScrollStartScreenPos : mousePos;
 
                     if (!wasMouseScrolling) {
                         _mouseScrollStartScreenPos = mousePos;
