@@ -157,7 +157,7 @@ namespace GameData.Clues
 					if (item.type != GameResources.Items.ItemType.Precious &&
 					    item.type != GameResources.Items.ItemType.Story)
 					{
-						if (!DoExistingCluesIncludeOneOfTypeAboutItem(existingClues, clueType, item))
+						if (!DoExistingCluesIncludeOneOfTypeAboutItem(existingClues, Clue.ClueType.DataCityMarketPreciousItemAvailable, item))
 						{
 							// This uses the precious-item factory for a can-sell clue, so the
 							// resulting clue's type comes from that factory.
