@@ -520,7 +520,7 @@ namespace GameData.Multiplayer {
 		{
 			get 
 			{
-				return _censoredPlayerName;
+				return _censoredPlayerName ?? CensorPlayerName(_playerName);
 			}
 			set 
 			{
@@ -815,13 +815,13 @@ namespace GameData.Multiplayer {
 		
 		public override int GetHashCode() 
 		{
-			if ((parsePlaythroughId != null) && (parsePlaythroughId.Length > 0)) 
-			{
-				return parsePlaythroughId.GetHashCode();
-			}
-			else if (isLocalPlayer == true) 
+			if (isLocalPlayer == true) 
 			{
 				return completionIndex.GetHashCode();
+			}
+			else if ((parsePlaythroughId != null) && (parsePlaythroughId.Length > 0)) 
+			{
+				return parsePlaythroughId.GetHashCode();
 			} 
 			else 
 			{
@@ -880,6 +880,7 @@ namespace GameData.Multiplayer {
 
 			// Incidents are cleared so they are fetched again for the refreshed playthrough.
 			_incidents = null;
+			_hasFetchedIncidents = false;
 		}
 
 		static string CensorPlayerName(string playerName) {
