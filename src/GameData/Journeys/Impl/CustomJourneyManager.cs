@@ -56,8 +56,7 @@ namespace GameData.Journeys.Impl
         }
 
         /// <summary>
-        /// Destroys the globe journeys and clears the shared infos, but _customJourneys keeps its
-        /// entries. The setter below then overwrites entries by key.
+        /// Destroys the globe journeys, clears the shared infos and empties _customJourneys.
         /// </summary>
         public void Reset()
         {
@@ -66,6 +65,7 @@ namespace GameData.Journeys.Impl
                 journeyManager.DestroyJourney(journey as Journey);
             }
             customJourneyInfos.Reset();
+            _customJourneys.Clear();
         }
         #endregion
 
