@@ -121,9 +121,9 @@ namespace GameData.Journeys
                     Constants.DaysBetweenWeekdays(firstDepartWeekday, weekday)
             ).ToList().First();
 
-            // The result is converted back to an absolute day number relative to today, then the
-            // departure hour is added.
-            return (Time.ForDays(gameData.DayNumberForRelativeWeekday(dayNumberNow, nextSailingDay)) + journey.info.departureTime);
+            // The result is converted back to an absolute day number relative to the first allowed
+            // day, then the departure hour is added.
+            return (Time.ForDays(gameData.DayNumberForRelativeWeekday(firstDayTry, nextSailingDay)) + journey.info.departureTime);
         }
         
         public IList<Weekday> ArrayOfSailingsFor(IJourneyInfo journey)
