@@ -126,7 +126,9 @@ namespace GameData.Journeys
 				? nextInitialInterCityRoute.startCity 
 				: initialJourney.destinationCity;
 			joinRoute = new InterCityRoute(joinCity);
-			var nextInitialInterCityRoutePoints = nextInitialInterCityRoute.routePoints;
+			var nextInitialInterCityRoutePoints = nextInitialInterCityRoute != null
+				? (IList<Vector2>)nextInitialInterCityRoute.routePoints
+				: new List<Vector2> { joinCity.location };
 			
 			// NOTE: Assuming each route has at least two route points
 			var lastRoutePoint = nextInitialInterCityRoutePoints[0];
