@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using GameResources.MapData;
 using Newtonsoft.Json;
@@ -179,7 +180,7 @@ namespace GameData.Journeys
                 Time timeToDestination = Time.ForDays(1000);
                 if (averageSpeed > 1e-10)
                 {
-                    double secondsRequired = progressRemaining / averageSpeed;
+                    double secondsRequired = progressRemaining * customPathDistance / averageSpeed;
                     timeToDestination = Time.Min(timeToDestination, Time.ForSeconds(secondsRequired));
                 }
                 AddTiming(1.0, newEndRecord.time + timeToDestination);
@@ -535,7 +536,7 @@ namespace GameData.Journeys
             if (routeIsCustomised)
             {
                 var sectionDictionary = new Dictionary<string, object>();
-                var points = journey.journeyPoints.Select((point) => ("{" + point.x.ToString() + "," + point.y.ToString() + "}"));
+                var points = journey.journeyPoints.Select((point) => ("{" + point.x.ToString(CultureInfo.InvariantCulture) + "," + point.y.ToString(CultureInfo.InvariantCulture) + "}"));
                 string pointArrayString = String.Join("#", points.ToArray());
                 sectionDictionary["routeSectionForSave"] = new Dictionary<string, string>()
                 {
@@ -643,7 +644,7 @@ namespace GameData.Journeys
                 // Map journeys are tried first, and then custom journeys, which may be null when
                 // no journey data is loaded.
                 _journey = mapData.journeys.GetOrDefault(value);
-                if (_journey == null)
+                if (_journey == null && customJourneyInfos != null)
                 {
                     _journey = customJourneyInfos.GetJourneyWithName(value);
                 }
