@@ -103,12 +103,12 @@ namespace GameData.Journeys
             {
                 var data = new Dictionary<string, object>();
                 data["routeWithTiming"] = _journeyWithTiming.parseData;
-                data["_startTime"] = startTime.minutes;
-                data["_endTime"] = endTime.minutes;
+                data["_startTime"] = _journeyWithTiming.departureTime.minutes;
+                data["_endTime"] = _journeyWithTiming.arrivalTime.minutes;
                 // Nanosecond fields are written next to the minute fields so records that only
                 // know minutes can still be read; loading prefers the nanosecond values.
-                data["_startTimeNanoseconds"] = startTime.nanoseconds;
-                data["_endTimeNanoseconds"] = endTime.nanoseconds;
+                data["_startTimeNanoseconds"] = _journeyWithTiming.departureTime.nanoseconds;
+                data["_endTimeNanoseconds"] = _journeyWithTiming.arrivalTime.nanoseconds;
                 data["_initialProgress"] = _initialProgress;
                 data["_partialProgress"] = _partialProgress;
                 data["transportType"] = transportType;
