@@ -280,8 +280,8 @@ namespace GameData.Multiplayer {
 
 		public IList<Ghost> LoadAvailableGhosts () {
 			// Only local completion files are loaded, and only those whose index is made of digits
-			// 0 to 7; remote ghosts saved by playthrough id are never loaded here.
-			List<Ghost> ghosts = UserData.EntriesMatching ("^" + ghostsUserDataDir + "completion[0-7]+[.]bson$")
+			// 0 to 9; remote ghosts saved by playthrough id are never loaded here.
+			List<Ghost> ghosts = UserData.EntriesMatching ("^" + ghostsUserDataDir + "completion[0-9]+[.]bson$")
 				.Select<string, Ghost> (ghostPath =>
 					{
 						Ghost ghost;
