@@ -21,9 +21,8 @@ public static class GameObjectExtensions
         var components = go.GetComponentsInChildren<T>();
         if (components != null && components.Length > 0)
         {
-            // Single throws unless exactly one match sits on a direct child, including when
-            // matches exist only deeper down.
-            component = components.Single(c => c.transform.parent == go.transform);
+            // The first match on a direct child wins; null when matches exist only deeper down.
+            component = components.FirstOrDefault(c => c.transform.parent == go.transform);
         }
 
         return component;
