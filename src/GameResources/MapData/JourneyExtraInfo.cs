@@ -143,7 +143,7 @@ namespace GameResources.MapData {
 			_cost = MoneyValue.ForPounds(infoData["cost"].ToObject<int>());
 			_departuresPerWeek = infoData["departures"].ToObject<int>();
 			_bannedDepartureDay = infoData.ChildAsObject<int>("neverLeaveOn");
-			_tags = infoData.ChildAsObject<List<string>>("tags");
+			_tags = infoData.ChildAsObject<List<string>>("tags") ?? new List<string>();
 			_luggage = new JourneyLuggageInfo(this, infoData["luggage"]);
 			_routeNameForUseInClues = infoData.ChildAsObject<string>("clueRouteName");
 			if (_routeNameForUseInClues == null) _routeNameForUseInClues = name;
