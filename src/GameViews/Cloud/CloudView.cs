@@ -142,9 +142,8 @@ namespace GameViews.Cloud
 			var newMenuMode = MenuMode.Hidden;
 
 			var cameraTarget = game.globeCameraControls.targetObject;
-			// This dereferences cameraTarget before the null check on the next line, so a null
-			// target throws here.
-			var playerDotSelected = cameraTarget.GetComponentWhichImplements<Globe.PlayerDot>() != null;
+			// A null target counts as neither the player dot nor a city marker being selected.
+			var playerDotSelected = cameraTarget != null && cameraTarget.GetComponentWhichImplements<Globe.PlayerDot>() != null;
             var city = cameraTarget != null ? cameraTarget.GetComponentWhichImplements<Globe.ICity>() : null;
 			var cityMarkerSelected = (city != null);
 
