@@ -101,7 +101,7 @@ namespace GameViews.Converse
 				isEnabled ? backgroundNormalColor : backgroundDisabledColor, 0.1f);
 			
 			contentColorTween.Tween(contentColorTween.currentValue,
-				ColorX.SetAlpha(contentColorTween.currentValue, isEnabled ? 0.1f : 0.3f), 0.1f);
+				ColorX.SetAlpha(contentColorTween.currentValue, isEnabled ? 1f : 0.3f), 0.1f);
 		}
 		
 		protected virtual void ApplyContentColor()
