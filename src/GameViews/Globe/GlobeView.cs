@@ -83,16 +83,17 @@ namespace GameViews.Globe {
 		}
 		public Vector3 ScreenPositionToUIPosition(Vector3 screenPosition)
 		{
-			Vector3 viewportPosition = uiCanvas.worldCamera.ScreenToViewportPoint (screenPosition);
+			Camera screenCamera = uiCanvas.worldCamera != null ? uiCanvas.worldCamera : Camera.main;
+			Vector3 viewportPosition = screenCamera.ScreenToViewportPoint (screenPosition);
 			return ViewportPositionToUIPosition(viewportPosition);
 		}
 		public Vector3 ViewportPositionToUIPosition(Vector3 viewportPosition)
 		{
 			// A canvas without a worldCamera falls back to the main camera.
 			Camera camera = uiCanvas.worldCamera != null ? uiCanvas.worldCamera : Camera.main;
-			Vector3 uiPosition = camera.ViewportToWorldPoint (viewportPosition);
-			// This pushes the point out to the canvas plane along the camera's forward direction.
-			return uiPosition + camera.transform.forward * uiCanvas.planeDistance;
+			// The point is placed on the canvas plane, planeDistance in front of the camera.
+			viewportPosition.z = uiCanvas.planeDistance;
+			return camera.ViewportToWorldPoint (viewportPosition);
 		}
 		public Canvas uiCanvas { get { return _uiCanvas; } }
 
