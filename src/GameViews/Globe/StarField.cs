@@ -46,7 +46,7 @@ namespace GameViews.Globe
 		}
 
 		void UpdateSpin () {
-			var currTime = clock.currentTime;
+			var currTime = clock != null ? clock.currentTime : _prevSpinUpdateTime;
 			var timeSincePrevUpdate = currTime - _prevSpinUpdateTime;
 
 			_prevSpinUpdateTime = currTime;
