@@ -95,7 +95,9 @@ namespace GameViews.InfoCard {
         protected override void OnFullyHiddenEnd() {
 	        base.OnFullyHiddenEnd();
 	        // Snaps with no animation while hidden, so the next show starts on the best card.
-	        TweenToCardView(GetBestTargetCard(), 0f);
+	        InfoCardView targetCard = GetBestTargetCard();
+	        if (targetCard == null) { return; }
+	        TweenToCardView(targetCard, 0f);
         }
         
         
