@@ -248,7 +248,7 @@ namespace GameViews.Item
                             validHoveredSuitcaseView.Buy();
                             ICityInfo city = Game.Static.player.currentCity;
                             if (city != null) {
-                                if (GameData.Static.markets.PriceOfSuitcaseInMarket(city).pence > 0) {
+                                if (GameData.Static.markets.PriceOfSuitcaseInMarket(city).pence > 0 && game.gameAudio != null) {
                                     game.gameAudio.sfxController.PlayCoin(GameData.Static.markets.PriceOfSuitcaseInMarket(city));
                                 }
                             }
