@@ -42,7 +42,7 @@ namespace GameViews.Luggage
 
         public Vector2 SuitcasePositionToWorldPosition(Game.Luggage.SuitcasePosition suitcasePosition)
         {
-            return SuitcasePositionToLocalPosition(suitcasePosition) + (Vector2)rectTransform.position;
+            return Vector2.Scale(SuitcasePositionToLocalPosition(suitcasePosition), (Vector2)rectTransform.lossyScale) + (Vector2)rectTransform.position;
         }
 
         public Vector2 SuitcasePositionToLocalPosition(Game.Luggage.SuitcasePosition suitcasePosition)
@@ -68,7 +68,7 @@ namespace GameViews.Luggage
 
         public Vector2 SuitcasePositionToScreenPosition(Game.Luggage.SuitcasePosition suitcasePosition)
         {
-            return new Vector2(rectTransform.position.x, rectTransform.position.y) - new Vector2(rectTransform.GetWidth() * rectTransform.lossyScale.x * 0.5f, rectTransform.GetHeight() * rectTransform.lossyScale.y) + Vector2.Scale((Vector2)suitcasePosition, itemBlockSize);
+            return new Vector2(rectTransform.position.x, rectTransform.position.y) - new Vector2(rectTransform.GetWidth() * rectTransform.lossyScale.x * 0.5f, rectTransform.GetHeight() * rectTransform.lossyScale.y * 0.5f) + Vector2.Scale((Vector2)suitcasePosition, itemBlockSize);
         }
 
         public Vector2 SuitcasePositionToGUIScreenPosition(Game.Luggage.SuitcasePosition suitcasePosition)
