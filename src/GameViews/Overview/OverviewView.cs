@@ -268,11 +268,11 @@ namespace GameViews.Overview
 
 			var unescapedUrl = "http://" + domainSuffix + "/80days/journeys/?id=" + currentPlaythroughId;
 			if(displayName != null) {
-				// The display name goes in unescaped here; the whole URL is escaped below.
-				unescapedUrl += "&playerName=" + displayName;
+				// Only the display name is escaped, so it cannot alter the other parameters.
+				unescapedUrl += "&playerName=" + Utils.WWW.EscapeURL(displayName);
 			}
 			unescapedUrl += "&platform=desktop";
-			var urlStr = Utils.WWW.EscapeURL(unescapedUrl);
+			var urlStr = unescapedUrl;
 
 			var questionData2 = new FullScreenQuestion.QuestionData ();
 			questionData2.titleText = "Share";
