@@ -443,18 +443,17 @@ namespace GameViews.Settings
 
                 string recipient = "80days-feedback-desktop@studio.example";
 
-                string mailToLink = "mailto:" + recipient + "?subject=" + subject;
+                string mailToLink = "mailto:" + recipient + "?subject=" + Utils.WWW.EscapeURL(subject);
                 if (body != null)
-                    mailToLink += "&body=" + body;
+                    mailToLink += "&body=" + Utils.WWW.EscapeURL(body);
 
-                // The whole link, including the mailto prefix and separators, goes through the
-                // escape call before opening.
-                mailToLink = Utils.WWW.EscapeURL(mailToLink);
+                // Only the subject and body values go through the escape call; the mailto prefix
+                // and separators stay as they are.
                 Application.OpenURL(mailToLink);
             };
 
             if (sendSaveFile) {
-                    byte[] saveData = game.latestSaveData;
+                    byte[] saveData = game != null ? game.latestSaveData : null;
                     if (saveData != null) {
                     // Show a loading screen while we're uploading
                     QuestionData question = default(QuestionData);
