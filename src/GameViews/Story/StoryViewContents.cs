@@ -79,6 +79,9 @@ namespace GameViews.Story {
 				_storyContinueElement = null;
 			}
 
+			if (_lastPickedChoiceElement != null) {
+				Destroy(_lastPickedChoiceElement.gameObject);
+			}
 			_lastPickedChoiceElement = null;
 
 			var scrollContentsRectTransform = _scrollContentsObj.transform as RectTransform;
@@ -151,7 +154,8 @@ namespace GameViews.Story {
 			var newContentObject = contentObjects[0];
 			var nextFadeStartTime = 0.0f;
 
-			if (_lastPickedChoiceElement != null && newContentObject is string) {
+			var pickAlreadyMorphed = _lastPickedChoiceElement != null && _contentFlowElements.Contains(_lastPickedChoiceElement.GetComponent<StoryViewElement>());
+			if (_lastPickedChoiceElement != null && !pickAlreadyMorphed && newContentObject is string) {
 				var inputString = (string) newContentObject;
 				var layoutController = _lastPickedChoiceElement.GetComponent<SentenceLayoutController>();
 
@@ -162,7 +166,7 @@ namespace GameViews.Story {
 
 				contentObjects.RemoveAt(0);
 				_contentFlowElements.Add(_lastPickedChoiceElement.GetComponent<StoryViewElement>());
-			} else {
+			} else if (!pickAlreadyMorphed) {
 				// Without a morph, drop the pick so a later call cannot reuse it.
 				_lastPickedChoiceElement = null;
 			}
