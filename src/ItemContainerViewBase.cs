@@ -65,10 +65,11 @@ public abstract class ItemContainerViewBase : MarketLuggageViewRectTransformUIBa
     }
 
 	protected void ClearItemSlotItems() {
-		// This iterates backwards over every slot and passes each slot's item without checking
-		// whether it is empty.
+		// This iterates backwards over every slot and passes each non-empty slot's item.
 		for (int i = itemSlots.Count -1; i >= 0; i--) {
-			DestroyItemView(itemSlots[i].item);
+			if (!itemSlots[i].IsEmpty) {
+				DestroyItemView(itemSlots[i].item);
+			}
 		}
 	}
     
