@@ -68,11 +68,11 @@ public class KeyboardScroll : MonoBehaviour {
         // Right wins when both keys are held; holding right at the right edge falls through to
         // left or slowing down.
         if (this.canScrollRight && Input.GetKey(KeyCode.RightArrow) && (this.scrollRect.horizontalNormalizedPosition < 1)) {
-            Accelerate(ref this._scrollVelocity.x, this.scrollVelocity.x, GetAcceleration(timeSpentHoldingRight));
+            Accelerate(ref this._scrollVelocity.x, -this.scrollVelocity.x, GetAcceleration(timeSpentHoldingRight));
             this.timeSpentHoldingRight += Time.deltaTime;
         }
         else if (this.canScrollLeft && Input.GetKey(KeyCode.LeftArrow) && (this.scrollRect.horizontalNormalizedPosition > 0)) {
-            Accelerate(ref this._scrollVelocity.x, -this.scrollVelocity.x, GetAcceleration(timeSpentHoldingLeft));
+            Accelerate(ref this._scrollVelocity.x, this.scrollVelocity.x, GetAcceleration(timeSpentHoldingLeft));
             this.timeSpentHoldingLeft += Time.deltaTime;
         }
         else {
