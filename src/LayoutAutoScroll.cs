@@ -72,6 +72,9 @@ public class LayoutAutoScroll : MonoBehaviour {
 
         this.accelerateYTimer = new Timer();
         this.accelerateYTimer.OnComplete += HandleOnCompleteAccelerateYTimer;
+
+        this.scrollingX = this._scrollingX;
+        this.scrollingY = this._scrollingY;
     }
 
     private void HandleOnCompleteAccelerateXTimer() {
