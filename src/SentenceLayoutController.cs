@@ -73,12 +73,14 @@ public class SentenceLayoutController : MonoBehaviour, ILayoutGroup, ILayoutElem
 					xEnd = childWidth + spaceWidth;
 				}
 
-				// The closure captures x and y, which change later in the loop, so the Animate
-				// callback reads whatever values they hold when it runs.
+				// The closure captures copies of x and y taken here, so the Animate callback
+				// places the word at this position whenever it runs.
+				float wordX = x;
+				float wordY = y;
 				if (positionWords && !childRect.animating) {
 					childRect.Animate(
                         animationDuration, () => {
-							wordRect.anchoredPosition = new Vector2(x, y);
+							wordRect.anchoredPosition = new Vector2(wordX, wordY);
 
 							if (pixelEdgeAlignment) {
 								Vector3 roundPos = wordRect.position;
