@@ -417,9 +417,8 @@ public class StoreWrapper : MonoBehaviour
 	private void UploadAnyPendingChanges()
 	{
 		Utils.Store.IStore currentStore = StoreWrapper.currentStore;
-		// This dereferences the store without a null check, so Update relies on
-		// Utils.Store.currentStore never being null.
-		if (!currentStore.isInitialised)
+		// Nothing is uploaded while no store is set or the store is not yet initialised.
+		if (currentStore == null || !currentStore.isInitialised)
 		{
 			return;
 		}
