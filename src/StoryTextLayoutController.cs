@@ -299,8 +299,6 @@ public class StoryTextLayoutController : LayoutGroup
                     // back up by one line.
                     yOffset -= sentenceLayout.lineHeight;
                 }
-
-                sentenceTrailingWidth = sentenceLayout.trailingLineWidth;
             }
 
             // Inactive children and non-sentences keep their current height; active sentences are
@@ -341,6 +339,11 @@ public class StoryTextLayoutController : LayoutGroup
                 {
                     positionAct();
                 }
+            }
+
+            if (sentenceLayout)
+            {
+                sentenceTrailingWidth = sentenceLayout.trailingLineWidth;
             }
 
             yOffset += childHeight;
