@@ -81,8 +81,8 @@ namespace Teltedor
             get {
                 JObject data = new JObject();
                 data["Variables"] = JToken.FromObject(this.variables);
-                // Empty read counts and indices are left out; the setter keeps its current
-                // dictionaries when these keys are absent.
+                // Empty read counts and indices are left out; the setter treats these keys as
+                // empty when they are absent.
                 if (this._readCounts != null && this._readCounts.Count > 0) {
                     data["ReadCounts"] = JToken.FromObject(this._readCounts);
                 }
@@ -98,10 +98,14 @@ namespace Teltedor
                 if (data["ReadCounts"] != null) {
                     IDictionary< string, int > builtinCounts = data.ChildAsObject< IDictionary< string, int > >("ReadCounts");
                     this._readCounts = new Dictionary< string, int >(builtinCounts);
+                } else {
+                    this._readCounts = new Dictionary< string, int >();
                 }
                 if (data["SequenceElementIndices"] != null) {
                     IDictionary< string, int > builtinCounts     = data.ChildAsObject< IDictionary< string, int > >("SequenceElementIndices");
                     this._sequenceElementIndices = new Dictionary< string, int >(builtinCounts);
+                } else {
+                    this._sequenceElementIndices = new Dictionary< string, int >();
                 }
             }
         }
