@@ -58,13 +58,16 @@ namespace Teltedor
                 Dictionary<string, object> dict = new Dictionary<string, object>();
 
                 // Walks from the direct parent up to the root, so a stitch sees every enclosing
-                // knot's declarations. Dictionary.Add throws if two ancestors declare the same
-                // name.
+                // knot's declarations. If two ancestors declare the same name, the nearer one
+                // shadows the outer one.
                 for (Knot ancestor = this.parent; ancestor != null; ancestor = ancestor.parent)
                 {
                     foreach (KeyValuePair<string, object> pair in ancestor.variableDeclarations)
                     {
-                        dict.Add(pair.Key, pair.Value);
+                        if (!dict.ContainsKey(pair.Key))
+                        {
+                            dict.Add(pair.Key, pair.Value);
+                        }
                     }
                 }
 
