@@ -170,7 +170,7 @@ namespace Teltedor
 
             // Notify observer which variables have been reset
             var deleted = oldContext.variables.Except(variables);
-            IDictionary<string, object> deletedVariableDict = deleted.ToDictionary(p => p.Key, p => p.Value);
+            IDictionary<string, object> deletedVariableDict = deleted.ToDictionary(p => p.Key, p => variables.ContainsKey(p.Key) ? variables[p.Key] : null);
             this.NotifyObserverOfUpdatedVariables(deletedVariableDict);
         }
 
@@ -229,7 +229,7 @@ namespace Teltedor
 
         private void NotifyObserverOfUpdatedVariables(IDictionary<string, object> updatedVariables)
         {
-            if (storyVariableObserver != null)
+            if (storyVariableObserver != null && updatedVariables != null)
             {
                 foreach (KeyValuePair<string, object> pair in updatedVariables)
                 {
@@ -270,8 +270,7 @@ namespace Teltedor
         {
             get
             {
-                // With no chunks the result is null, and notifying would then throw on the
-                // foreach.
+                // With no chunks the result is null, and nothing is notified.
                 LogicContext previousLogicContext = null;
                 int numberOfChunks = chunks.Count;
                 if (numberOfChunks >= 2)
