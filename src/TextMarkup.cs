@@ -48,6 +48,9 @@ public static class TextMarkup
 				// The postfix is searched from the same offset as the prefix, so sections of one
 				// style must not nest.
 				var sectionPostfixTokenStart = markedUpText.IndexOf(style.markupPostfixToken, offset);
+				if (sectionPostfixTokenStart < 0) {
+					break;
+				}
 				var sectionPostfixTokenEnd = sectionPostfixTokenStart + style.markupPostfixToken.Length;
 
 				offset = sectionPostfixTokenEnd;
@@ -218,7 +221,7 @@ public static class TextMarkup
 
 					correctedString += StringFromCharacterRange(characters, endOfQuote, i - 1);
 					
-					startIndexOfLiteralRange = i + 1;
+					startIndexOfLiteralRange = Mathf.Min(i + 1, characters.Length);
 					// Space and punctuation state is reset so nothing carries across the literal
 					// range.
 					IndexOfFirstSpaceInInvalidSpaceRun = -1;
