@@ -43,9 +43,9 @@ public abstract class ViewAutoResizerBase : MonoBehaviour {
 
 	protected virtual Vector2 GetLerpedTargetSize(Vector2 targetSize) {
 		if (resizeSpeed > 0) {
-			// The step grows with Time.unscaledTime, the total time since startup, not the frame
-			// delta, so later resizes take larger steps.
-			return new Vector2(Maths.MoveTowards(transform.sizeDelta.x, targetSize.x, resizeSpeed * Time.unscaledTime), Maths.MoveTowards(transform.sizeDelta.y, targetSize.y, resizeSpeed * Time.unscaledTime));
+			// The step scales with Time.unscaledDeltaTime, the time since the last frame, so the
+			// resize speed stays constant.
+			return new Vector2(Maths.MoveTowards(transform.sizeDelta.x, targetSize.x, resizeSpeed * Time.unscaledDeltaTime), Maths.MoveTowards(transform.sizeDelta.y, targetSize.y, resizeSpeed * Time.unscaledDeltaTime));
 
 		}
 		return targetSize;
