@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using Game.Player;
 using GameResources.Items;
 using GameResources.MapData;
@@ -60,9 +61,9 @@ namespace Game
                         incidentObject["transportType"] = transportType;
                     }
                 
-                    // Stored as text in the form "{x, y}". ToString uses the current culture, so
-                    // the decimal separator can vary between devices.
-                    incidentObject["coordinates"] = string.Concat("{", coordinates.x.ToString(), ", ", coordinates.y.ToString(), "}");
+                    // Stored as text in the form "{x, y}", with '.' as the decimal separator
+                    // whatever the device's locale.
+                    incidentObject["coordinates"] = string.Concat("{", coordinates.x.ToString(CultureInfo.InvariantCulture), ", ", coordinates.y.ToString(CultureInfo.InvariantCulture), "}");
                     incidentObject["clockTime"] = clockTime.minutes;
                     
                     if (gameEvent != null)

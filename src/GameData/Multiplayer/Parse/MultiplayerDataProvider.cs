@@ -126,11 +126,11 @@ namespace GameData.Multiplayer.Parse {
 		}
 
 		/// <summary>
-		/// Coordinates written as "{x, y}" in the current culture's number format.
+		/// Coordinates written as "{x, y}" with '.' as the decimal separator.
 		/// </summary>
 		private static Vector2 CoordinatesFromString(string coordinates) {
 			var parts = coordinates.Trim('{', '}').Split(new[] { ", " }, StringSplitOptions.None);
-			return new Vector2(float.Parse(parts[0], CultureInfo.CurrentCulture), float.Parse(parts[1], CultureInfo.CurrentCulture));
+			return new Vector2(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture));
 		}
 
 		private bool _isRefreshing;
