@@ -246,6 +246,9 @@ public class GameJobsTests
 		var costIcon = UnityEngine.Object.FindObjectsOfType<GameViews.Globe.Impl.JourneyCostIcon>().Single(icon => icon.name == "SelectedJourneyCostIcon");
 		Assert.IsTrue(costIcon.isShown);
 		Assert.AreEqual(GameData.Static.journeyData.CostOfTicketForJourney(journey), costIcon.cost);
+		// The tag stands on the screen over the midpoint of the route.
+		Vector3 midpoint = GameViews.Static.globeView.GlobeNormalToWorldPosition(GlobeMaths.CoordinatesToWorld(journey.GetCoordinatesAtDistance(0.5f * journey.surfaceDistance)));
+		Assert.Less(Vector2.Distance(Camera.main.WorldToScreenPoint(midpoint), RectTransformUtility.GetScreenRect((RectTransform)costIcon.transform).center), 1f);
 		CollectionAssert.IsEmpty(GameScenes.exceptions);
 	}
 
