@@ -91,6 +91,11 @@ public class ViewTests
 		Assert.AreEqual(money - cost, player.money);
 		CollectionAssert.AreEqual(new[] { "DepartureViewControllerRequestedClose" }, _events);
 		GameScenes.RunUntil(() => view.isFullyHidden, "the departure view to close");
+
+		// A story on the way that delays the arrival by an hour keeps its day.
+		var arrival = player.activeJourney.arrivalTime;
+		Game.Static.game.story.TriggerAction("ChangeArrivalTime", new Dictionary<string, object> { { "by", 1 } });
+		Assert.AreEqual(arrival + Utils.Time.ForHours(1), player.activeJourney.arrivalTime);
 	}
 
 	[Test]
