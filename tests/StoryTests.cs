@@ -55,14 +55,20 @@ public class StoryTests
 		return string.Concat(chunk.Content.OfType<string>());
 	}
 
-	[Test]
-	public void StoryRunsOptionsVariablesAndActions()
+	static Story CreateStory(string json)
 	{
 		var storyObject = new GameObject("Story");
 		storyObject.SetActive(false);
 		var story = storyObject.AddComponent<Story>();
-		story.mainJSON = new TextAsset(kStory);
+		story.mainJSON = new TextAsset(json);
 		storyObject.SetActive(true);
+		return story;
+	}
+
+	[Test]
+	public void StoryRunsOptionsVariablesAndActions()
+	{
+		Story story = CreateStory(kStory);
 
 		var actions = new List<IDictionary<string, object>>();
 		story.RegisterForAction("StartBankTimer", arguments => actions.Add(arguments));
@@ -91,5 +97,22 @@ public class StoryTests
 		Assert.IsFalse(story.IsFinished);
 		story.ContinueFrom(second.Options[1].linkPath);
 		Assert.IsTrue(story.IsFinished);
+	}
+
+	[Test]
+	public void LoadedStateTakesBackTheVisitsMadeAfterItsSave()
+	{
+		Story story = CreateStory(@"{
+			""initial"": ""club"",
+			""variables"": {},
+			""stitches"": { ""club"": { ""content"": { ""sequence"": [ ""First visit."", ""Second visit."" ] } } }
+		}");
+		var saved = story.state.tokenOfData;
+		Assert.AreEqual("First visit.", Text(story.ContinueFrom("club")));
+		// The game keeps the logic and drops the chunks when a story section ends.
+		story.state.ResetChunksPreservingLogic();
+
+		story.state.LoadFromToken(saved, story);
+		Assert.AreEqual("First visit.", Text(story.ContinueFrom("club")));
 	}
 }
