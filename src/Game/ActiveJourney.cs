@@ -238,12 +238,12 @@ namespace Game {
             get {
                 Time nextChunkTime = Time.zero;
 
-                // Despite their names, these locals hold full start and arrival times, not time of
-                // day, so the clamps below compare absolute times.
-                var startTimeOfDay = startTime;
-                var arrivalTimeOfDay = arrivalTime;
+                // These locals hold full start and arrival times, not time of day, so the clamps
+                // below compare absolute times.
+                var journeyStartTime = startTime;
+                var journeyArrivalTime = arrivalTime;
 
-                var expectedFirstContentTime = startTimeOfDay + Time.ForHours(1);
+                var expectedFirstContentTime = journeyStartTime + Time.ForHours(1);
 
                 if (departureContentPending) {
                     nextChunkTime = expectedFirstContentTime;
@@ -282,8 +282,8 @@ namespace Game {
                         var expectedTimeOffLine = Time.ForDays(arrivalDayNumber) + Time.ForHours(4);
 
                         // Keep it all on the same day
-                        var expectedStart = startTimeOfDay + Time.ForHours(2);
-                        var expectedEnd = arrivalTimeOfDay - Time.ForHours(1);
+                        var expectedStart = journeyStartTime + Time.ForHours(2);
+                        var expectedEnd = journeyArrivalTime - Time.ForHours(1);
 
                         nextChunkTime = Time.Clamp(Time.Max(requestedTime, expectedTimeOffLine), expectedStart, expectedEnd);
                     }
@@ -380,9 +380,9 @@ namespace Game {
             var journey = this.journey;
 
             var result = new Dictionary<string, ICastMember>();
-            foreach (var castPair in allCast.Values) {
-                if (castPair.IsOnJourney(journey)) {
-                    result[castPair.name] = castPair;
+            foreach (var castMember in allCast.Values) {
+                if (castMember.IsOnJourney(journey)) {
+                    result[castMember.name] = castMember;
                 }
             }
 

@@ -448,16 +448,15 @@ namespace Game
         #region IMultiplayerData
         public GameData.Multiplayer.Ghost CreatePlayerGhost()
         {
-            var someone = player;
-            var result = new GameData.Multiplayer.Ghost(someone.routeHistory)
+            var result = new GameData.Multiplayer.Ghost(player.routeHistory)
             {
-                incidents = someone.historyOfIncidents,
+                incidents = player.historyOfIncidents,
                 lastUpdated = DateTime.UtcNow,
                 parsePlaythrough = currentPlaythrough,
                 completionIndex = numberOfCompletions,
-                completedTrip = someone.completedRunthrough,
-                haveDied = someone.haveDied,
-                coordinates = someone.coordinates,
+                completedTrip = player.completedRunthrough,
+                haveDied = player.haveDied,
+                coordinates = player.coordinates,
                 time = clock.currentTime,
                 playerName = playerName,
                 isLocalPlayer = true
@@ -677,10 +676,6 @@ namespace Game
         /// </summary>
         public void Save()
         {
-            // This copy is not consulted below. Saving still goes ahead while injection has set
-            // the flag.
-            var savesAreDisabled = _savesAreDisabled;
-
             if (Utils.Test.isRunningTests)
             {
                 // Saving requires Unity to be running in a runtime, which it is not, when running tests.

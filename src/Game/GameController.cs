@@ -611,15 +611,15 @@ namespace Game
         {
             // The event data must contain "knot" as a string and "context" as a StoryType. A
             // missing key throws, and a wrong type fails the cast.
-            string story = (string)userData["knot"];
+            string knot = (string)userData["knot"];
             StoryType context = (StoryType)userData["context"];
             // Explore stories wait for any new-route demonstration to finish. All other contexts
             // open immediately.
             if (context == StoryType.Explore) {
-                ExporeCityWithKnot(story);
+                ExporeCityWithKnot(knot);
             }
             else {
-                OpenStory(story, context);
+                OpenStory(knot, context);
             }
         }
 
@@ -1343,14 +1343,14 @@ namespace Game
         private void PrologueCameraZoomSequence()
         {
             introView.isShown = true;
-            var _mapObject = globeView.cityManager.GetCityWithName("London").GetGameObject();
+            var londonObject = globeView.cityManager.GetCityWithName("London").GetGameObject();
 
             var introSequenceLength = introView.sequenceLength;
             var descentDuration = introSequenceLength + 3;
             var showCitiesTime = descentDuration - 10;
             var transitionInTheCities = showCitiesTime - 3;
 
-            globeCameraControls.StartPrologueDescentWithDurationTargetObject(descentDuration, _mapObject);
+            globeCameraControls.StartPrologueDescentWithDurationTargetObject(descentDuration, londonObject);
             AddTimer(() => PrologueShowCities (), Utils.Time.ForSeconds(transitionInTheCities));
             AddTimer(() => PrologueComplete (), Utils.Time.ForSeconds(showCitiesTime));
             AddTimer(() => IntroSequenceComplete (), Utils.Time.ForSeconds(introSequenceLength));
@@ -1608,11 +1608,9 @@ namespace Game
         {
             var target = game.globeCameraControls.targetObject;
             var city = target.GetComponentWhichImplements<ICity>();
-            // This local shadows the player property, which is why this.player is used on the next
-            // line.
-            var player = target.GetComponentWhichImplements<PlayerDot>();
+            var playerDot = target.GetComponentWhichImplements<PlayerDot>();
 
-            var showCloud = (this.player.activeJourney != null && player != null) || city != null;
+            var showCloud = (player.activeJourney != null && playerDot != null) || city != null;
 
             if (showCloud)
             {

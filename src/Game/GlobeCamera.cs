@@ -389,10 +389,10 @@ namespace Game
             // The wrap picks the shorter way round. For example, from 3 rad to -3 rad is a step of
             // about +0.28, not -6.
             heading = Utils.Maths.Wrap(heading, -Mathf.PI, Mathf.PI);
-            float rollSpeed = rollSpeedMultiplier * heading;
+            float targetRollSpeed = rollSpeedMultiplier * heading;
             // The change in roll speed per frame is capped by rollAcceleration, so heading changes
             // ease in instead of jumping.
-            this.rollSpeed = Utils.Maths.MoveTowards(this.rollSpeed, rollSpeed, rollAcceleration * ds);
+            this.rollSpeed = Utils.Maths.MoveTowards(this.rollSpeed, targetRollSpeed, rollAcceleration * ds);
             rollHeading += this.rollSpeed * ds;
         }
         
@@ -402,7 +402,7 @@ namespace Game
             float distanceMaximumTiltRadians = distanceBasedMaximumTilt * 0.5f * Mathf.PI;
             // Tilt fades with height. At height 0 it is the full maximum, at 1.5 it is (0.5)^2 = a
             // quarter of the maximum, and at 3 or more it is zero.
-            return (float)Mathf.Pow(1 - Mathf.Clamp01(distanceFromSurface / 3f), 2) * distanceMaximumTiltRadians;
+            return Mathf.Pow(1 - Mathf.Clamp01(distanceFromSurface / 3f), 2) * distanceMaximumTiltRadians;
         }
 
         // Here we begin to consider radians in terms of rotation around

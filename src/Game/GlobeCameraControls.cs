@@ -68,7 +68,7 @@ public class GlobeCameraControls : MonoBehaviour
   EventHandler<DynamicEvent.Args> _userScrollHeldMouse_End;
   EventHandler<DynamicEvent.Args> _uiZoomButton_ClickedHandler;
   bool _panHasBeenCancelled;
-  float _zoomYReference = float.MaxValue;
+  float _zoomYReference = kInvalidZoomYReference;
   float _zoomYPrevPos = float.MaxValue;
   float _zoomYCurrPos = float.MaxValue;
   float _scrollZoomOffset;
@@ -106,7 +106,7 @@ public class GlobeCameraControls : MonoBehaviour
 
   public Vector2 lookAtCoordinates { get { return globeCamera.lookAtCoordinates; } }
   public float distanceFromSurface { get { return globeCamera.distanceFromSurface; } }
-  public float userCameraFloor { get { return 0.05f; } }
+  public float userCameraFloor { get { return GlobeCamera.kUserCameraFloor; } }
 
   public Vector3 LookAtPointForCoords(Vector2[] coordinates)
   {
@@ -130,7 +130,6 @@ public class GlobeCameraControls : MonoBehaviour
   {
     globeCamera.Reset ();
 
-    const float kOrdinaryMaximumTilt = 0.8f;
     globeCamera.distanceBasedMaximumTilt = kOrdinaryMaximumTilt;
 
     _physicallyZoomed = false;
@@ -360,7 +359,7 @@ public class GlobeCameraControls : MonoBehaviour
       maxBaseCameraTilt = 0.5f;
       tiltOffset = 0.1f;
     }
-    float tiltSpeed = 30.0f * deltaTime;
+    float tiltSpeed = GlobeCamera.kDeltaTimeToOrigTimeStepMultiplier * deltaTime;
     globeCamera.distanceBasedMaximumTilt = Utils.Maths.MoveTowards (
       globeCamera.distanceBasedMaximumTilt, maxBaseCameraTilt, tiltSpeed * kFastRollHeadingAcceleration);
 
@@ -388,7 +387,7 @@ public class GlobeCameraControls : MonoBehaviour
 
   void UpdateTravelMode(float deltaTime)
   {
-    float travelModeModifyStep = 30.0f * deltaTime;
+    float travelModeModifyStep = GlobeCamera.kDeltaTimeToOrigTimeStepMultiplier * deltaTime;
     float targetTravelModeSlider = (mode == Mode.TravelTrack) ? 1 : 0;
     _travelModeSlider = Utils.Maths.MoveTowards (_travelModeSlider, targetTravelModeSlider,
                                          travelModeModifyStep);
@@ -408,7 +407,7 @@ public class GlobeCameraControls : MonoBehaviour
 
   void UpdateZoomedMode(float deltaTime)
   {
-    float zoomModeModifyStep = 30.0f * deltaTime;
+    float zoomModeModifyStep = GlobeCamera.kDeltaTimeToOrigTimeStepMultiplier * deltaTime;
     if (isZoomed) {
       // The zoom tilt only builds once the camera is under 0.3 from the surface.
       if (globeCamera.distanceFromSurface < kZoomedModeTiltBeginDistance) {
@@ -462,7 +461,7 @@ public class GlobeCameraControls : MonoBehaviour
   void UpdateElasticTracking(float deltaTime)
   {
     if (mode == Mode.ElasticTracking) {
-      float step = 30f * deltaTime;
+      float step = GlobeCamera.kDeltaTimeToOrigTimeStepMultiplier * deltaTime;
       Vector2 normalizedTarget = globeCamera.target;
       // The step is 30 * deltaTime * elasticLerp. Example: at 30 fps with the default 0.2, it
       // closes 20% of the gap each frame.
@@ -551,11 +550,11 @@ public class GlobeCameraControls : MonoBehaviour
       float normDistanceFromSurface = kMinimumVicinityNearnessThreshold;
       float latitudeSpeed = 0.05f;
       float maxVicinityDistance = 2.0f;
-      float longitude = 0.4f;
+      float targetLatitude = 0.4f;
 
       Vector2 oldDriftSpeed = globeCamera.driftSpeed;
       // The vertical drift pulls lookAtCoordinates.y toward 0.4.
-      float dLookAtY = latitudeSpeed * (longitude - globeCamera.lookAtCoordinates.y);
+      float dLookAtY = latitudeSpeed * (targetLatitude - globeCamera.lookAtCoordinates.y);
       Vector2 noLongitudeDriftSpeed = new Vector2 (rightDriftSpeed, dLookAtY);
       // The frame time is used as the blend factor, so the drift eases toward the auto-spin drift
       // instead of snapping to it.
@@ -823,7 +822,7 @@ public class GlobeCameraControls : MonoBehaviour
     float normalizedZoomYPos = zoomYPos / Camera.main.pixelHeight;
     // float.MaxValue marks "no drag in progress". The first event of a drag sets both the
     // reference and the previous position, so the first frame's delta is 0.
-    if (_zoomYReference == float.MaxValue) {
+    if (_zoomYReference == kInvalidZoomYReference) {
       _zoomYReference = normalizedZoomYPos;
       _zoomYPrevPos = normalizedZoomYPos;
     }
@@ -833,7 +832,7 @@ public class GlobeCameraControls : MonoBehaviour
 
   void OnRightMouseZoomEnded()
   {
-    _zoomYReference = float.MaxValue;
+    _zoomYReference = kInvalidZoomYReference;
     _zoomYPrevPos = float.MaxValue;
     _zoomYCurrPos = float.MaxValue;
   }

@@ -930,7 +930,7 @@ namespace Game
 					ICollection<IJourneyInfo> journeysAlreadyRevealed = journeyRevealController.journeysAlreadyRevealed;
 					ICollection<IJourneyInfo> journeysBeingRevealed = journeyRevealController.journeysBeingRevealed;
 					
-					Action<IJourneyMutable> tempFunc = (IJourneyMutable currJourney) =>
+					Action<IJourneyMutable> updateJourneyAppearance = (IJourneyMutable currJourney) =>
 					{
 						IJourneyInfo journeyInfo = currJourney.journeyInfo;
 						
@@ -1033,7 +1033,7 @@ namespace Game
 					
 					foreach(IJourneyMutable mutableJourney in journeys)
 					{
-						tempFunc(mutableJourney);
+						updateJourneyAppearance(mutableJourney);
 					}
 
 					if (game != null)
@@ -1042,7 +1042,7 @@ namespace Game
 						// globe's journeys.
 						foreach(IJourneyMutable ghostJourney in game.customJourneys.customJourneysMutable.Values)
 						{
-							tempFunc(ghostJourney);
+							updateJourneyAppearance(ghostJourney);
 						}
 					}
 				}

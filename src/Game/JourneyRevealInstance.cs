@@ -22,7 +22,7 @@ namespace Game
         /// </summary>
         private const float kSkipSpeedMultiplier = 5f;
         private const float kFastFillSpeed = 0.14999999f;
-        private const float kTimeBasedFillSpeedMultiplayer = 0.5f;
+        private const float kTimeBasedFillSpeedMultiplier = 0.5f;
         private const float kInitialPauseTime = 0.45f;
         private const float kEndPauseTime = 0.65f;
         private const float kMinCameraDist = 0.1f;
@@ -328,7 +328,7 @@ namespace Game
                 var baseRate = userHasClicked ? kFastFillSpeed : kDefaultFillSpeed;
                 // The fill rate grows linearly over time so long reveals speed up: at 4 s of
                 // revealing the rate is 3x its base.
-                var timeRate = 1f + revealingTime * kTimeBasedFillSpeedMultiplayer;
+                var timeRate = 1f + revealingTime * kTimeBasedFillSpeedMultiplier;
                 var finalRate = baseRate * timeRate;
 
                 return finalRate;

@@ -197,7 +197,7 @@ namespace Game.Audio
             if (_epilogueSource != null && _epilogueSource.isPlaying)
                 targetVolume = 0f;
 
-            if (stringController != null && stringController.timeSinceLastSting < StingController.kAverageStingLength)
+            if (stingController != null && stingController.timeSinceLastSting < StingController.kAverageStingLength)
                 targetVolume = 0f;
 
             _mainThemeSource.targetVolume = targetVolume;
@@ -228,7 +228,7 @@ namespace Game.Audio
             }
         }
 
-        static StingController stringController
+        static StingController stingController
         {
             get
             {

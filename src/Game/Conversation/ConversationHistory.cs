@@ -49,8 +49,7 @@ namespace Game.Conversation {
             set {
                 // The setter replaces the whole set rather than merging with items already held.
                 _usedItems.Clear();
-                foreach( var nvp in value ) {
-                    var itemName = nvp;
+                foreach( var itemName in value ) {
                     IItem item = itemData.items[itemName];
 
                     _usedItems.Add( item );

@@ -51,9 +51,9 @@ namespace Game.Luggage
             }
 
             // Free cells are scanned row by row over a 4-wide, 2-high grid.
-            for (int fromTop = 0; fromTop < 2 && remainingQuantity > 0; fromTop++)
+            for (int fromTop = 0; fromTop < SuitcasePosition.kNumRows && remainingQuantity > 0; fromTop++)
             {
-                for (int fromLeft = 0; fromLeft < 4 && remainingQuantity > 0; fromLeft++)
+                for (int fromLeft = 0; fromLeft < SuitcasePosition.kNumColumns && remainingQuantity > 0; fromLeft++)
                 {
                     // Each call adds at most one full stack, or 0 if the cell is blocked.
                     var quantityAdded = AddItem(item, remainingQuantity, new SuitcasePosition(fromLeft, fromTop));
@@ -119,7 +119,7 @@ namespace Game.Luggage
             var itemSize = item.stats.size;
             var desiredXValues = Enumerable.Range(position.x, itemSize);
 
-            var fitsInPlayerInventory = (position.x + itemSize - 1) < 4;
+            var fitsInPlayerInventory = (position.x + itemSize - 1) < SuitcasePosition.kNumColumns;
             if (fitsInPlayerInventory)
             {
                 foreach (var inventoryItem in contents)

@@ -348,16 +348,14 @@ namespace Game.Player
         public void StartClock()
         {
             // Begin the clock!
-            const float kSecondsPerDay = 30f;
-            // At this speed, one game day takes 30 real seconds.
-            clock.PassTimeAtSpeed(kSecondsPerDay, ClockLayer.SlowTick);
+            clock.PassTimeAtSpeed(GameData.Constants.Time.kTimeSlowTickSecondsPerGameHour, ClockLayer.SlowTick);
             var london = mapData.cities["London"];
             var paris = mapData.cities["Paris"];
             var firstJourney = london.GetOutboundJourneyTo(paris);
             var journeyStartTime = DepartureTimeIfLeavingNowForJourney(firstJourney);
             // The tutorial layer runs the clock up to the first departure for Paris. Its
             // completion then pauses the clock through OnFinishedPassedTimeOnLayer.
-            clock.PassTimeUntilGameTime(journeyStartTime, kSecondsPerDay, ClockLayer.TutorialTick);
+            clock.PassTimeUntilGameTime(journeyStartTime, GameData.Constants.Time.kTimeSlowTickSecondsPerGameHour, ClockLayer.TutorialTick);
         }
 
         public bool TimeLayerIsNormalGameTime(GameData.ClockLayer timeLayer)
@@ -443,7 +441,7 @@ namespace Game.Player
             clock.CancelTimeCommandForLayer(ClockLayer.TutorialPause);
             // Time jumps quickly to the departure moment. The tutorial layers are cancelled first
             // so they cannot hold the clock back.
-            clock.PassTimeUntilGameTime(activeJourney.startTime, 0.2f, Time.ForSeconds(2), Time.ForSeconds(4), ClockLayer.Skip);
+            clock.PassTimeUntilGameTime(activeJourney.startTime, GameData.Constants.Time.kTimePreJourneySkipSecondsPerHour, Time.ForSeconds(2), Time.ForSeconds(4), ClockLayer.Skip);
             RefreshJourneyClock();
 
             SetTravellingActive(true);
@@ -1187,17 +1185,17 @@ namespace Game.Player
 
         void OnClockHourChanged(Time time)
         {
-            var currentTime = clock.currentTimeOfDay;
+            var currentTimeOfDay = clock.currentTimeOfDay;
 
             // A rough night is forced from 02:00 until 06:00 whenever no night run is already
             // active.
-            bool forceRoughSleeping = currentTime >= kTimeToForceRoughSleeping && currentTime < kPlayerMorningHour && !clock.IsLayerActive(ClockLayer.Night);
+            bool forceRoughSleeping = currentTimeOfDay >= kTimeToForceRoughSleeping && currentTimeOfDay < kPlayerMorningHour && !clock.IsLayerActive(ClockLayer.Night);
 
             if (state == PlayerState.City && clock.currentDominantLayer != ClockLayer.SkipEntireDays && !backInLondon)
             {
                 // A warning comes at 01:00, one hour before the forced night, but only while a
                 // hotel is still affordable.
-                if (currentTime.hours == kTimeToForceRoughSleeping.hours - 1 && canStayInHotel)
+                if (currentTimeOfDay.hours == kTimeToForceRoughSleeping.hours - 1 && canStayInHotel)
                 {
                     DynamicEvent.Raise("AddFoggSpeechBubbleToQueue",
                         new Dictionary<string, object>{
@@ -1215,7 +1213,7 @@ namespace Game.Player
                 PassNightOnClock();
             }
 
-            if (currentTime.hours == 0 && currentCity != null)
+            if (currentTimeOfDay.hours == 0 && currentCity != null)
             {
                 // At midnight in a city, the route history's end time moves forward, so days spent
                 // waiting count as part of the route.
@@ -1388,7 +1386,7 @@ namespace Game.Player
                 newTime = clock.currentTime + skipAmount;
             }
             DynamicEvent.Raise("TappedClockAndSkipped");
-            clock.PassTimeUntilGameTime(newTime, 0.15f, ClockLayer.ClockTapSkip);
+            clock.PassTimeUntilGameTime(newTime, GameData.Constants.Time.kTimeSkipClockTapSecondsPerGameHour, ClockLayer.ClockTapSkip);
             return true;
         }
         #endregion
@@ -1424,7 +1422,7 @@ namespace Game.Player
                 GameData.Constants.Time.kMinimumRealTimeWhenPassingOneNight,
                 Mathf.Min(((float)dayNumber) / 80f, 1f)
             );
-            clock.PassTimeUntilGameTime(newTime, 0.35f, overallDuration, overallDuration, ClockLayer.Night);
+            clock.PassTimeUntilGameTime(newTime, GameData.Constants.Time.kTimeNightSecondsPerGameHour, overallDuration, overallDuration, ClockLayer.Night);
 
             if (clock.IsLayerActive(ClockLayer.Journey))
             {
@@ -1462,7 +1460,7 @@ namespace Game.Player
             // Days lost in a city always end at 06:30. For example, losing 2 days on day 10 lands
             // at 06:30 on day 12.
             Time passTime = Time.ForDaysHoursAndMinutes((int)currentTime.days + numberOfDays, 6, 30);
-            clock.PassTimeUntilGameTime(passTime, 0.03f, ClockLayer.SkipEntireDays);
+            clock.PassTimeUntilGameTime(passTime, GameData.Constants.Time.kTimeSuperFastSkipSecondsPerGameHour, ClockLayer.SkipEntireDays);
         }
         #endregion // night
 
@@ -1521,7 +1519,7 @@ namespace Game.Player
         {
             get
             {
-                return gameData.DayOfWeekFromDayNumber((int)dayNumberAdjustedForDateLine);
+                return gameData.DayOfWeekFromDayNumber(dayNumberAdjustedForDateLine);
             }
         }
 
@@ -1580,17 +1578,17 @@ namespace Game.Player
             bool canAffordSuitcaseExpense = cashBalance >= gameData.markets.PriceOfSuitcaseInMarket(currentCity) + price;
 
             bool extraSuitcaseEncumbrance = RequireExtraSuitcaseWhenBuyingItem(item);
-            bool haveSpaceForItemInSuitcase = gameData.markets.SuitcasesForSaleInMarket(currentCity);
+            bool marketSellsSuitcases = gameData.markets.SuitcasesForSaleInMarket(currentCity);
 
             // An extra suitcase is needed only when no case has room. Then the market must sell
             // cases, and the cash must cover both the item and a case.
-            return canAffordPrice && (!extraSuitcaseEncumbrance || (canAffordSuitcaseExpense && haveSpaceForItemInSuitcase));
+            return canAffordPrice && (!extraSuitcaseEncumbrance || (canAffordSuitcaseExpense && marketSellsSuitcases));
         }
 
         public bool BuyItemFromMarket(IItem item, MoneyValue price, Suitcase suitcase, SuitcasePosition suitcasePosition)
         {
-            bool suitcaseAlreadyAdded = !suitcases.Contains(suitcase);
-            if (suitcaseAlreadyAdded)
+            bool isNewSuitcase = !suitcases.Contains(suitcase);
+            if (isNewSuitcase)
             {
                 if (!gameData.markets.SuitcasesForSaleInMarket(currentCity))
                 {
@@ -1616,7 +1614,7 @@ namespace Game.Player
             if (money >= price)
             {
                 SpendMoney(price);
-                if (suitcaseAlreadyAdded)
+                if (isNewSuitcase)
                 {
                     DynamicEvent.Raise("AddFoggSpeechBubbleToQueue",
                         new Dictionary<string, object>{
@@ -1684,7 +1682,7 @@ namespace Game.Player
             if (currentCity.name != "London") // London is the terminus, the player isn't going to a market!
             {
                 // The market advances the clock quickly to closing time, and then pauses.
-                clock.PassTimeUntilGameTime(Time.ForDays(clock.currentTime.days) + GameData.Constants.kMarketClosingTime, 15, ClockLayer.MarketTick);
+                clock.PassTimeUntilGameTime(Time.ForDays(clock.currentTime.days) + GameData.Constants.kMarketClosingTime, GameData.Constants.Time.kTimeMarketTickSecondsPerGameHour, ClockLayer.MarketTick);
             }
 
             DynamicEvent.Raise("PlayerEnteredMarket");
@@ -2272,13 +2270,13 @@ namespace Game.Player
         public IList<BribeChoice> BribeChoicesForJourney(IJourneyInfo journey)
         {
             var gameData = GameData.Static.gameData;
-            var today = DaysUntilNextSailingOf(journey);
+            var daysUntilSailing = DaysUntilNextSailingOf(journey);
 
             var bribeChoices = new List<BribeChoice>();
             // Offers bribes for one day and for two days earlier than the current sailing.
             foreach (var i in System.Linq.Enumerable.Range(1, 2))
             {
-                var futureDeparture = today - i;
+                var futureDeparture = daysUntilSailing - i;
                 // A sailing moved to today is only offered if today's departure time has not yet
                 // passed.
                 var becauseCourtesyFleetTimesNotObserved = futureDeparture == 0 && clock.currentTimeOfDay < journey.info.departureTime;
@@ -2845,12 +2843,12 @@ namespace Game.Player
         public void SetInkVariablesForStoryType(StoryType storyType)
         {
             // Departure, en-route and newspaper stories all count as mid-journey for ink.
-            bool newspaper = storyType == StoryType.JourneyDepart || storyType == StoryType.JourneyEnRoute || storyType == StoryType.EnRouteNewspaper;
+            bool midJourney = storyType == StoryType.JourneyDepart || storyType == StoryType.JourneyEnRoute || storyType == StoryType.EnRouteNewspaper;
             bool isOvernight = storyType == StoryType.OvernightGenericHotel || storyType == StoryType.SleepingRough || storyType == StoryType.EnRouteNewspaper;
 
             EditInkCounter("generic_region", valueForContinent);
 
-            EditInkFlag("midjourney", newspaper);
+            EditInkFlag("midjourney", midJourney);
             EditInkCounter("last_money", ValueOfInkCounter("money"));
             EditInkCounter("dayOfWeek", (int)dayOfWeek);
 
@@ -2865,7 +2863,7 @@ namespace Game.Player
                 // Overnight stories get a fresh random seed every night.
                 EditInkCounter("seednum", Utils.Random.RandomInt(1000, 30000));
             }
-            else if (newspaper)
+            else if (midJourney)
             {
                 // Other stories get a seed fixed per route or per city, so the same place always
                 // gives the same variation within a run.
@@ -2885,7 +2883,7 @@ namespace Game.Player
             EditInkCounter("time", (int)clock.currentTime.minutes);
             bool overnight = state == PlayerState.OvernightCityStory;
 
-            if (newspaper)
+            if (midJourney)
             {
                 int storiesLeft = (activeJourney != null) ? activeJourney.numberOfStorySections - activeJourney.journeyStorySectionsTold : 0;
                 // En route, overnight is true only while more sections remain to be told.
@@ -3719,8 +3717,8 @@ namespace Game.Player
                 }
                 else
                 {
-                    Time timeOfNextJourney = activeJourney.timeOfNextStoryChunk;
-                    if (timeOfNextJourney.hoursPart.hours <= 10 && timeOfNextJourney.days == time.days)
+                    Time timeOfNextStoryChunk = activeJourney.timeOfNextStoryChunk;
+                    if (timeOfNextStoryChunk.hoursPart.hours <= 10 && timeOfNextStoryChunk.days == time.days)
                     {
                         return false;
                     }
@@ -4686,13 +4684,13 @@ namespace Game.Player
         {
             if (variableName == "health")
             {
-                var expose = Utils.Convert.ChangeType<int>(newValue);
-                var health = HealthFromInkHealth(expose);
+                var healthExact = Utils.Convert.ChangeType<int>(newValue);
+                var health = HealthFromInkHealth(healthExact);
                 DynamicEvent.Raise("PlayerHealthChangedTo",
                     new Dictionary<string, object>
                     {
                         { "health", health },
-                        { "healthExact", expose }
+                        { "healthExact", healthExact }
                     });
             }
             else if (variableName == "money")

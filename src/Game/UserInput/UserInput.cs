@@ -336,12 +336,12 @@ namespace Game.UserInput {
 
             // Windows scroll input is inverted here so that scroll direction matches on all
             // platforms.
-            var mousePosDelta = (PlayerPrefsReader.scrollSensitivity) * Input.GetAxis(MouseScrollAxisName);
+            var scrollDelta = (PlayerPrefsReader.scrollSensitivity) * Input.GetAxis(MouseScrollAxisName);
             if (Application.platform == RuntimePlatform.WindowsPlayer || Application.platform == RuntimePlatform.WindowsEditor) {
-                mousePosDelta *= -1;
+                scrollDelta *= -1;
             }
 
-            var result = new Vector3(mousePosScreenX, mousePosScreenY, mousePosDelta);
+            var result = new Vector3(mousePosScreenX, mousePosScreenY, scrollDelta);
 
             return result;
         }
