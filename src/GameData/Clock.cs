@@ -126,9 +126,9 @@ namespace GameData {
 		/// gone by. Example: at day 3, 20:00, a target of 06:30 becomes day 4, 06:30.
 		/// </summary>
 		public void PassTimeUntilTimeOfDay(Utils.Time targetTimeOfDay, float realSecondsPerHour, ClockLayer layer) {
-			Utils.Time currentTimeOfDay = currentTime;
-			Utils.Time targetTime = Utils.Time.ForDays(currentTimeOfDay.days) + targetTimeOfDay;
-			if (targetTime < currentTimeOfDay) {
+			Utils.Time now = currentTime;
+			Utils.Time targetTime = Utils.Time.ForDays(now.days) + targetTimeOfDay;
+			if (targetTime < now) {
 				targetTime += Utils.Time.ForDays(1);
 			}
 			PassTimeUntilGameTime(targetTime, realSecondsPerHour, layer);

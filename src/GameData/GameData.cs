@@ -118,7 +118,7 @@ namespace GameData {
 		public Constants.Weekday DayOfWeekFromDayNumber(int dayNumber) {
 			// Day 0 maps to Monday, because Sunday is 0 in the enum. Example: day 5 becomes
 			// (5+1)%7 = 6, which is Saturday.
-			return (Constants.Weekday)(((dayNumber + 1) % 7));
+			return (Constants.Weekday)(((dayNumber + 1) % Constants.daysPerWeek));
 		}
 
 		/// <summary>
@@ -126,8 +126,7 @@ namespace GameData {
 		/// Example: start 0 (Monday), Friday, 1 week gives 7 + 4 = 11.
 		/// </summary>
 		public int DayNumberForRelativeWeekday(int startDayNumber, Constants.Weekday desiredWeekday, int numWeeksOffset) {
-			int daysPerWeek = Constants.daysPerWeek;
-			int startWeekOffset = startDayNumber + daysPerWeek * numWeeksOffset;
+			int startWeekOffset = startDayNumber + Constants.daysPerWeek * numWeeksOffset;
 			Constants.Weekday startWeekday = DayOfWeekFromDayNumber(startWeekOffset);
 			return startWeekOffset + Constants.DaysBetweenWeekdays(startWeekday, desiredWeekday);
 		}

@@ -74,7 +74,7 @@ namespace GameData {
 					Utils.UserData.WriteInt(gameSeedNumUserDataLocation, _seedIndex);
 					// Clearing the cached tweak seed makes the next read rehash the new title.
 					_tweakSeed = 0;	//force recalculation
-					DynamicEvent.Raise("GameRandomSeedIndexChanged");	//tell other places in game the theming for this index MAY have changed.
+					DynamicEvent.Raise(Constants.kEvent_GameRandomSeedIndexChanged);	//tell other places in game the theming for this index MAY have changed.
 				}
 			}
 		}
@@ -276,14 +276,14 @@ namespace GameData {
 			{
 				int k = 0;
 				foreach (var elementToTest in inputElements) {
-					var shouldIncludeElement = rule(elementToTest);
+					var ruleResult = rule(elementToTest);
 					// For value types default(U) is not null, so every element counts as accepted
 					// here; the null test only filters reference types.
-					if (shouldIncludeElement != null) {
+					if (ruleResult != null) {
 						// The latest accepted element is kept, so if the draw never falls below
 						// the total probability the last accepted element is returned. With no
 						// accepted elements the result is default(U).
-						element = shouldIncludeElement;
+						element = ruleResult;
 						cumulativeProbability += Maths.PoissonProbabilityForOutcome(k, lambda);
 						
 						if (randomValue < cumulativeProbability) {
@@ -873,8 +873,8 @@ namespace GameData.Multiplayer {
 				isLocalPlayer = true;
 			}
 
-			var coordsAlt = playthrough.Get<IList<float>>("coordinates");
-			coordinates = new Vector2(coordsAlt[0], coordsAlt[1]);
+			var coordinatesList = playthrough.Get<IList<float>>("coordinates");
+			coordinates = new Vector2(coordinatesList[0], coordinatesList[1]);
 
 			time = Time.ForMinutes(playthrough.Get<float>("clockTime"));
 

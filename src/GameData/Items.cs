@@ -63,10 +63,10 @@ namespace GameData {
 		public float AvailablePowerOfItemSet(IItemSet itemSet) {
 			float decimalPower = 0;
 			if (itemSet != null) {
-				float heldItems = ItemsUtils.SumOfSizesOf(HeldItemsInItemSet(itemSet));
-				float allItems = ItemsUtils.SumOfSizesOf(itemSet.items);
-				decimalPower = heldItems / allItems;
-				if(allItems != heldItems) {
+				float heldSize = ItemsUtils.SumOfSizesOf(HeldItemsInItemSet(itemSet));
+				float totalSize = ItemsUtils.SumOfSizesOf(itemSet.items);
+				decimalPower = heldSize / totalSize;
+				if(totalSize != heldSize) {
 					decimalPower *= kMultiplierForIncompleteSet;
 				}
 			}

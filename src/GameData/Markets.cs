@@ -143,7 +143,7 @@ public class Markets : MonoBehaviour, IMarkets
 			// within 0 to 1, so prices run from 0.8 to 4 times the base.
 			float distanceEast = Mathf.Clamp(currentLocation.distanceEastOfLondon + (rarity - 0.5f)/2.0f, 0, 1.0f);
 			if (selling==true && item.type == ItemType.Timetable) multiplier = 1.0f;
-			else multiplier = Mathf.Lerp(kProbabiltyOfIncludingLocationSpecificValuable, 4.0f, distanceEast);
+			else multiplier = Mathf.Lerp(0.8f, 4.0f, distanceEast);
 		}
 		
 		// Market items
@@ -250,13 +250,13 @@ public class Markets : MonoBehaviour, IMarkets
     });
 
     // A change of seed rebuilds every market, and the sale-market caches are left as they were.
-    _GameRandomSeedIndexChangedHandler = DynamicEvent.AddListener("GameRandomSeedIndexChanged", (object source, DynamicEvent.Args args) => {
+    _GameRandomSeedIndexChangedHandler = DynamicEvent.AddListener(Constants.kEvent_GameRandomSeedIndexChanged, (object source, DynamicEvent.Args args) => {
       CreateGameMarkets();
     });
 	}
 
   private void OnDestroy()
-  { DynamicEvent.RemoveListener("GameRandomSeedIndexChanged", _GameRandomSeedIndexChangedHandler);
+  { DynamicEvent.RemoveListener(Constants.kEvent_GameRandomSeedIndexChanged, _GameRandomSeedIndexChangedHandler);
   }
 
   private IGameData gameData

@@ -206,11 +206,11 @@ namespace GameResources
             var jobject = dataToken as JObject;
             foreach (var item in jobject)
             {
-                var artName = item.Key;
-                var casualName = item.Value.ToObject<System.Object>();
-                if (casualName is ValuesType)
+                var key = item.Key;
+                var value = item.Value.ToObject<System.Object>();
+                if (value is ValuesType)
                 {
-                    ret[artName] = (ValuesType)casualName;
+                    ret[key] = (ValuesType)value;
                 }
             }
 

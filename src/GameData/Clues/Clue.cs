@@ -256,8 +256,8 @@ namespace GameData.Clues
       }
       if (data["incomingJourneyName"] != null)
       {
-        string junctionJourneyName = data.ChildAsObject<string>("incomingJourneyName");
-        _incomingJourney = mapData.journeys[junctionJourneyName];
+        string incomingJourneyName = data.ChildAsObject<string>("incomingJourneyName");
+        _incomingJourney = mapData.journeys[incomingJourneyName];
       }
       if (data["itemName"] != null)
       {
@@ -507,10 +507,10 @@ namespace GameData.Clues
       List<string> verbs = new List<string>(){"travel"};
       if (roadType != null)
       {
-        var siblingVerbs = _verbsForRoadTypeDictionary.GetOrDefault(roadType);
-        if (siblingVerbs != null)
+        var roadTypeVerbs = _verbsForRoadTypeDictionary.GetOrDefault(roadType);
+        if (roadTypeVerbs != null)
         {
-          verbs.AddRange(siblingVerbs);
+          verbs.AddRange(roadTypeVerbs);
         }
       }
       return verbs;
@@ -577,42 +577,41 @@ namespace GameData.Clues
         {
           string exceedingPriceDescription;
           MoneyValue salePrice = gameData.markets.SalePriceOfItemInCity(item, priceCitySuggestion);
-          // This is the sale price in the premium city, truncated to whole pounds, not a
-          // difference between two prices.
-          int poundsDifference = (int)salePrice.pounds;
-          if (poundsDifference < 100)
+          // The sale price in the premium city, truncated to whole pounds.
+          int salePricePounds = (int)salePrice.pounds;
+          if (salePricePounds < 100)
           {
             exceedingPriceDescription = "almost a hundred pounds";
           }
-          else if (poundsDifference == 100)
+          else if (salePricePounds == 100)
           {
             exceedingPriceDescription = "a hundred pounds";
           }
-          else if (poundsDifference < 160)
+          else if (salePricePounds < 160)
           {
             exceedingPriceDescription = "over a hundred pounds";
           }
-          else if (poundsDifference > 400)
+          else if (salePricePounds > 400)
           {
             exceedingPriceDescription = "over three hundred pounds";
           }
-          else if (poundsDifference > 350)
+          else if (salePricePounds > 350)
           {
             exceedingPriceDescription = "over three hundred and fifty pounds";
           }
-          else if (poundsDifference > 300)
+          else if (salePricePounds > 300)
           {
             exceedingPriceDescription = "over three hundred pounds";
           }
-          else if (poundsDifference > 250)
+          else if (salePricePounds > 250)
           {
             exceedingPriceDescription = "over two hundred and fifty pounds";
           }
-          else if (poundsDifference > 200)
+          else if (salePricePounds > 200)
           {
             exceedingPriceDescription = "over two hundred pounds";
           }
-          else if (poundsDifference > 150)
+          else if (salePricePounds > 150)
           {
             exceedingPriceDescription = "over a hundred and fifty pounds";
           }
@@ -809,7 +808,7 @@ namespace GameData.Clues
         int departuresPerWeek = journey.info.departuresPerWeek;
         // 7 reads daily, 1 weekly and 2 twice weekly. 4 to 6, or more, read regular. 3, 0 and
         // negative counts read irregular.
-        if (departuresPerWeek == 7)
+        if (departuresPerWeek == Constants.daysPerWeek)
         {
           repeatedness = "daily";
         }
@@ -879,7 +878,7 @@ namespace GameData.Clues
           {
             // These different ranges are designed to have a distinct flavour.
             int pounds = (int)ticketCost.pounds;
-            int tensOfPounds = pounds / 1000;
+            int thousandsOfPounds = pounds / 1000;
             string prefix = "";
             string suffix = "";
             if (pounds % 1000 <= 300)
@@ -889,14 +888,14 @@ namespace GameData.Clues
             else if (pounds % 1000 >= 700)
             {
               prefix = "nearly";
-              tensOfPounds++;
+              thousandsOfPounds++;
             }
             else
             {
               prefix = "about";
               suffix = "five hundred ";
             }
-            string poundsWord = tensOfPounds.WordFromValue();
+            string poundsWord = thousandsOfPounds.WordFromValue();
             priceStatement = prefix + " " + poundsWord + " thousand " + suffix + "pounds";
           }
           else

@@ -36,10 +36,10 @@ namespace GameData.Clues
 				clueType <= Clue.ClueType.DataBestRouteToYIsViaX;
 				++clueType)
 			{
-				var clueOfType = ClueForCityOfType(city, clueType, preExistingClues);
-				if (clueOfType.Count > 0)
+				var cluesOfType = ClueForCityOfType(city, clueType, preExistingClues);
+				if (cluesOfType.Count > 0)
 				{
-					cluesInUse.AddRange(clueOfType);
+					cluesInUse.AddRange(cluesOfType);
 				}
 			}
 
@@ -318,7 +318,7 @@ namespace GameData.Clues
 		}
 
 
-		bool DoExistingCluesIncludeOneOfTypeAboutItem(IList<Clue> existingClues, Clue.ClueType clueType, GameResources.Items.IItem itemName)
+		bool DoExistingCluesIncludeOneOfTypeAboutItem(IList<Clue> existingClues, Clue.ClueType clueType, GameResources.Items.IItem item)
 		{
 			if (existingClues != null)
 			{
@@ -326,7 +326,7 @@ namespace GameData.Clues
 				{
 					if (existingClue.clueType == clueType)
 					{
-						if (existingClue.item == itemName)
+						if (existingClue.item == item)
 						{
 							return true;
 						}
@@ -372,8 +372,8 @@ namespace GameData.Clues
 
 			// Chooses an intermediate city, never the first or last. With three cities on the
 			// route index 1 is forced.
-			var indexComputedBasedHowLongIdDWantRouteToBeOrThereAbouts = bestRoute.citiesOnRoute.Count - 2 == 1 ? 1 : Utils.Random.RandomInt(1, bestRoute.citiesOnRoute.Count - 2);
-			var cityAlongTheRoute = bestRoute.citiesOnRoute[indexComputedBasedHowLongIdDWantRouteToBeOrThereAbouts];
+			var intermediateCityIndex = bestRoute.citiesOnRoute.Count - 2 == 1 ? 1 : Utils.Random.RandomInt(1, bestRoute.citiesOnRoute.Count - 2);
+			var cityAlongTheRoute = bestRoute.citiesOnRoute[intermediateCityIndex];
 
 			return Clue.CreateClueForCityReachableViaCity(endCity, cityAlongTheRoute);
 		}
@@ -390,9 +390,9 @@ namespace GameData.Clues
 		public bool DoesRouteExistFrom(GameResources.MapData.ICityInfo startCity, GameResources.MapData.ICityInfo endCity)
 		{
 			var routeFinder = GameResources.MapData.RouteFinder.RouteFinder.CreateUsingGenerousInformation(startCity, endCity, player.dayNumber);
-			var journey = routeFinder.bestRoute;
+			var bestRoute = routeFinder.bestRoute;
 
-			if (journey == null)
+			if (bestRoute == null)
 			{
 				return false;
 			}

@@ -61,10 +61,10 @@ namespace GameData.Journeys
         {
             // The ink flag check is skipped when no game is running, so the normal price applies.
             if(journey.makeFreeVariable != null && game != null && game.player.ValueOfInkFlag(journey.makeFreeVariable)) return MoneyValue.zero;
-            // Price is the base cost times a name-seeded factor between kHealthCostReductionPerDay
-            // (0.8) and 2.5, so a route always gets the same multiplier. For example, a base cost
-            // of 100 with a tweak of 0.5 becomes 165 before rounding.
-            return SupportingMaths.RoundToMeaningfulPrice(journey.info.cost * Mathf.Lerp(kHealthCostReductionPerDay, 2.5f, Static.random.TweakValueForString(journey.routeName)));
+            // Price is the base cost times a name-seeded factor between 0.8 and 2.5, so a route
+            // always gets the same multiplier. For example, a base cost of 100 with a tweak of 0.5
+            // becomes 165 before rounding.
+            return SupportingMaths.RoundToMeaningfulPrice(journey.info.cost * Mathf.Lerp(0.8f, 2.5f, Static.random.TweakValueForString(journey.routeName)));
         }
 
         
@@ -72,7 +72,7 @@ namespace GameData.Journeys
         
         public MoneyValue CostOfExtraBaggageForJourney(IJourneyInfo journey)
         {
-            return SupportingMaths.RoundToMeaningfulPrice(journey.info.luggage.extraLuggage.cost * Mathf.Lerp(kHealthCostReductionPerDay, 1.4f, Static.random.TweakValueForString(journey.routeName)));
+            return SupportingMaths.RoundToMeaningfulPrice(journey.info.luggage.extraLuggage.cost * Mathf.Lerp(0.8f, 1.4f, Static.random.TweakValueForString(journey.routeName)));
         }
         
         
@@ -130,7 +130,7 @@ namespace GameData.Journeys
         {
             IList<Weekday> allDays = new List<Weekday>();
             // This relies on Weekday values running 0..N-1 in declaration order.
-            for(int i = 0; i < System.Enum.GetNames(typeof(Weekday)).Length; i++)
+            for(int i = 0; i < daysPerWeek; i++)
             {
                 allDays.Add((Weekday)i);
             }

@@ -167,7 +167,7 @@ namespace GameData.Journeys
             }
 
             //Continue to the final destination
-            float averageSpeed = originalJourney.ProgressSpeedAtProgress(distanceProgressSoFar);
+            float speedAtDivert = originalJourney.ProgressSpeedAtProgress(distanceProgressSoFar);
 
             ProgressRecord newEndRecord = _progressRecords[_progressRecords.Count - 1];
             double progressRemaining = 1f - newEndRecord.progress;
@@ -178,9 +178,9 @@ namespace GameData.Journeys
                 // This 1000-day cap is the fallback when the speed at the diversion point is zero
                 // or tiny. It keeps the arrival time finite.
                 Time timeToDestination = Time.ForDays(1000);
-                if (averageSpeed > 1e-10)
+                if (speedAtDivert > 1e-10)
                 {
-                    double secondsRequired = progressRemaining * customPathDistance / averageSpeed;
+                    double secondsRequired = progressRemaining * customPathDistance / speedAtDivert;
                     timeToDestination = Time.Min(timeToDestination, Time.ForSeconds(secondsRequired));
                 }
                 AddTiming(1.0, newEndRecord.time + timeToDestination);
@@ -513,9 +513,9 @@ namespace GameData.Journeys
         private static List<ProgressRecord> RecreateProgressRecordsFromParseData(List<object> parseData)
         {
             var parsedRecords = new List<ProgressRecord>();
-            foreach (object array in parseData)
+            foreach (object recordData in parseData)
             {
-                var record = array as Dictionary<string, object>;
+                var record = recordData as Dictionary<string, object>;
                 float progress = Convert.ChangeType<float>(record["progress"]);
                 Time time = Time.ForNanoseconds(Convert.ChangeType<long>(record["time"]));
                 ProgressRecord progressRecord = new ProgressRecord(progress, time);

@@ -34,10 +34,10 @@ namespace GameData.Journeys
         /// </summary>
         public float TimeProgressAtClockTime(Time clockTime)
         {
-            float ratioFromStart = (clockTime - startTime).secondsFloat;
-            float ratioFromEnd = (endTime - startTime).secondsFloat;
+            float secondsSinceStart = (clockTime - startTime).secondsFloat;
+            float spanSeconds = (endTime - startTime).secondsFloat;
 
-            return Maths.NormClamp(ratioFromStart, 0f, ratioFromEnd);
+            return Maths.NormClamp(secondsSinceStart, 0f, spanSeconds);
         }
 
         public string Validate()
@@ -152,9 +152,9 @@ namespace GameData.Journeys
             {
                 item._journeyWithTiming = routeWithTiming;
                 // Records without this key keep an initial progress of 0.
-                if (parseData.TryGetValue("_initialProgress", out object _initialProgress))
+                if (parseData.TryGetValue("_initialProgress", out object initialProgressValue))
                 {
-                    item._initialProgress = Convert.ChangeType<double>(_initialProgress);
+                    item._initialProgress = Convert.ChangeType<double>(initialProgressValue);
                 }
 
                 item._partialProgress = Convert.ChangeType<double>(parseData["_partialProgress"]);

@@ -364,7 +364,7 @@ namespace GameData.Multiplayer {
 		private static IGameData gameData { get { return Static.gameData; } }
 
 		private void TimerCausedRefresh () {
-			var timerNotAStopper = new Utils.Profiling.Timer ();
+			var timer = new Utils.Profiling.Timer ();
 			Refresh ();
 		}
 

@@ -118,8 +118,6 @@ namespace GameResources.Facts
             var factsDataText = Resources.Load<TextAsset>(kFactDataResourceLocation);
             var factsData = JSON.Deserialise(factsDataText.text);
 
-            var mapData = FactData.mapData;
-
             var timer = new Timer();
 
             // The city lookup needs map data, so reading waits for the map task; the JSON itself

@@ -198,8 +198,8 @@ namespace GameResources.Items
 			var purchaseMarkets = itemData.ChildAsObject<List<string>>("purchaseMarkets");
 			_hardCodedPurchaseMarkets = purchaseMarkets != null ? purchaseMarkets.AsReadOnly() : null;
 			
-			var sallMarkets = itemData.ChildAsObject<List<string>>("saleMarkets");
-			_hardCodedSaleMarkets = sallMarkets != null ? sallMarkets.AsReadOnly() : null;
+			var saleMarkets = itemData.ChildAsObject<List<string>>("saleMarkets");
+			_hardCodedSaleMarkets = saleMarkets != null ? saleMarkets.AsReadOnly() : null;
 			
 			_nameOfSet = itemData.ChildAsObject<string>("partOfSet");
 			

@@ -20,7 +20,7 @@ namespace GameResources.MapData
                 float startLon = startCity.location.x;
                 float destinationLon = destinationCity.location.x;
 
-                float signedArcLength = (float)Maths.Wrap(destinationLon - startLon, -0.5f, 0.5f);
+                float signedArcLength = Maths.Wrap(destinationLon - startLon, -0.5f, 0.5f);
                 float arcLength = destinationLon - startLon;
 
                 if (((signedArcLength > 0.0f) && (arcLength < 0.0f)))

@@ -241,7 +241,7 @@ namespace GameResources.MapData
 
             // The continuation does nothing. Completion is observed through hasFinishedLoading or
             // asyncLoadTask.
-            _asyncLoadTask.ContinueWithOnMainThread(Task => {
+            _asyncLoadTask.ContinueWithOnMainThread(task => {
             });
         }
 
@@ -257,10 +257,10 @@ namespace GameResources.MapData
         
 		Dictionary<string, IJourneyTypeInfo> ReadJourneyTypes(JToken journeyTypesData)
 		{
-            var journeysDataObject = journeyTypesData as JObject;
+            var journeyTypesDataObject = journeyTypesData as JObject;
 
 			var journeyTypes = new Dictionary<string, IJourneyTypeInfo>();
-            foreach (var kvp in journeysDataObject)
+            foreach (var kvp in journeyTypesDataObject)
 			{
 				journeyTypes[kvp.Key] = new JourneyTypeInfo(kvp.Key, kvp.Value);
 			}

@@ -191,15 +191,15 @@ namespace GameResources.MapData
 		/// </summary>
 		public InterCityRoute GenerateExplicitlyDefinedRouteBetweenCities( ICityInfo startCity, ICityInfo endCity, bool stopAtCities )
 		{
-			InterCityRoute oneWayRoute = GenerateExplicitlyDefinedRouteBetweenCities_OneWay(startCity, endCity, stopAtCities);
+			InterCityRoute forwardRoute = GenerateExplicitlyDefinedRouteBetweenCities_OneWay(startCity, endCity, stopAtCities);
 			InterCityRoute backwardRoute = GenerateExplicitlyDefinedRouteBetweenCities_OneWay(endCity, startCity, stopAtCities);
 
 
 			if (backwardRoute == null)
-				return oneWayRoute;
+				return forwardRoute;
 
-			if (oneWayRoute != null && oneWayRoute.routePoints.Count <= backwardRoute.routePoints.Count)
-				return oneWayRoute;
+			if (forwardRoute != null && forwardRoute.routePoints.Count <= backwardRoute.routePoints.Count)
+				return forwardRoute;
 
 			return backwardRoute.GetReversedRoute();
 		}

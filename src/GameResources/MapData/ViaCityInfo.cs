@@ -36,7 +36,7 @@ namespace GameResources.MapData
             _onDay = onDayData != null ? onDayData.ToObject<int>() : -1;
 
             var hourOfDayData = viaCityData["hour"];
-            _hourOfDay = hourOfDayData != null ? hourOfDayData.ToObject<int>() : -1;
+            _hourOfDay = hourOfDayData != null ? hourOfDayData.ToObject<int>() : JourneyInfo.kInvalidHourOfDay;
         }
     }
 }

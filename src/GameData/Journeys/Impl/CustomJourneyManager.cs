@@ -18,12 +18,12 @@ namespace GameData.Journeys.Impl
         {
             get
             {
-                var achieved = new Dictionary<IJourneyInfo, GameViews.Globe.IJourney>();
+                var snapshot = new Dictionary<IJourneyInfo, GameViews.Globe.IJourney>();
                 foreach (var item in _customJourneys)
                 {
-                    achieved.Add(item.Key, item.Value);
+                    snapshot.Add(item.Key, item.Value);
                 }
-                return achieved.AsReadOnly<IJourneyInfo, GameViews.Globe.IJourney>();
+                return snapshot.AsReadOnly<IJourneyInfo, GameViews.Globe.IJourney>();
             }
         }
         
