@@ -50,7 +50,7 @@ namespace GameViews {
 				if (mutableClock != null) {
 					// The 0.15 is passed to the clock with the hour, and the tap-skip layer tags
 					// where this advance came from.
-					mutableClock.PassTimeForPeriod(Utils.Time.ForHours(1), 0.15f, ClockLayer.ClockTapSkip);
+					mutableClock.PassTimeForPeriod(Utils.Time.ForHours(1), GameData.Constants.Time.kTimeSkipClockTapSecondsPerGameHour, ClockLayer.ClockTapSkip);
 				}
 			}
 		}
@@ -140,7 +140,7 @@ namespace GameViews {
 		/// (d + f - 1) % 7. This relies on the enum values running 0..count-1 in order.
 		/// </summary>
 		static GameData.Constants.Weekday GetWeekdayForDayNumber(long dayNumber) {
-			int weekdayCount =  System.Enum.GetNames(typeof(GameData.Constants.Weekday)).Length;
+			int weekdayCount =  GameData.Constants.daysPerWeek;
 			long adjustedDayNumber = (dayNumber + ((int)Constants.firstDayWeekday-1)) % weekdayCount;
 			return (GameData.Constants.Weekday) adjustedDayNumber;
 		}

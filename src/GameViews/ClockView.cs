@@ -40,11 +40,11 @@ namespace GameViews {
 			
 			// These child names must match the prefab hierarchy. A missing child fails here in
 			// Awake.
-			var bottomNavCanvas = this.gameObject.FindChildWithName("Clock Canvas");
-			var bottomNavObject = bottomNavCanvas.FindChildWithName("Clock");
+			var clockCanvas = this.gameObject.FindChildWithName("Clock Canvas");
+			var clockObject = clockCanvas.FindChildWithName("Clock");
 
 			// set up animator		
-			showHideAnimator = bottomNavObject.GetComponent<Animator>();
+			showHideAnimator = clockObject.GetComponent<Animator>();
 		}
 
 

@@ -174,8 +174,7 @@ namespace GameViews {
 			}
 
 			if (viewGameObject != null) {
-				ViewType view = viewGameObject.GetComponentWhichImplements<ViewType>();
-				return view;
+				return viewGameObject.GetComponentWhichImplements<ViewType>();
 			}
 			else {
 				return null;

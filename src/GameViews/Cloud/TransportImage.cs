@@ -373,8 +373,7 @@ namespace GameViews.Cloud {
             if (!_showHideAnimator.isActiveAndEnabled) {
                 return 0;
             }
-            var animator = _showHideAnimator;
-            var stateInfo = animator.GetCurrentAnimatorStateInfo(0);
+            var stateInfo = _showHideAnimator.GetCurrentAnimatorStateInfo(0);
             var stateNameHash = stateInfo.shortNameHash;
             var normalizedTime = stateInfo.normalizedTime;
 

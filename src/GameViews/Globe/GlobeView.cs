@@ -132,13 +132,13 @@ namespace GameViews.Globe {
 		{ 
 			get
 			{
-				Vector3 earthPos = Camera.main.transform.position;
-				Vector3 cameraTarget = _threeDChild.transform.position;
+				Vector3 cameraPos = Camera.main.transform.position;
+				Vector3 earthPos = _threeDChild.transform.position;
 
 				// Only the x scale is read, so the globe's scale is taken as uniform.
 				float visibleEarthRadius = earthSphere.radius * earthSphere.transform.lossyScale.x;
 
-				float distance=(earthPos - cameraTarget).magnitude;
+				float distance=(cameraPos - earthPos).magnitude;
 				return Mathf.Acos(visibleEarthRadius / distance);
 			}
 		}
@@ -147,10 +147,10 @@ namespace GameViews.Globe {
 		{
 			get
 			{
-				Vector3 earthPos = Camera.main.transform.position;
-				Vector3 cameraTarget = _threeDChild.transform.position;
+				Vector3 cameraPos = Camera.main.transform.position;
+				Vector3 earthPos = _threeDChild.transform.position;
 
-				return (earthPos - cameraTarget).normalized;
+				return (cameraPos - earthPos).normalized;
 			}
 		}
 		

@@ -461,9 +461,7 @@ namespace GameViews.Globe {
 				}
 
 				// Null when the gradient name is not in baseGradientMaps.
-				var gm = owner.FindBaseGradientMapWithName( userLayerInfo.gradientMapName );
-
-				return gm;
+				return owner.FindBaseGradientMapWithName( userLayerInfo.gradientMapName );
 			}
 
 			Texture2D cachedGradientMap;

@@ -70,8 +70,8 @@ namespace GameViews.Globe
             var orbitPosOffset = orbitOffset.x * cameraRight + orbitOffset.y * cameraUp;
             
             // AngleAxis takes degrees, so one full day is one full turn of the orbit.
-            var timeOfDayRadRotation = (currTimeOfDayProportion + timeOfDayProportionOffset) * 360;
-            var orbitRotation = Quaternion.AngleAxis(timeOfDayRadRotation, cameraForward);
+            var timeOfDayDegRotation = (currTimeOfDayProportion + timeOfDayProportionOffset) * 360;
+            var orbitRotation = Quaternion.AngleAxis(timeOfDayDegRotation, cameraForward);
             var orbitOffsetUnitFromCentre = orbitRotation * cameraUp;
             var orbitPosOffsetFromCentre = orbitRadius * orbitOffsetUnitFromCentre;
 

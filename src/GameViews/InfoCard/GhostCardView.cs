@@ -104,10 +104,10 @@ namespace GameViews.InfoCard {
 		// ---------------------------------------------------------------------
 		
 		protected override void UpdateFromCurrentInfoCard() {
-			Ghost card = infoCard.ghost;
+			Ghost ghost = infoCard.ghost;
 
 			//Background
-			if (globeView.multiplayerManager.selectedGhost == card) {
+			if (globeView.multiplayerManager.selectedGhost == ghost) {
 				_backgroundImage.color = selectedColor;
 			} else {
 				_backgroundImage.color = defaultColor;
@@ -128,7 +128,7 @@ namespace GameViews.InfoCard {
 
 			//Date
 			String updateText;
-			DateTime cardTime = card.lastUpdated;
+			DateTime cardTime = ghost.lastUpdated;
 			// Measured against UtcNow, so lastUpdated must be in UTC or the gap is off by the zone
 			// offset.
 			var timeDiff = DateTime.UtcNow - cardTime;
@@ -141,8 +141,8 @@ namespace GameViews.InfoCard {
 			_whenUpdatedText.text = TextMarkup.Parse(updateText);
 
 			//Money & health
-			_moneyText.text = "£" + card.latestMoney.pounds;
-			_healthText.text = "" + card.latestHealth;
+			_moneyText.text = "£" + ghost.latestMoney.pounds;
+			_healthText.text = "" + ghost.latestHealth;
 		}
 
 		/// <summary>

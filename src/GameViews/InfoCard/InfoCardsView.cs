@@ -264,11 +264,10 @@ namespace GameViews.InfoCard {
 
         private void ClearCardEntries() {
 	        foreach(var cardView in infoCardViews) {
-		        Component infoCardComponent = (Component) cardView;
 		        // Destroy only takes effect at the end of the frame. Deactivating first takes the
 		        // view out of the layout at once.
-		        infoCardComponent.gameObject.SetActive(false);
-		        Destroy(infoCardComponent.gameObject);
+		        cardView.gameObject.SetActive(false);
+		        Destroy(cardView.gameObject);
 	        }
 	        infoCardViews.Clear();
         }
@@ -329,7 +328,7 @@ namespace GameViews.InfoCard {
 	        } else if (departureCard != null && departureCard.journey != null) {
 		        return CreateDepartureCardSubview(departureCard);
 	        } else if(ghostCard != null) {
-		        return CreateGhostCardSubviewAs(ghostCard);
+		        return CreateGhostCardSubview(ghostCard);
 	        }
 	        
 	        return null;
@@ -353,7 +352,7 @@ namespace GameViews.InfoCard {
 	        return newCard2;
         }
 
-        private InfoCardView CreateGhostCardSubviewAs(GhostInfoCard ghostCard) {
+        private InfoCardView CreateGhostCardSubview(GhostInfoCard ghostCard) {
 	        GhostCardView newCard = Instantiate(ghostCardPrefab);
 	        newCard.infoCard = ghostCard;
 	        return newCard;

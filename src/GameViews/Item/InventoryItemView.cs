@@ -34,7 +34,7 @@ namespace GameViews.Item
         {
             get
             {
-                return ht as InventoryItemDescriptionView;
+                return itemDescription as InventoryItemDescriptionView;
             }
         }
 
@@ -42,7 +42,7 @@ namespace GameViews.Item
         {
             get
             {
-                return hu as InventoryItemSaleLabelView;
+                return itemSaleLabel as InventoryItemSaleLabelView;
             }
         }
 

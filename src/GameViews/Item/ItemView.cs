@@ -53,8 +53,8 @@ namespace GameViews.Item {
 		Draggable dragger;
 		protected bool isHeld;
 
-		protected ItemDescriptionView ht;
-		protected ItemSaleLabelView hu;
+		protected ItemDescriptionView itemDescription;
+		protected ItemSaleLabelView itemSaleLabel;
 
 		protected Vector3 savedPosition;
 
@@ -127,8 +127,8 @@ namespace GameViews.Item {
 				hoverDelayTimer.Reset ();
 				hoverDelayTimer.Start ();
 			}
-			// ht is created in Start, so Update assumes Start has already run.
-			ht.Showing = (
+			// itemDescription is created in Start, so Update assumes Start has already run.
+			itemDescription.Showing = (
 					hovering &&
 					!marketAndLuggageView.popupDelayActive &&
 					hoverDelayTimer.timerState == Timer.State.Stopped &&
@@ -160,8 +160,8 @@ namespace GameViews.Item {
 			        // Raise the item, then its sale label, then its description, so the
 			        // description draws on top.
 			        transform.SetAsLastSibling ();
-			        hu.transform.SetAsLastSibling ();
-			        ht.transform.SetAsLastSibling ();
+			        itemSaleLabel.transform.SetAsLastSibling ();
+			        itemDescription.transform.SetAsLastSibling ();
 		        }
 	        }
 
@@ -254,33 +254,33 @@ namespace GameViews.Item {
 		}
 
 		protected virtual ItemDescriptionView CreateItemDescription () {
-			if (ht != null) return ht;
-			ht = InstantiateItemDescription ();
-			InitItemDescription (ht);
-			return ht;
+			if (itemDescription != null) return itemDescription;
+			itemDescription = InstantiateItemDescription ();
+			InitItemDescription (itemDescription);
+			return itemDescription;
 		}
 
 		void InitItemDescription (ItemDescriptionView newItemDescriptionView) {
-			ht.SetItemView (this);
-			ht.transform.SetParent (transform.parent, false);
+			itemDescription.SetItemView (this);
+			itemDescription.transform.SetParent (transform.parent, false);
 		}
 
 		protected void DestroyItemDescription () {
-			if (ht == null) return;
-			Destroy (ht.gameObject);
-			ht = null;
+			if (itemDescription == null) return;
+			Destroy (itemDescription.gameObject);
+			itemDescription = null;
 		}
 
 		protected virtual ItemSaleLabelView CreateItemSaleLabel () {
-			if (hu != null) return hu;
-			hu = InstantiateItemSaleLabel ();
-			InitItemSaleLabel (hu);
-			return hu;
+			if (itemSaleLabel != null) return itemSaleLabel;
+			itemSaleLabel = InstantiateItemSaleLabel ();
+			InitItemSaleLabel (itemSaleLabel);
+			return itemSaleLabel;
 		}
 
-		void InitItemSaleLabel (ItemSaleLabelView newItemDescriptionView) {
-			hu.SetItemView (this);
-			hu.transform.SetParent (transform.parent, false);
+		void InitItemSaleLabel (ItemSaleLabelView newItemSaleLabelView) {
+			itemSaleLabel.SetItemView (this);
+			itemSaleLabel.transform.SetParent (transform.parent, false);
 		}
 
 		/// <summary>
@@ -288,10 +288,10 @@ namespace GameViews.Item {
 		/// removal.
 		/// </summary>
 		protected virtual void DestroyItemSaleLabel () {
-			if (hu == null) return;
-			hu.markedForDestroy = true;
-			hu.Showing = false;
-			hu = null;
+			if (itemSaleLabel == null) return;
+			itemSaleLabel.markedForDestroy = true;
+			itemSaleLabel.Showing = false;
+			itemSaleLabel = null;
 		}
 
 		/// <summary>

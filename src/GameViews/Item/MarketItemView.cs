@@ -24,8 +24,8 @@ namespace GameViews.Item {
 		public CanvasGroup canvasGroup;
 		public FloatTween opacityTween = new FloatTween(1f);
 
-		MarketItemDescriptionView itemDescriptionView { get { return ht as MarketItemDescriptionView; } }
-		MarketItemSaleLabelView itemSaleLabelView { get { return hu as MarketItemSaleLabelView; } }
+		MarketItemDescriptionView itemDescriptionView { get { return itemDescription as MarketItemDescriptionView; } }
+		MarketItemSaleLabelView itemSaleLabelView { get { return itemSaleLabel as MarketItemSaleLabelView; } }
 
 		protected override void Awake () {
 			gameObject.name = "Market Item";

@@ -306,8 +306,8 @@ namespace GameViews.Luggage
         public void TweenScrollRectToSuitcase()
         {
             float cancelledX = -rectTransform.localPosition.x;
-            Vector2 newPositionY = new Vector2(cancelledX, luggageView.positionTween.content.localPosition.y);
-            luggageView.positionTween.tween.Tween((Vector2)luggageView.positionTween.content.localPosition, newPositionY, 0.6f, AnimationCurveX.easeOut);
+            Vector2 targetPosition = new Vector2(cancelledX, luggageView.positionTween.content.localPosition.y);
+            luggageView.positionTween.tween.Tween((Vector2)luggageView.positionTween.content.localPosition, targetPosition, 0.6f, AnimationCurveX.easeOut);
         }
 
         protected override void CreateItemViews()

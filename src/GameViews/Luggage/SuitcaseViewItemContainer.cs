@@ -21,7 +21,7 @@ namespace GameViews.Luggage
         /// </summary>
         public void CalculateItemScale()
         {
-            itemBlockSize = new Vector2(rectTransform.GetWidth() * rectTransform.lossyScale.x / 4, rectTransform.GetHeight() * rectTransform.lossyScale.y / 2);
+            itemBlockSize = new Vector2(rectTransform.GetWidth() * rectTransform.lossyScale.x / Game.Luggage.SuitcasePosition.kNumColumns, rectTransform.GetHeight() * rectTransform.lossyScale.y / Game.Luggage.SuitcasePosition.kNumRows);
             itemScaleFactor = Mathf.Min(itemBlockSize.x / defaultItemSize.x, itemBlockSize.y / defaultItemSize.y);
             scaledItemBlockSize = new Vector2(itemBlockSize.x / transform.lossyScale.x, itemBlockSize.y / transform.lossyScale.y);
             // Uses only the x scale, so a non-uniform scale distorts the factor.
@@ -63,7 +63,7 @@ namespace GameViews.Luggage
             localPosition += new Vector2(rectTransform.GetWidth() * rectTransform.lossyScale.x * 0.5f, rectTransform.GetHeight() * rectTransform.lossyScale.y * 0.5f);
             localPosition += new Vector2(-itemBlockSize.x * 0.5f, itemBlockSize.y * 0.5f);
             // Rows are counted from the top, so y is flipped against the two-row height.
-            return new Vector2(localPosition.x / itemBlockSize.x, 2f - localPosition.y / itemBlockSize.y);
+            return new Vector2(localPosition.x / itemBlockSize.x, Game.Luggage.SuitcasePosition.kNumRows - localPosition.y / itemBlockSize.y);
         }
 
         public Vector2 SuitcasePositionToScreenPosition(Game.Luggage.SuitcasePosition suitcasePosition)

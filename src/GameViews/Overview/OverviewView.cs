@@ -272,7 +272,6 @@ namespace GameViews.Overview
 				unescapedUrl += "&playerName=" + Utils.WWW.EscapeURL(displayName);
 			}
 			unescapedUrl += "&platform=desktop";
-			var urlStr = unescapedUrl;
 
 			var questionData2 = new FullScreenQuestion.QuestionData ();
 			questionData2.titleText = "Share";
@@ -284,7 +283,7 @@ namespace GameViews.Overview
 			}
 			questionData2.possibleResponses = new List<FullScreenQuestion.PossibleResponseData> {
 				new FullScreenQuestion.PossibleResponseData("Okay", () => {
-					Application.OpenURL(urlStr);
+					Application.OpenURL(unescapedUrl);
 					fullScreenQuestionView.isShown = false;
 				}),
 				new FullScreenQuestion.PossibleResponseData("Cancel", () => {
@@ -423,10 +422,10 @@ namespace GameViews.Overview
 				}
 			}
 			
-			float becomingTotalDistanceFloat = GlobeMaths.SurfaceDistanceInMiles(totalSurfaceDistance);
-			becomingTotalDistanceFloat = Mathf.Round(becomingTotalDistanceFloat);
-			string becomingTotalDistance = becomingTotalDistanceFloat.ToString();
-			string distanceTitle = string.Format("TRAVELLED {0} MILES", becomingTotalDistance);
+			float totalMilesFloat = GlobeMaths.SurfaceDistanceInMiles(totalSurfaceDistance);
+			totalMilesFloat = Mathf.Round(totalMilesFloat);
+			string totalMiles = totalMilesFloat.ToString();
+			string distanceTitle = string.Format("TRAVELLED {0} MILES", totalMiles);
 			titles.Add (distanceTitle);
 
 			float mostTransportUsedByDistance = 0f;
@@ -453,7 +452,7 @@ namespace GameViews.Overview
 				int finalFinancesAmount = player.ValueOfInkCounter("final_finances");
 				// The absolute value is formatted and debt is shown as a word, e.g. -1500 gives
 				// "£1,500 IN DEBT".
-				string amountString = (string.Format("{0:N0}", Mathf.Abs(finalFinancesAmount))).ToString();
+				string amountString = string.Format("{0:N0}", Mathf.Abs(finalFinancesAmount));
 				string debtString = (finalFinancesAmount < 0) ? "IN DEBT" : "";
 				string endingBalance = string.Format("FINISHING BALANCE: £{0} {1}", amountString, debtString);
 				titles.Add (endingBalance);

@@ -176,10 +176,8 @@ namespace GameViews.Screenshot {
 
 		private ScreenshotExportSettings ExportScreenshot(Texture2D screenshot)
 		{
-			string samplePath;
-
-			samplePath = Environment.GetFolderPath (Environment.SpecialFolder.Desktop);
-			var directory = Path.Combine (samplePath, "80 Days Screenshots");
+			string desktopPath = Environment.GetFolderPath (Environment.SpecialFolder.Desktop);
+			var directory = Path.Combine (desktopPath, "80 Days Screenshots");
 
 			string filename = "";
 			bool foundValidFilename = false;

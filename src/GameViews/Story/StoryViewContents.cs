@@ -59,7 +59,7 @@ namespace GameViews.Story {
 				// Defaults to 1.0 when never set. Durations are divided by it and speeds
 				// multiplied by it, so 2.0 halves a 1.0s fade to 0.5s and doubles the fade-in
 				// speed.
-				return PlayerPrefs.HasKey ("Text Speed") ? PlayerPrefs.GetFloat ("Text Speed") : 1.0f;
+				return PlayerPrefs.HasKey (Settings.Impl.TextSpeedSlider.kTextSpeedPlayerPrefName) ? PlayerPrefs.GetFloat (Settings.Impl.TextSpeedSlider.kTextSpeedPlayerPrefName) : 1.0f;
 			}
 		}
 
@@ -181,22 +181,21 @@ namespace GameViews.Story {
 
 				// Counts every element, so only the very first new element, and only if it is a
 				// sentence, is forced onto a new paragraph.
-				var every = 0;
+				var elementIndex = 0;
 				foreach(var newViewElement in newStoryViewElements) {
-					var newElement = newViewElement as StoryViewElement;
-					if (newElement) {
+					if (newViewElement) {
 						if (!startingInline && 
-						    every == 0 && (newViewElement as StorySentenceElement) != null) 
+						    elementIndex == 0 && (newViewElement as StorySentenceElement) != null) 
 						{
-							newElement.GetComponent<SentenceLayoutController>().startsNewParagraph = true;
+							newViewElement.GetComponent<SentenceLayoutController>().startsNewParagraph = true;
 						}
 						// Chains fades: each element starts when the previous one completes. The
 						// first starts at 0, or after the morphed sentence.
-						newElement.fadeStartTime = nextFadeStartTime;
-						nextFadeStartTime = newElement.fadeCompleteTime;
+						newViewElement.fadeStartTime = nextFadeStartTime;
+						nextFadeStartTime = newViewElement.fadeCompleteTime;
 					}
 					_contentFlowElements.Add(newViewElement);
-					++every;
+					++elementIndex;
 				}
 			}
 

@@ -202,8 +202,8 @@ namespace GameViews.Globe.Impl {
 		private bool m_isAvailableDestination = false;
 
 		private void Awake() {
-			GameObject dotTransform = gameObject.FindChildWithName("Dot");
-			m_cityDot = dotTransform.GetComponent<CityDot>();
+			GameObject dotObject = gameObject.FindChildWithName("Dot");
+			m_cityDot = dotObject.GetComponent<CityDot>();
 
 			GameObject cityImage = gameObject.FindChildWithName("CityImage");
 			m_cityLandmarkImage = cityImage.GetComponent<CityLandmarkImage>();
@@ -411,10 +411,10 @@ namespace GameViews.Globe.Impl {
 				float desiredNameAlpha = 1f;
 
 				if (!isLondonAndAtStartOfGame) {
-					float scaledMeasurement = Mathf.Sqrt(sqrDist);
+					float distToCamera = Mathf.Sqrt(sqrDist);
 					// Linear fade between the min and max distances. With min 10, max 20 and
 					// distance 15, the alpha is 0.5.
-					desiredNameAlpha = 1f - MathX.Normalize(calculatedMinTextFadeDist, calculatedMaxTextFadeDist, scaledMeasurement);
+					desiredNameAlpha = 1f - MathX.Normalize(calculatedMinTextFadeDist, calculatedMaxTextFadeDist, distToCamera);
 				}
 
 				if (!isSelectedOrHovered) {
@@ -558,13 +558,13 @@ namespace GameViews.Globe.Impl {
 				newInfo = "Click to begin";
 			}
 
-			bool initiallyInfo = newInfo != null;
+			bool hasInfo = newInfo != null;
 
 			if (newInfo != null && newInfo != originalInfo) {
 				infoText.text = newInfo;
 			}
 
-			return initiallyInfo;
+			return hasInfo;
 		}
 
 		private bool isCityBehindCamera {

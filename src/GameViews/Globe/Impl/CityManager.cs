@@ -15,8 +15,7 @@ namespace GameViews.Globe.Impl {
 		public Transform cityPrefab = null;
 
 		public IMutableCity GetCity(ICityInfo cityInfo) {
-			string name = cityInfo.name;
-			return GetCityWithName(name);
+			return GetCityWithName(cityInfo.name);
 		}
 
 		public IMutableCity GetCityWithName(string name) {
@@ -88,7 +87,7 @@ namespace GameViews.Globe.Impl {
 				newCity.owner = this;
 				// Pass the relevant info to this newly created City object.
 				newCity.cityInfo = cityInfo;
-				_cities[cityInfo.name] = newCity as IMutableCity;
+				_cities[cityInfo.name] = newCity;
 			}
 		}
 

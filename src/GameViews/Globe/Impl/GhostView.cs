@@ -214,7 +214,7 @@ public class GhostView : MonoBehaviour {
 			Vector3 ghostPos =
 				GlobeMaths.CoordinatesToWorld(ghostGroup.coordinatesAtCurrentTime);
 			Vector3 earthNormal = earthTransform.TransformDirection(ghostPos);
-			Vector3 glovePointWorld = earthTransform.TransformPoint(ghostPos);
+			Vector3 globePointWorld = earthTransform.TransformPoint(ghostPos);
 			Transform cameraTransform = _mainCamera.transform;
 			Vector3 cameraPos = cameraTransform.position;
 			Vector3 cameraLookDir = cameraTransform.forward;
@@ -222,10 +222,10 @@ public class GhostView : MonoBehaviour {
 			// The ghost has to lie in front of the camera plane, in addition to facing the viewer
 			// on the globe.
 			bool isFacingCamera =
-				Vector3.Dot(glovePointWorld - cameraPos, cameraLookDir) > 0.0f;
+				Vector3.Dot(globePointWorld - cameraPos, cameraLookDir) > 0.0f;
 			bool isFacingViewer = globeView.ShouldShowOverlayWithEarthNormal(earthNormal);
 			bool closeEnoughToCamera = 
-				(cameraPos - glovePointWorld).sqrMagnitude <= 
+				(cameraPos - globePointWorld).sqrMagnitude <= 
 				Utils.Maths.Square(maxGhostDrawDistance);
 
 			bool notZoomedInClose =

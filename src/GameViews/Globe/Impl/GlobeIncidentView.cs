@@ -129,10 +129,10 @@ public class GlobeIncidentView : MonoBehaviour {
 			bool shouldShowOverlayWithEarthNormal =
 				globeView.ShouldShowOverlayWithEarthNormal(earthNormal);
 
-			bool notTooFarFromCamera =
+			bool notTooCloseToCamera =
 				cameraDistFromEarthSq > kMinCameraDistForAmbientIncidentsSq;
 
-			bool notTooCloseToCamera =
+			bool notTooFarFromCamera =
 				cameraDistFromEarthSq < kMaxCameraDistForAmbientIncidentsSq;
 
 			bool facingCamera = Vector3.Dot(incidentPos - cameraPos, cameraLookDir) > 0.0f;
@@ -142,8 +142,8 @@ public class GlobeIncidentView : MonoBehaviour {
 
 			if (globeView.showMultiplayerLayer &&
 			    shouldShowOverlayWithEarthNormal &&
-			    notTooFarFromCamera &&
 			    notTooCloseToCamera &&
+			    notTooFarFromCamera &&
 			    facingCamera &&
 			    !cityIsBeingInteractedWith) {
 				return 1.0f;

@@ -145,9 +145,9 @@ namespace GameViews.Globe.Impl
         {
             var iconNormal = CalculateGlobeNormal();
             var iconWorldPos = globeView.GlobeNormalToWorldPosition(iconNormal);
-            var iconViewportPos = globeView.WorldPositionToUIPosition(iconWorldPos);
+            var iconUIPos = globeView.WorldPositionToUIPosition(iconWorldPos);
 
-            _rectTransform.position = iconViewportPos;
+            _rectTransform.position = iconUIPos;
 
             float desiredOpacity, desiredScale;
             CalcDesiredOpacityAndScale(iconNormal, iconWorldPos, out desiredOpacity, out desiredScale);
@@ -186,8 +186,7 @@ namespace GameViews.Globe.Impl
 
             // Scale goes from 1 at scaleStartDistance down to scaleDownProportion at
             // scaleEndDistance. With 4, 20 and 0.5, a distance of 12 gives 0.75.
-            float desiredScale = Mathf.Clamp(Utils.Maths.ConvertBetweenRanges(distFromCamera, scaleEndDistance, scaleStartDistance, scaleDownProportion, 1f), scaleDownProportion, 1f);
-            scale = desiredScale;
+            scale = Mathf.Clamp(Utils.Maths.ConvertBetweenRanges(distFromCamera, scaleEndDistance, scaleStartDistance, scaleDownProportion, 1f), scaleDownProportion, 1f);
         }
     }
 }

@@ -116,7 +116,7 @@ public class JourneyManager : MonoBehaviour, IJourneyManager {
 
 	public Journey CreateJourney(IJourneyInfo journeyInfo) {
 		Journey journey =
-			((Transform)Object.Instantiate(journeyPrefab)).GetComponent<Journey>();
+			Object.Instantiate(journeyPrefab).GetComponent<Journey>();
 		// Keeps the prefab's local transform under this manager, so journeys follow the globe's
 		// rotation and scale.
 		journey.transform.SetParentKeepingLocalTransform(transform);

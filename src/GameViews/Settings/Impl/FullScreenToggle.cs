@@ -109,8 +109,7 @@ namespace GameViews.Settings.Impl {
         Toggle FindToggle()
         {
             GameObject child = gameObject.FindChildWithName("Toggle");
-            Toggle toggle = child.GetComponent<Toggle>();
-            return toggle;
+            return child.GetComponent<Toggle>();
         }
 #endregion
 	}

@@ -65,8 +65,8 @@ namespace GameViews.Settings.Impl {
         void UpdateText()
         {
             // "(CURRENT)" is shown only while the selection matches the live resolution.
-            bool hideSuffix = !hasChanges;
-            string newText = "RESOLUTION\n" + _selectedResolution.width.ToString() + "x" + _selectedResolution.height.ToString() + (hideSuffix ? " (CURRENT)" : "" );
+            bool isCurrentResolution = !hasChanges;
+            string newText = "RESOLUTION\n" + _selectedResolution.width.ToString() + "x" + _selectedResolution.height.ToString() + (isCurrentResolution ? " (CURRENT)" : "" );
             _text.text = newText;
         }
 
