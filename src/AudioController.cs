@@ -12,8 +12,6 @@ public class AudioController : MonoBehaviour {
 	}
 
 	
-	private AudioSource tmpAudioSource;
-	
 	/// <summary>
 	/// Reuses an idle AudioSource or creates a new one; the returned source may be reused once it
 	/// stops playing.
@@ -54,7 +52,7 @@ public class AudioController : MonoBehaviour {
 	}
 
 	AudioSource CreateNewChannel(GameObject sourceGO) {
-		AudioSource source = sourceGO.AddComponent<AudioSource>() as AudioSource;
+		AudioSource source = sourceGO.AddComponent<AudioSource>();
 		sourceGO.transform.parent = transform;
 		
 		return source;
@@ -73,7 +71,7 @@ public class AudioController : MonoBehaviour {
 			}
 		}
 		
-		tmpAudioSource = CreateNewChannel();
+		AudioSource tmpAudioSource = CreateNewChannel();
 		channels.Add (tmpAudioSource);
 		
 		return tmpAudioSource;

@@ -41,13 +41,13 @@ public class Cities : UnityEngine.MonoBehaviour, ICities
 
     public List<IJourneyInfo> JourneyNamesFromListOrderedAndEastOf(IList<IJourneyInfo> journeyList, ICityInfo startCity)
     {
-        var globalNCL = GlobalRouteFinderFrom(startCity);
+        var routeFinder = GlobalRouteFinderFrom(startCity);
         var sortList = new List<IJourneyInfo>();
         foreach (var journey in journeyList)
         {
             // Only journeys whose start city has a display name and a route of more than zero days
             // are kept, which drops the start city itself and unreachable ones.
-            if (journey.startCity.displayName != null && globalNCL.RouteTo(journey.startCity) != null && globalNCL.RouteTo(journey.startCity).durationOfRouteInDays > 0)
+            if (journey.startCity.displayName != null && routeFinder.RouteTo(journey.startCity) != null && routeFinder.RouteTo(journey.startCity).durationOfRouteInDays > 0)
             {
                 sortList.Add(journey);
             }
@@ -56,22 +56,22 @@ public class Cities : UnityEngine.MonoBehaviour, ICities
         // city.
         sortList.Sort(delegate(IJourneyInfo journey1, IJourneyInfo journey2)
         {
-            ICityInfo film1CityNearest = journey1.startCity;
-            ICityInfo film2CityNearest = journey2.startCity;
-            var routeFilm1 = globalNCL.RouteTo(film1CityNearest);
-            var routeFilm2 = globalNCL.RouteTo(film2CityNearest);
+            ICityInfo startCity1 = journey1.startCity;
+            ICityInfo startCity2 = journey2.startCity;
+            var route1 = routeFinder.RouteTo(startCity1);
+            var route2 = routeFinder.RouteTo(startCity2);
 
-            var durationFilm1 = routeFilm1.durationOfRouteInDays;
-            var durationFilm2 = routeFilm2.durationOfRouteInDays;
+            var duration1 = route1.durationOfRouteInDays;
+            var duration2 = route2.durationOfRouteInDays;
 
-            if (durationFilm1 == durationFilm2)
+            if (duration1 == duration2)
             {
-                var distanceFilm1Start = startCity.DistanceFrom(film1CityNearest);
-                var distanceFilm2Start = startCity.DistanceFrom(film2CityNearest);
-                return distanceFilm1Start.CompareTo(distanceFilm2Start);
+                var distance1 = startCity.DistanceFrom(startCity1);
+                var distance2 = startCity.DistanceFrom(startCity2);
+                return distance1.CompareTo(distance2);
             }
 
-            return durationFilm1.CompareTo(durationFilm2);
+            return duration1.CompareTo(duration2);
         });
         return sortList;
     }

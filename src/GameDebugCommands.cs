@@ -122,7 +122,7 @@ public class GameDebugCommands : MonoBehaviour
 		// ignored.
 		if(Debug.isDebugBuild && player != null && teleportCityNames.Contains(cityName))
 		{
-			DisaleMultiplayerUploads();
+			DisableMultiplayerUploads();
 			
 			// The explored list is read, changed and assigned back so the player's setter sees the
 			// change.
@@ -192,7 +192,7 @@ public class GameDebugCommands : MonoBehaviour
 	        var location = mapData.cities.GetOrDefault(cityName);
 	        if(location != null)
 			{
-				DisaleMultiplayerUploads();
+				DisableMultiplayerUploads();
 	            game.player.TeleportPlayerTo(location);
 	        }
 		}
@@ -252,7 +252,7 @@ public class GameDebugCommands : MonoBehaviour
 	{
 		if (Debug.isDebugBuild)
 		{
-			DisaleMultiplayerUploads();
+			DisableMultiplayerUploads();
             player.health = health;
         }
 	}
@@ -288,7 +288,7 @@ public class GameDebugCommands : MonoBehaviour
 			object storyValue = VariableValueToObject(value);
 			if (storyValue != null)
 			{
-				DisaleMultiplayerUploads();
+				DisableMultiplayerUploads();
 				story.state.SetVariable(variableName, storyValue);
 			}
 		}
@@ -444,7 +444,7 @@ public class GameDebugCommands : MonoBehaviour
 		return null;
 	}
 
-	void DisaleMultiplayerUploads()
+	void DisableMultiplayerUploads()
 	{
 		game.DisableMultiplayerUploads();
 	}

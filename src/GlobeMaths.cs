@@ -233,9 +233,7 @@ public static class GlobeMaths
             t = t1;
         }
 
-        Vector3 T = direction * t;
-        Vector3 I = origin + T;
-        intersectionPoint = I;
+        intersectionPoint = origin + direction * t;
         return true;
     }
 

@@ -27,7 +27,7 @@ public class LayoutAutoScroll : MonoBehaviour {
             this._scrollingX = value;
             if (scrollingX) {
                 if (this.accelerateIntoVelocity) {
-                    this.accelerateXTimer.Set(this.accelerateTime, 1);
+                    this.accelerateXTimer.Set(this.accelerateTime, Timer.TimerMode.OneShot);
                     this.accelerateXTimer.Start();
                 }
                 else {
@@ -49,7 +49,7 @@ public class LayoutAutoScroll : MonoBehaviour {
             this._scrollingY = value;
             if (scrollingY) {
                 if (this.accelerateIntoVelocity) {
-                    this.accelerateYTimer.Set(this.accelerateTime, 1);
+                    this.accelerateYTimer.Set(this.accelerateTime, Timer.TimerMode.OneShot);
                     this.accelerateYTimer.Start();
                 }
                 else {

@@ -48,14 +48,14 @@ public class StoreWrapper : MonoBehaviour
 			// Running totals are only incremented when the current value could be read. If the
 			// store is not initialised, the trip is not added, so no increment is queued against
 			// an unknown base.
-			int num;
-			if (this.GetStat("num_trips_completed", out num))
+			int tripsCompleted;
+			if (this.GetStat("num_trips_completed", out tripsCompleted))
 			{
 				// The player's value also goes to the matching "global_" stat, so the global stat
 				// receives this player's running total and not a delta of one.
-				int stat = num + 1;
-				this.SetStat("num_trips_completed", stat);
-				this.SetStat("global_num_trips_completed", stat);
+				int newTripsCompleted = tripsCompleted + 1;
+				this.SetStat("num_trips_completed", newTripsCompleted);
+				this.SetStat("global_num_trips_completed", newTripsCompleted);
 			}
 			if (didWin)
 			{
@@ -63,148 +63,148 @@ public class StoreWrapper : MonoBehaviour
 				{
 					Strobotnik.GUA.Analytics.changeScreen("WonGame");
 				}
-				int num2;
-				if (this.GetStat("num_trips_won", out num2))
+				int tripsWon;
+				if (this.GetStat("num_trips_won", out tripsWon))
 				{
-					int stat2 = num2 + 1;
-					this.SetStat("num_trips_won", stat2);
-					this.SetStat("global_num_trips_won", stat2);
+					int newTripsWon = tripsWon + 1;
+					this.SetStat("num_trips_won", newTripsWon);
+					this.SetStat("global_num_trips_won", newTripsWon);
 				}
 			}
 			int finalFinances = this.finalFinances;
-			int stat3;
+			int minFinalFinances;
 			// Min and max stats are seeded with this trip's value when no value can be read, so an
 			// unread store still queues a first value.
-			if (this.GetStat("min_final_finances", out stat3))
+			if (this.GetStat("min_final_finances", out minFinalFinances))
 			{
-				stat3 = Mathf.Min(stat3, finalFinances);
-				this.SetStat("min_final_finances", stat3);
+				minFinalFinances = Mathf.Min(minFinalFinances, finalFinances);
+				this.SetStat("min_final_finances", minFinalFinances);
 			}
 			else
 			{
 				this.SetStat("min_final_finances", finalFinances);
 			}
-			int stat4;
-			if (this.GetStat("max_final_finances", out stat4))
+			int maxFinalFinances;
+			if (this.GetStat("max_final_finances", out maxFinalFinances))
 			{
-				stat4 = Mathf.Max(stat4, finalFinances);
-				this.SetStat("max_final_finances", stat4);
+				maxFinalFinances = Mathf.Max(maxFinalFinances, finalFinances);
+				this.SetStat("max_final_finances", maxFinalFinances);
 			}
 			else
 			{
 				this.SetStat("max_final_finances", finalFinances);
 			}
 			int debtToBankOnTrip = this.debtToBankOnTrip;
-			int stat5;
-			if (this.GetStat("min_debt_to_bank_on_trip", out stat5))
+			int minDebtToBank;
+			if (this.GetStat("min_debt_to_bank_on_trip", out minDebtToBank))
 			{
-				stat5 = Mathf.Min(stat5, debtToBankOnTrip);
-				this.SetStat("min_debt_to_bank_on_trip", stat5);
+				minDebtToBank = Mathf.Min(minDebtToBank, debtToBankOnTrip);
+				this.SetStat("min_debt_to_bank_on_trip", minDebtToBank);
 			}
 			else
 			{
 				this.SetStat("min_debt_to_bank_on_trip", debtToBankOnTrip);
 			}
-			int stat6;
-			if (this.GetStat("max_debt_to_bank_on_trip", out stat6))
+			int maxDebtToBank;
+			if (this.GetStat("max_debt_to_bank_on_trip", out maxDebtToBank))
 			{
-				stat6 = Mathf.Max(stat6, debtToBankOnTrip);
-				this.SetStat("max_debt_to_bank_on_trip", stat6);
+				maxDebtToBank = Mathf.Max(maxDebtToBank, debtToBankOnTrip);
+				this.SetStat("max_debt_to_bank_on_trip", maxDebtToBank);
 			}
 			else
 			{
 				this.SetStat("max_debt_to_bank_on_trip", debtToBankOnTrip);
 			}
-			int num3;
-			if (this.GetStat("total_money_borrowed_from_bank", out num3))
+			int totalBorrowed;
+			if (this.GetStat("total_money_borrowed_from_bank", out totalBorrowed))
 			{
-				int stat7 = num3 + debtToBankOnTrip;
-				this.SetStat("total_money_borrowed_from_bank", stat7);
-				this.SetStat("global_total_money_borrowed_from_bank", stat7);
+				int newTotalBorrowed = totalBorrowed + debtToBankOnTrip;
+				this.SetStat("total_money_borrowed_from_bank", newTotalBorrowed);
+				this.SetStat("global_total_money_borrowed_from_bank", newTotalBorrowed);
 			}
 			int dayNumberAdjustedForDateLine = StoreWrapper.player.dayNumberAdjustedForDateLine;
-			int stat8;
-			if (this.GetStat("min_number_of_days_for_trip", out stat8))
+			int minDaysForTrip;
+			if (this.GetStat("min_number_of_days_for_trip", out minDaysForTrip))
 			{
-				stat8 = Mathf.Min(stat8, dayNumberAdjustedForDateLine);
-				this.SetStat("min_number_of_days_for_trip", stat8);
+				minDaysForTrip = Mathf.Min(minDaysForTrip, dayNumberAdjustedForDateLine);
+				this.SetStat("min_number_of_days_for_trip", minDaysForTrip);
 			}
 			else
 			{
 				this.SetStat("min_number_of_days_for_trip", dayNumberAdjustedForDateLine);
 			}
-			int stat9;
-			if (this.GetStat("max_number_of_days_for_trip", out stat9))
+			int maxDaysForTrip;
+			if (this.GetStat("max_number_of_days_for_trip", out maxDaysForTrip))
 			{
-				stat9 = Mathf.Max(stat9, dayNumberAdjustedForDateLine);
-				this.SetStat("max_number_of_days_for_trip", stat9);
+				maxDaysForTrip = Mathf.Max(maxDaysForTrip, dayNumberAdjustedForDateLine);
+				this.SetStat("max_number_of_days_for_trip", maxDaysForTrip);
 			}
 			else
 			{
 				this.SetStat("max_number_of_days_for_trip", dayNumberAdjustedForDateLine);
 			}
-			int num4;
-			if (this.GetStat("total_num_days_travelling", out num4))
+			int totalDaysTravelling;
+			if (this.GetStat("total_num_days_travelling", out totalDaysTravelling))
 			{
-				int stat10 = num4 + dayNumberAdjustedForDateLine;
-				this.SetStat("total_num_days_travelling", stat10);
-				this.SetStat("global_total_num_days_travelling", stat10);
+				int newTotalDaysTravelling = totalDaysTravelling + dayNumberAdjustedForDateLine;
+				this.SetStat("total_num_days_travelling", newTotalDaysTravelling);
+				this.SetStat("global_total_num_days_travelling", newTotalDaysTravelling);
 			}
-			int num5 = this.numVisitedCities;
-			int stat11;
-			if (this.GetStat("min_num_visited_cities", out stat11))
+			int visitedCities = this.numVisitedCities;
+			int minVisitedCities;
+			if (this.GetStat("min_num_visited_cities", out minVisitedCities))
 			{
-				stat11 = Mathf.Min(stat11, num5);
-				this.SetStat("min_num_visited_cities", stat11);
-			}
-			else
-			{
-				this.SetStat("min_num_visited_cities", num5);
-			}
-			int stat12;
-			if (this.GetStat("max_num_visited_cities", out stat12))
-			{
-				stat12 = Mathf.Max(stat12, num5);
-				this.SetStat("max_num_visited_cities", stat12);
+				minVisitedCities = Mathf.Min(minVisitedCities, visitedCities);
+				this.SetStat("min_num_visited_cities", minVisitedCities);
 			}
 			else
 			{
-				this.SetStat("max_num_visited_cities", num5);
+				this.SetStat("min_num_visited_cities", visitedCities);
 			}
-			int num6;
-			if (this.GetStat("total_num_visited_cities", out num6))
+			int maxVisitedCities;
+			if (this.GetStat("max_num_visited_cities", out maxVisitedCities))
 			{
-				int stat13 = num6 + num5;
-				this.SetStat("total_num_visited_cities", stat13);
-				this.SetStat("global_total_num_visited_cities", stat13);
+				maxVisitedCities = Mathf.Max(maxVisitedCities, visitedCities);
+				this.SetStat("max_num_visited_cities", maxVisitedCities);
+			}
+			else
+			{
+				this.SetStat("max_num_visited_cities", visitedCities);
+			}
+			int totalVisitedCities;
+			if (this.GetStat("total_num_visited_cities", out totalVisitedCities))
+			{
+				int newTotalVisitedCities = totalVisitedCities + visitedCities;
+				this.SetStat("total_num_visited_cities", newTotalVisitedCities);
+				this.SetStat("global_total_num_visited_cities", newTotalVisitedCities);
 			}
 			// This name is read again after the stats are written, for the distance achievement.
 			string statName = "total_distance_travelled";
 			float surfaceDistanceInMiles = this.surfaceDistanceInMiles;
-			float stat14;
-			if (this.GetStat("min_distance_travelled_on_trip", out stat14))
+			float minDistanceOnTrip;
+			if (this.GetStat("min_distance_travelled_on_trip", out minDistanceOnTrip))
 			{
-				stat14 = Mathf.Min(stat14, surfaceDistanceInMiles);
-				this.SetStat("min_distance_travelled_on_trip", stat14);
+				minDistanceOnTrip = Mathf.Min(minDistanceOnTrip, surfaceDistanceInMiles);
+				this.SetStat("min_distance_travelled_on_trip", minDistanceOnTrip);
 			}
 			else
 			{
 				this.SetStat("min_distance_travelled_on_trip", surfaceDistanceInMiles);
 			}
-			float stat15;
-			if (this.GetStat("max_distance_travelled_on_trip", out stat15))
+			float maxDistanceOnTrip;
+			if (this.GetStat("max_distance_travelled_on_trip", out maxDistanceOnTrip))
 			{
-				stat15 = Mathf.Max(stat15, surfaceDistanceInMiles);
-				this.SetStat("max_distance_travelled_on_trip", stat15);
+				maxDistanceOnTrip = Mathf.Max(maxDistanceOnTrip, surfaceDistanceInMiles);
+				this.SetStat("max_distance_travelled_on_trip", maxDistanceOnTrip);
 			}
 			else
 			{
 				this.SetStat("max_distance_travelled_on_trip", surfaceDistanceInMiles);
 			}
-			float num7;
-			if (this.GetStat(statName, out num7))
+			float totalDistance;
+			if (this.GetStat(statName, out totalDistance))
 			{
-				float statValue = num7 + surfaceDistanceInMiles;
+				float statValue = totalDistance + surfaceDistanceInMiles;
 				this.SetStat(statName, statValue);
 				this.SetStat("global_total_distance_travelled", statValue);
 			}
@@ -249,9 +249,9 @@ public class StoreWrapper : MonoBehaviour
 			}
 			// This re-reads the total after the write above. If that write was only queued, the
 			// read may return the old total and the achievement waits for a later trip.
-			float num8;
+			float totalDistanceAfterTrip;
 			// The threshold is in miles, the same unit as surfaceDistanceInMiles.
-			if (this.GetStat(statName, out num8) && num8 >= 239000f)
+			if (this.GetStat(statName, out totalDistanceAfterTrip) && totalDistanceAfterTrip >= 239000f)
 			{
 				this.GiveAchievement("distance_to_the_moon");
 			}
@@ -430,17 +430,17 @@ public class StoreWrapper : MonoBehaviour
 			{
 				// Each queued item is tried once per pass, in order. Items that return false are
 				// carried into the new list in the same order.
-				IList<StoreWrapper.IPendingStoreDataChange> list = new List<StoreWrapper.IPendingStoreDataChange>();
+				IList<StoreWrapper.IPendingStoreDataChange> remainingChanges = new List<StoreWrapper.IPendingStoreDataChange>();
 				while (this._pendingStoreChanges.Count > 0)
 				{
 					StoreWrapper.IPendingStoreDataChange pendingStoreDataChange = this._pendingStoreChanges.First<StoreWrapper.IPendingStoreDataChange>();
 					if (!pendingStoreDataChange.ApplyChange())
 					{
-						list.Add(pendingStoreDataChange);
+						remainingChanges.Add(pendingStoreDataChange);
 					}
 					this._pendingStoreChanges.RemoveAt(0);
 				}
-				this._pendingStoreChanges = list;
+				this._pendingStoreChanges = remainingChanges;
 				// Passes run at most once per kUploadRetryDelay, one minute.
 				this._uploadRetryTimer = StoreWrapper.kUploadRetryDelay;
 				return;
@@ -527,7 +527,7 @@ public class StoreWrapper : MonoBehaviour
 		{
 			this._statName = statName;
 			this._newValue = newValue;
-			this._numUploadAttemptsLeft = 3;
+			this._numUploadAttemptsLeft = StoreWrapper.kMaxUploadAttempts;
 		}
 
 		public bool ApplyChange()
@@ -556,7 +556,7 @@ public class StoreWrapper : MonoBehaviour
 		{
 			this._statName = statName;
 			this._newValue = newValue;
-			this._numUploadAttemptsLeft = 3;
+			this._numUploadAttemptsLeft = StoreWrapper.kMaxUploadAttempts;
 		}
 
 		public bool ApplyChange()
@@ -583,7 +583,7 @@ public class StoreWrapper : MonoBehaviour
 		{
 			this._achievementName = achievementName;
 			this._newValue = newValue;
-			this._numUploadAttemptsLeft = 3;
+			this._numUploadAttemptsLeft = StoreWrapper.kMaxUploadAttempts;
 		}
 
 		public bool ApplyChange()

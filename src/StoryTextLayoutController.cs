@@ -419,24 +419,24 @@ public class StoryTextLayoutController : LayoutGroup
         _lastLayoutPositionedChildren = false;
     }
 
-    private void IterateSentenceLayouts(Action<SentenceLayoutController> it)
+    private void IterateSentenceLayouts(Action<SentenceLayoutController> action)
     {
         if (_layoutChildren == null) return;
 
         foreach (var child in _layoutChildren)
         {
-            var cast = child as SentenceLayoutController;
-            if (!cast)
+            var sentence = child as SentenceLayoutController;
+            if (!sentence)
             {
                 var choice = child as StoryChoiceElement;
                 if (choice)
                 {
-                    cast = choice.GetComponent<SentenceLayoutController>();
+                    sentence = choice.GetComponent<SentenceLayoutController>();
                 }
             }
-            if (cast)
+            if (sentence)
             {
-                it(cast);
+                action(sentence);
             }
         }
     }

@@ -166,7 +166,7 @@ public static class TextGen
 		{
 			// A negative dayNumber gives a negative remainder here and would index outside the
 			// array.
-			return kDaysOfWeek[dayNumber % 7];
+			return kDaysOfWeek[dayNumber % Constants.daysPerWeek];
 		}
 
 		public static string TimeInWordsForTime(Utils.Time time)
@@ -183,13 +183,13 @@ public static class TextGen
 			if (hours == 12 && minutes == 0) { return "12 noon"; }
 			if (hours == 0 && minutes == 0) { return "Midnight"; }
 
-			string sufffix = (hours >= 12) ? "PM" : "AM";
+			string suffix = (hours >= 12) ? "PM" : "AM";
 			hours = hours % 12;
 			// On a 12-hour clock hour 0 is shown as 12, e.g. 00:30 becomes "12:30 AM". Exactly
 			// midnight and noon have already returned as words above.
 			if (hours == 0) { hours = 12; }
 
-			return String.Format("{0:d}:{1:00} {2}", hours, minutes, sufffix);
+			return String.Format("{0:d}:{1:00} {2}", hours, minutes, suffix);
 		}
 
 		public static string DepartureTimeDescription(Utils.Time time)
@@ -264,7 +264,7 @@ public static class TextGen
 
 			// Rounds to the nearest whole week, so 17 days gives 2.43, which rounds to "about two
 			// weeks".
-			int weeksCount = Mathf.RoundToInt(numberOfDays / (float)7);
+			int weeksCount = Mathf.RoundToInt(numberOfDays / (float)Constants.daysPerWeek);
 
 			return "about " + Numbers.WordFromValue(weeksCount) + " weeks";
 		}
@@ -278,7 +278,7 @@ public static class TextGen
 				// The start day is added to the duration modulo 7, so a Friday start with 3 days
 				// gives Monday. This relies on the Weekday enum counting from Sunday as 0, the
 				// same order as kDaysOfWeek.
-				int dayOfWeekNumber = (((int)startDayOfWeek + durationInDays) % 7);
+				int dayOfWeekNumber = (((int)startDayOfWeek + durationInDays) % Constants.daysPerWeek);
 
 				if (durationInDays == 0)
 				{
@@ -340,9 +340,9 @@ public static class TextGen
 			else
 			{
 
-				int penceExponent = GameData.MoneyValue.pencePerPound;
-				int pounds = (pence / penceExponent);
-				int remainingPence = pence % penceExponent;
+				int pencePerPound = GameData.MoneyValue.pencePerPound;
+				int pounds = (pence / pencePerPound);
+				int remainingPence = pence % pencePerPound;
 				// Pounds get thousands separators, e.g. 123456 pence at 100 per pound gives
 				// "£1,234". The pence are then shown greyed as "/56d" after a slash.
 				result += "£" + pounds.ToString("#,##0");
@@ -428,9 +428,9 @@ public static class TextGen
 
 		// The count is offset by 2 and scaled to 4 over three words. Two items give "Some", three
 		// to four items give "Several", and six or more give "Many".
-		string text1 = Lists.PickFromList(aFewOfTextOptions.ToArray(), itemsWorthSelling.Count - 2, 4);
-		string text2 = willSellWellTextOptions.GetRandomItem();
-		return string.Format("{0} of our possessions {1} here.", text1, text2);// like this: Some of our possessions could be sold here
+		string quantityWord = Lists.PickFromList(aFewOfTextOptions.ToArray(), itemsWorthSelling.Count - 2, 4);
+		string sellPhrase = willSellWellTextOptions.GetRandomItem();
+		return string.Format("{0} of our possessions {1} here.", quantityWord, sellPhrase);// like this: Some of our possessions could be sold here
 	}
 
 	public static string DetailTextForItem(IItem item)
@@ -816,28 +816,28 @@ public static class TextGen
 
 	public static string DescribeCompletedWardrobeSet(IItemSet itemSet)
 	{
-		bool bribeText = itemSet.ValidForPurpose(ItemPurpose.Bribe);
+		bool mentionsBribe = itemSet.ValidForPurpose(ItemPurpose.Bribe);
 		// When a set serves both purposes, protection is only mentioned if scaleOfEffect is at
 		// least 250. Otherwise only the bribe use is named.
-		bool healthText =	itemSet.ValidForPurpose(ItemPurpose.Health) &&
-							(!bribeText || itemSet.scaleOfEffect >= 250);
+		bool mentionsHealth =	itemSet.ValidForPurpose(ItemPurpose.Health) &&
+							(!mentionsBribe || itemSet.scaleOfEffect >= 250);
 		string healthEffectText = "";
 		string bribeEffectText = "";
 
-		if(healthText)
+		if(mentionsHealth)
 		{
 			healthEffectText = string.Format("protect {0}", UseCaseOfItemSetForPurpose(itemSet, ItemPurpose.Health));
 		}
 
-		string conjunctionText = ((bribeText && healthText)) ? " and " : "";
+		string conjunctionText = ((mentionsBribe && mentionsHealth)) ? " and " : "";
 
-		if(bribeText)
+		if(mentionsBribe)
 		{ 	
 			bribeEffectText = string.Format("help us negotiate times of {0}", UseCaseOfItemSetForPurpose(itemSet, ItemPurpose.Bribe));
 		}
 
 		// Neither purpose applies, so fall back to generic wording so the sentence still reads.
-		if(!bribeText && !healthText)
+		if(!mentionsBribe && !mentionsHealth)
 		{
 			healthEffectText = "help..";
 		}

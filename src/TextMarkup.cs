@@ -201,7 +201,7 @@ public static class TextMarkup
 			
 			for (int i = 0; i < characters.Length; i++)
 			{
-				bool saysIt = false;
+				bool isApostrophe = false;
 				
 				var character = characters[i];
 
@@ -211,7 +211,7 @@ public static class TextMarkup
 
 					correctedString += StringFromCharacterRange(characters, startIndexOfLiteralRange, i - 1);
 
-					var endOfQuote = ++i;
+					var literalStart = ++i;
 					for (; i < characters.Length; i++) {
 						character = characters[i];
 						if (character == '`') {
@@ -219,7 +219,7 @@ public static class TextMarkup
 						}
 					}
 
-					correctedString += StringFromCharacterRange(characters, endOfQuote, i - 1);
+					correctedString += StringFromCharacterRange(characters, literalStart, i - 1);
 					
 					startIndexOfLiteralRange = Mathf.Min(i + 1, characters.Length);
 					// Space and punctuation state is reset so nothing carries across the literal
@@ -249,7 +249,7 @@ public static class TextMarkup
 					characters[i] = newCharacter;
 					character = newCharacter;
 				} else if (character == kEndSingleQuote) { // kludge: the apostrophe is also kEndSingleQuote
-					saysIt = true;
+					isApostrophe = true;
 				}
 					
 				// After . , ; ! or ? the next character must be a space or closing punctuation;
@@ -311,7 +311,7 @@ public static class TextMarkup
 						// keeps its space.
 						if (preventQuestionableMark || CharacterShouldNeverFollowSpace(character)) {
 							// single space only
-							if (!saysIt) {
+							if (!isApostrophe) {
 								correctedString += StringFromCharacterRange(characters,
 								                                          startIndexOfLiteralRange,
 								                                          IndexOfFirstSpaceInInvalidSpaceRun - 1);

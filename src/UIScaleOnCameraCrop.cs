@@ -31,9 +31,9 @@ public class UIScaleOnCameraCrop : MonoBehaviour
 
 	private float calculateScaleMultiplier {
 		get {
-			float myHeight = _canvas.pixelRect.height;
+			float canvasPixelHeight = _canvas.pixelRect.height;
 			// Screen height over canvas pixel height, e.g. 1080 / 900 = 1.2.
-			return Screen.height / myHeight;
+			return Screen.height / canvasPixelHeight;
 		}
 	}
 	

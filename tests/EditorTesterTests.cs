@@ -37,12 +37,12 @@ public class EditorTesterTests
 		Assert.AreSame(landmark.imagePlacementInfo, landmarkTester.landmarkData);
 
 		LandmarkImageData[] landmarks = Resources.LoadAll<LandmarkImageData>("Landmark Placements");
-		int paris = Array.IndexOf(landmarks, landmark.imagePlacementInfo);
+		int parisIndex = Array.IndexOf(landmarks, landmark.imagePlacementInfo);
 		landmarkTester.GetNextLandmark();
-		Assert.AreSame(landmarks[(paris + 1) % landmarks.Length], landmark.imagePlacementInfo);
+		Assert.AreSame(landmarks[(parisIndex + 1) % landmarks.Length], landmark.imagePlacementInfo);
 		landmarkTester.GetPreviousLandmark();
 		landmarkTester.GetPreviousLandmark();
-		Assert.AreSame(landmarks[(paris + landmarks.Length - 1) % landmarks.Length], landmark.imagePlacementInfo);
+		Assert.AreSame(landmarks[(parisIndex + landmarks.Length - 1) % landmarks.Length], landmark.imagePlacementInfo);
 		landmarkTester.GetRandomLandmark();
 		CollectionAssert.Contains(landmarks, landmark.imagePlacementInfo);
 		Assert.AreSame(landmarkTester.landmarkData, landmark.imagePlacementInfo);

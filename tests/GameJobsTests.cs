@@ -175,10 +175,10 @@ public class GameJobsTests
 		}
 
 		// A unit sells for at most 0.95 of the market's selling price over the base quantity.
-		var item2 = market.items[0].item;
-		MoneyValue unitSale = markets.SalePriceOfItemInCity(item2, city);
+		var stockedItem = market.items[0].item;
+		MoneyValue unitSale = markets.SalePriceOfItemInCity(stockedItem, city);
 		Assert.IsTrue(unitSale > MoneyValue.zero);
-		Assert.LessOrEqual(unitSale.poundsFloat, markets.MarketPriceOfItemInCity(item2, city, true).poundsFloat / item2.stats.baseQuantity * 0.95f * 1.1f + 1f);
+		Assert.LessOrEqual(unitSale.poundsFloat, markets.MarketPriceOfItemInCity(stockedItem, city, true).poundsFloat / stockedItem.stats.baseQuantity * 0.95f * 1.1f + 1f);
 	}
 
 	[Test]

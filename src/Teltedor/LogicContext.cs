@@ -102,8 +102,8 @@ namespace Teltedor
                     this._readCounts = new Dictionary< string, int >();
                 }
                 if (data["SequenceElementIndices"] != null) {
-                    IDictionary< string, int > builtinCounts     = data.ChildAsObject< IDictionary< string, int > >("SequenceElementIndices");
-                    this._sequenceElementIndices = new Dictionary< string, int >(builtinCounts);
+                    IDictionary< string, int > sequenceIndices   = data.ChildAsObject< IDictionary< string, int > >("SequenceElementIndices");
+                    this._sequenceElementIndices = new Dictionary< string, int >(sequenceIndices);
                 } else {
                     this._sequenceElementIndices = new Dictionary< string, int >();
                 }

@@ -47,8 +47,7 @@ namespace Teltedor
                     return new GetVariableLogicFunction(parameters);
                 }
                 case "FlagIsNotSet": {
-                    GetVariableLogicFunction func = new GetVariableLogicFunction(parameters){ negated = true };
-                    return func;
+                    return new GetVariableLogicFunction(parameters){ negated = true };
                 }
                 case "SetFlag": case "UnsetFlag": {
                     bool setFlagValue = funcName == "SetFlag";
@@ -351,8 +350,8 @@ namespace Teltedor
             Dictionary< string, object > evaluatedParams = new Dictionary<string, object>();
             foreach (KeyValuePair< string, LogicValue > pair in this.parameters) {
                 string     paramName   = pair.Key;
-                LogicValue paramValInc = pair.Value;
-                object     paramValue  = paramValInc.EvaluateInContext(context);
+                LogicValue paramLogicValue = pair.Value;
+                object     paramValue  = paramLogicValue.EvaluateInContext(context);
                 evaluatedParams[paramName] = paramValue;
             }
             context.PushBuildingBlockScope();

@@ -21,10 +21,8 @@ namespace Teltedor
 
         public StoryOption(JToken token)
         {
-            string titleKey = "Title";
-            string linkPathKey = "LinkPath";
-            this.title = token.ChildAsObject<string>(titleKey);
-            this.linkPath = token.ChildAsObject<string>(linkPathKey);
+            this.title = token.ChildAsObject<string>("Title");
+            this.linkPath = token.ChildAsObject<string>("LinkPath");
             // A missing "UserInfo" key leaves userInfo null.
             this.userInfo = token.ChildAsObject<IDictionary<string, object>>("UserInfo");
         }

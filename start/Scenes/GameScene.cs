@@ -219,7 +219,7 @@ public static class GameScene
 		global::Build.Set(ghostView, "_mainIconTransform", icon.transform);
 		global::Build.Set(ghostView, "_backgroundImage", icon.GetComponent<Image>());
 		global::Build.Set(ghostView, "_transportIconImage", transport.GetComponent<Image>());
-		global::Build.Set(ghostView, "_numPlayersText", (TMP_Text)count);
+		global::Build.Set(ghostView, "_numPlayersText", count);
 		global::Build.Set(ghostView, "_iconAnimator", icon.GetComponent<Animator>());
 		global::Build.Set(ghostView, "_button", icon.GetComponent<Button>());
 		global::Build.Set(ghostView, "_canvasGroup", canvas.GetComponent<CanvasGroup>());
@@ -237,8 +237,8 @@ public static class GameScene
 		GameObject transport = global::Build.UI("TransportImage", canvas.transform, typeof(Image));
 		var view = incident.GetComponent<GlobeIncidentView>();
 		global::Build.Set(view, "_transportImage", transport.GetComponent<Image>());
-		global::Build.Set(view, "_dayText", (TMP_Text)global::Build.Text("Day", canvas.transform));
-		global::Build.Set(view, "_incidentText", (TMP_Text)global::Build.Text("Text", canvas.transform));
+		global::Build.Set(view, "_dayText", global::Build.Text("Day", canvas.transform));
+		global::Build.Set(view, "_incidentText", global::Build.Text("Text", canvas.transform));
 		global::Build.Set(view, "_animator", incident.GetComponent<Animator>());
 		global::Build.Set(view, "_canvasGroup", canvas.GetComponent<CanvasGroup>());
 		global::Build.Set(view, "_canvas", canvas.GetComponent<Canvas>());

@@ -833,7 +833,7 @@ public static class GameViewsBuilder
 	{
 		global::Build.Text("Text", row);
 		Place(global::Build.Button("LeftArrowButton", row, onLeft, "<"), new Vector2(0, 0.5f), Vector2.zero, new Vector2(40, 40));
-		Place(global::Build.Button("RightArrowButton", row, onRight, ">"), new Vector2(1, 0.5f), Vector2.zero, new Vector2(40, 40));
+		Place(global::Build.Button("RightArrowButton", row, onRight, ">"), kRight, Vector2.zero, new Vector2(40, 40));
 	}
 
 	public static GameObject BuildCreditsView(Transform parent)
@@ -863,12 +863,12 @@ public static class GameViewsBuilder
 		GameObject scrollContents = global::Build.UI("ScrollContents", scrollView.transform, typeof(AnimatableRect), typeof(StoryTextLayoutController));
 		var scrollContentsRect = (RectTransform)scrollContents.transform;
 		scrollContentsRect.anchorMin = new Vector2(0, 1);
-		scrollContentsRect.anchorMax = new Vector2(1, 1);
+		scrollContentsRect.anchorMax = Vector2.one;
 		scrollContentsRect.pivot = new Vector2(0.5f, 1);
 		scrollView.GetComponent<ScrollRect>().content = scrollContentsRect;
 		GameObject indicator = global::Build.UI("ScrollIndicator", panel.transform, new Vector2(40, 40), typeof(Image), typeof(CanvasGroup), typeof(ScrollIndicator));
 		indicator.GetComponent<ScrollIndicator>().canvasGroup = indicator.GetComponent<CanvasGroup>();
-		Place(indicator, new Vector2(0.5f, 0f), new Vector2(0, 30));
+		Place(indicator, kBottom, new Vector2(0, 30));
 
 		GameObject word = UIPrefab("Word", typeof(TextMeshProUGUI), typeof(AnimatableRect));
 

@@ -80,8 +80,7 @@ namespace UnityEngine
 		{
 			if (source is Transform st)
 			{
-				var tt = (Transform)target;
-				tt.CopyFromReplaced(st);
+				((Transform)target).CopyFromReplaced(st);
 			}
 			if (source is Behaviour sb) ((Behaviour)target).enabled = sb.enabled;
 			CopyFields(source, target, map);

@@ -87,7 +87,7 @@ namespace UnityEngine
 			if (d < -0.999999f)
 			{
 				Vector3 axis = Vector3.Cross(Vector3.right, a);
-				if (axis.sqrMagnitude < 1E-06f) axis = Vector3.Cross(Vector3.up, a);
+				if (axis.sqrMagnitude < kEpsilon) axis = Vector3.Cross(Vector3.up, a);
 				return AngleAxis(180f, axis);
 			}
 			Vector3 c = Vector3.Cross(a, b);

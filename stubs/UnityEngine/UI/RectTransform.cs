@@ -144,7 +144,7 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (DrivingCanvas() != null) return _parentInverse(DrivenPosition());
+				if (DrivingCanvas() != null) return ParentInverseTransformPoint(DrivenPosition());
 				Vector2 p = AnchorReference() + _anchoredPosition;
 				return new Vector3(p.x, p.y, _z);
 			}
@@ -182,7 +182,7 @@ namespace UnityEngine
 			set { base.localScale = value; }
 		}
 
-		Vector3 _parentInverse(Vector3 world)
+		Vector3 ParentInverseTransformPoint(Vector3 world)
 		{
 			return _parent != null ? _parent.InverseTransformPoint(world) : world;
 		}
