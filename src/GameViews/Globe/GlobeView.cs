@@ -83,19 +83,18 @@ namespace GameViews.Globe {
 		}
 		public Vector3 ScreenPositionToUIPosition(Vector3 screenPosition)
 		{
-			Camera screenCamera = uiCanvas.worldCamera != null ? uiCanvas.worldCamera : Camera.main;
-			Vector3 viewportPosition = screenCamera.ScreenToViewportPoint (screenPosition);
+			Vector3 viewportPosition = uiCamera.ScreenToViewportPoint (screenPosition);
 			return ViewportPositionToUIPosition(viewportPosition);
 		}
 		public Vector3 ViewportPositionToUIPosition(Vector3 viewportPosition)
 		{
-			// A canvas without a worldCamera falls back to the main camera.
-			Camera camera = uiCanvas.worldCamera != null ? uiCanvas.worldCamera : Camera.main;
 			// The point is placed on the canvas plane, planeDistance in front of the camera.
 			viewportPosition.z = uiCanvas.planeDistance;
-			return camera.ViewportToWorldPoint (viewportPosition);
+			return uiCamera.ViewportToWorldPoint (viewportPosition);
 		}
 		public Canvas uiCanvas { get { return _uiCanvas; } }
+		// A canvas without a worldCamera falls back to the main camera.
+		Camera uiCamera { get { return uiCanvas.worldCamera != null ? uiCanvas.worldCamera : Camera.main; } }
 
 		void Awake()
 		{
