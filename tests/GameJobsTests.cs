@@ -214,6 +214,25 @@ public class GameJobsTests
 		foreach (var journey in player.currentAvailableJourneys)
 			Assert.AreEqual(player.DaysUntilNextSailingOf(journey) == 0 && morning, now.Contains(journey), journey.routeName);
 		Assert.IsTrue(now.All(journey => journey.startCity.isLondon));
+
+		// Arriving six hours before a departure later today, Fogg counts the hours to wait.
+		IJourneyInfo paris = player.currentAvailableJourneys.First();
+		var clock = GameData.Static.clock;
+		var said = new List<string>();
+		EventHandler<DynamicEvent.Args> listener = (sender, args) => said.Add((string)args.data["string"]);
+		DynamicEvent.AddListener("AddFoggSpeechBubbleToQueue", listener);
+		player.storyContentSeenForExplore = false;
+		clock.currentTime = Time.ForDays(clock.currentTime.days + 1) + paris.info.departureTime - Time.ForHours(6);
+		player.PollFoggWithContext(FogginatorContext.ArrivingInCity);
+		DynamicEvent.RemoveListener("AddFoggSpeechBubbleToQueue", listener);
+		CollectionAssert.Contains(said, "We have 6 hours until the next departure: enough time to <t>explore</t> a little.");
+
+		// Begun after today's departure, the journey sails tomorrow and arrives counting from then.
+		long today = clock.currentTime.days;
+		clock.currentTime += Time.ForHours(7);
+		player.BeginJourney(paris);
+		Assert.AreEqual(Time.ForDays(today + 1) + paris.info.departureTime, player.activeJourney.startTime);
+		Assert.AreEqual(Time.ForDays(today + paris.info.numberOfDays) + paris.info.arrivalTime, player.activeJourney.arrivalTime);
 	}
 
 	[Test]

@@ -1795,9 +1795,9 @@ namespace Game.Player
             }
             else
             {
-                // numberOfDays counts the departure day. For example, a 3-day journey started on
+                // numberOfDays counts the departure day. For example, a 3-day journey departing on
                 // day 5 arrives on day 7 at its arrival time.
-                return Time.ForDays(clock.currentTime.days + (journey.info.numberOfDays - 1)) + journey.info.arrivalTime;
+                return Time.ForDays(DepartureTimeIfLeavingNowForJourney(journey).days + (journey.info.numberOfDays - 1)) + journey.info.arrivalTime;
             }
         }
 
@@ -3672,9 +3672,8 @@ namespace Game.Player
                 {
                     if (journeyData.DaysUntilNextSailingOf(journey) == 0)
                     {
-                        // This subtracts the time of day from an absolute departure time. With
-                        // departures always today, the result is the hours still to wait.
-                        var timeUntilNextDeparture = DepartureTimeIfLeavingNowForJourney(journey) - clock.currentTimeOfDay;
+                        // Both times are absolute, so the result is the hours still to wait today.
+                        var timeUntilNextDeparture = DepartureTimeIfLeavingNowForJourney(journey) - clock.currentTime;
                         if (timeUntilNextDeparture < result)
                         {
                             result = timeUntilNextDeparture;
