@@ -184,7 +184,7 @@ public class JourneyManager : MonoBehaviour, IJourneyManager {
 	                                   ICityInfo targetCity) {
 
 		IJourneyInfo journeyInfo =
-			(targetCity != null ? player.CurrentAvailableJourneyFor(targetCity) : null);
+			(targetCity != null && player != null ? player.CurrentAvailableJourneyFor(targetCity) : null);
 
 		if (journeyInfo != null) {
 
@@ -207,8 +207,8 @@ public class JourneyManager : MonoBehaviour, IJourneyManager {
 
 				costIcon.targetJourney = journeyInfo;
 				costIcon.screenPos = screenPos;
-				// Gold when the journey can be left now, which includes the case of no player; red
-				// when it is on offer but cannot be left now.
+				// Gold when the journey can be left now; red when it is on offer but cannot be left
+				// now.
 				costIcon.colourScheme =
 					(player == null || player.journeysAvailableToLeaveNow.Contains(
 					                              journeyInfo) ?
