@@ -3672,8 +3672,7 @@ namespace Game.Player
                 {
                     if (journeyData.DaysUntilNextSailingOf(journey) == 0)
                     {
-                        // Both times are absolute, so the result is the hours still to wait today.
-                        var timeUntilNextDeparture = DepartureTimeIfLeavingNowForJourney(journey) - clock.currentTime;
+                        var timeUntilNextDeparture = TimeUntilNextDepartureOf(journey);
                         if (timeUntilNextDeparture < result)
                         {
                             result = timeUntilNextDeparture;
